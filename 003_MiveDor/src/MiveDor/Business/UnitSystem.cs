@@ -1,0 +1,8 @@
+namespace MiveDor.Business
+{
+    public enum UnitSystem
+    {
+        Metric,
+        Imperial
+    }
+}

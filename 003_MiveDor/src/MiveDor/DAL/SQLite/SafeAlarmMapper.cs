@@ -1,0 +1,218 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using System.Data.SQLite;
+using Persistency;
+using Persistency.Model;
+using SingletonLogger.Logger;
+
+namespace MiveDor.DAL.SQLite
+{
+    /// <summary>
+    /// SafeAlarm database mapper
+    /// </summary>
+    class SafeAlarmMapper : PersistenceLayerMapper
+    {
+        /// <summary>
+        /// DAL object to access SQLite db
+        /// </summary>
+        SQLiteDAL m_sqliteDAL;
+
+        /// <summary>
+        /// tablename in databse
+        /// </summary>
+        private string m_tableName = "tbl_mast_safealarm";
+
+        /// <summary>
+        /// Instantiate object of class SafeAlarmMapper
+        /// </summary>
+        public SafeAlarmMapper()
+        {
+            m_sqliteDAL = new SQLiteDAL();
+        }
+
+        /// <summary>
+        /// Instantiate object of class SafeAlarmMapper
+        /// </summary>
+        public SafeAlarmMapper(string database)
+        {
+            m_sqliteDAL = new SQLiteDAL(database);
+        }
+
+        /// <summary>
+        /// Returns an array of all the tuples from table SafeAlarm
+        /// </summary>
+        /// <returns>Result array</returns>
+        public override List<object> Get()
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+        /// <summary>
+        /// pass through
+        /// </summary>
+        /// <param name="entity">Entity object</param>
+        /// <returns>List of data</returns>
+        public override List<object> Get(object entity)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+        /// <summary>
+        /// Passthrough of object only on our circular references
+        /// </summary>
+        /// <param name="entity">Entity object</param>
+        /// <param name="filterObj">Filter object</param>
+        /// <returns>List of data</returns>
+        public override List<object> Get(object entity, object filterObj)
+        {
+             throw new System.NotImplementedException("Not Implemented");
+       }
+
+        /// <summary>
+        /// Returns an array of all the objects that fulfill the given properties in the object entity.
+        /// </summary>
+        /// <param name="entity">SafeAlarm entity object</param>
+        /// <returns>
+        /// Array of objects
+        /// </returns>
+        public override List<object> Get(object entity, object filterObj1, object filterObj2)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+
+        /// <summary>
+        /// Get an array of objects from storage
+        /// </summary>
+        /// <param name="entity">SafeAlarm entity object</param>
+        /// <param name="filterObj1">Filter object</param>
+        /// <param name="filterObj2">Filter object</param>
+        /// <returns>List of data</returns>
+        public List<object> GetFromStorage(object entity, object filterObj1, object filterObj2)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+
+
+        /// <summary>
+        /// Pass through to force reload from storage medium.
+        /// </summary>
+        /// <param name="guid">Handling of guid in this mapper is not implemented</param>
+        public override object GetFromStorage(Guid guid)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+        /// <summary>
+        /// Remove given obj from storage.
+        /// </summary>
+        public override void Remove(object obj, bool isRealDelete)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+
+        /// <summary>
+        /// Remove given obj from storage.
+        /// </summary>
+        public override void Remove(object obj, object objFilter, bool isRealDelete)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+
+        /// <summary>
+        /// Saves the given object.
+        /// </summary>
+        /// <param name="obj">obj</param>
+        public override void Set(object obj)
+        {
+            throw new System.NotImplementedException("Not Implemented");
+        }
+        /// <summary>
+        /// Drops the table if present and creates it again.
+        /// </summary>
+        public override void RecreateTable()
+        {
+            try
+            {
+                DropTable();
+            }
+            catch (Exception exc1)
+            {
+                Log.Instance.LogMsg(exc1.Message, Log.Level.Warning);
+            }
+
+            try
+            {
+                CreateTable();
+            }
+            catch (Exception exc2)
+            {
+                Log.Instance.LogMsg(exc2.Message, Log.Level.Error);
+                throw exc2;
+            }
+        }
+
+        /// <summary>
+        /// Create table
+        /// </summary>
+        public void CreateTable()
+        {
+            string query = null;
+
+            try
+            {
+                query = string.Format("CREATE TABLE {0} (det_id integer PRIMARY KEY AUTOINCREMENT, ah_id integer NOT NULL, lower_limit double NOT NULL, upper_limit double NOT NULL, has_lowlimit smallint NOT NULL,  has_uplimit smallint NOT NULL);",
+                m_tableName);
+
+                m_sqliteDAL.ExecuteNonQuery(query, true);
+
+            }
+            catch (Exception exc)
+            {
+                throw new Exception(string.Format("Exception during query {0}: {1}", query, exc.Message));
+            }
+        }
+
+        /// <summary>
+        /// Drop table
+        /// </summary>
+        public void DropTable()
+        {
+            string query = null;
+
+            try
+            {
+                query = string.Format("DROP TABLE IF EXISTS {0};",
+                m_tableName);
+
+                m_sqliteDAL.ExecuteNonQuery(query, true);
+
+            }
+            catch (Exception exc)
+            {
+                throw new Exception(string.Format("Exception during remove of table {0}: {1}", query, exc.Message));
+            }
+        }
+
+        public override void CloseDatabase()
+        {
+            m_sqliteDAL.CloseDataBase();
+        }
+
+        private static string m_className = "SafeAlarm";
+
+        /// <summary>
+        /// Returns the class name (static/immutable).
+        /// </summary>
+        /// <value>
+        /// Class name
+        /// </value>
+        public static string className
+        {
+            get { return m_className; }
+        }
+    }
+}

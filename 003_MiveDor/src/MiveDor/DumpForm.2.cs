@@ -1,0 +1,7 @@
+using System;
+
+namespace MiveDor
+{
+    public delegate void DelegateMessage(String message);
+    public delegate void CheckUpdateStatus(DumpForm.UpdateCheck updateCheck);
+}

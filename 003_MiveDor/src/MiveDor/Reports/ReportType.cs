@@ -1,0 +1,5 @@
+namespace MiveDor.Reports
+{
+    public enum ReportType {Unknown, XML, ExcelSingleTab, ExcelMultiTab};
+
+}
