@@ -145,8 +145,8 @@ namespace GARRALIA.SharedClasses.Enums
         HATCHecker,
         ULTRAChecker,
         RAPsodyBox,
-        LEAKCheckerASML,
-        TSONIC1ASML,
+        LEAKCheckerDORDANOR,
+        TSONIC1DORDANOR,
         TLGU10,
         SONAVU,
         VIGILANT
@@ -186,8 +186,8 @@ namespace GARRALIA.SharedClasses.Enums
         HATCHecker = 555,
         ULTRAChecker = 557,
         RapsodyBox = 430,
-        LEAKCheckerASML= 562,
-        TSONIC1ASML = 563, 
+        LEAKCheckerDORDANOR= 562,
+        TSONIC1DORDANOR = 563, 
         TLGU10 =556 ,
         
     }

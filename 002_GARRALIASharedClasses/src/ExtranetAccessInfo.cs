@@ -157,7 +157,7 @@ namespace GARRALIA.SharedClasses
                 }
                 else
                 {
-                    return m_AddressLine1 + Environment.NewLine + m_AddressLine2;
+                    return m_AddressLine1 + System.Environment.NewLine + m_AddressLine2;
                 }
             }
         }
@@ -277,9 +277,10 @@ namespace GARRALIA.SharedClasses
                 this.m_User.Username = userNode.Attributes.GetNamedItem("username").Value;
                 this.m_User.UserGroup = (ExtranetUserGroup)Convert.ToInt32(userNode.Attributes.GetNamedItem("group_id").Value);
 
+                return true;
             }
 
-            return true;
+            return false;
         }
         #region nice to have methods
         public string FullName

@@ -67,15 +67,21 @@ namespace GARRALIA.SharedClasses.Helpers
         /// </summary>
         static public string GetAllUsersPublicFolder()
         {
-            if (Environment.OSVersion.Version.Major > 5)
+            if (System.Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                // Mono leaves an unset %PUBLIC% literal: fall back to the user's home folder
+                string publicFolder = System.Environment.GetEnvironmentVariable("PUBLIC");
+                return string.IsNullOrEmpty(publicFolder) ? System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal) : publicFolder;
+            }
+            if (System.Environment.OSVersion.Version.Major > 5)
             {
                 // Windows > XP
-                return Environment.ExpandEnvironmentVariables(@"%PUBLIC%");
+                return System.Environment.ExpandEnvironmentVariables(@"%PUBLIC%");
             }
             else
             {
                 // Windows XP
-                return Environment.ExpandEnvironmentVariables(@"%ALLUSERSPROFILE%");
+                return System.Environment.ExpandEnvironmentVariables(@"%ALLUSERSPROFILE%");
             }
         }
 
@@ -99,7 +105,7 @@ namespace GARRALIA.SharedClasses.Helpers
 
             string appName_ = Assembly.GetEntryAssembly().GetName().Name;
 
-            return GetAllUsersPublicFolder() + @"\Documents\GARRALIA\" + appName_ + @"\";
+            return Path.Combine(GetAllUsersPublicFolder(), "Documents", "GARRALIA", appName_) + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
@@ -110,7 +116,7 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             string appName_ = appname ?? Assembly.GetEntryAssembly().GetName().Name;
 
-            return GetAllUsersPublicFolder() + @"\Documents\GARRALIA\" + appName_ + @"\";
+            return Path.Combine(GetAllUsersPublicFolder(), "Documents", "GARRALIA", appName_) + Path.DirectorySeparatorChar;
         }
 
         /// <summary>
@@ -330,7 +336,7 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             try
             {
-                string sAppStorageFolder_ = GetUpdateFolder() + @"\SDTChecker";
+                string sAppStorageFolder_ = GetCheckerUpdateFolder();
 
                 if (!Directory.Exists(sAppStorageFolder_))
                 {

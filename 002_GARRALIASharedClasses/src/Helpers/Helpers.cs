@@ -1,5 +1,4 @@
 using System.Security.Cryptography;
-using Microsoft.Office.Interop.Word;
 
 
 namespace GARRALIA.SharedClasses.Helpers
