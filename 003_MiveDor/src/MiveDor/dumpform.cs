@@ -809,7 +809,7 @@ namespace MiveDor
                         Settings.Default.Reload();
 
                         //create directory to store wave files
-                        string m_WaveFileFolderName = string.Format("{0}\\{1} files", folderName, Path.GetFileNameWithoutExtension(fileName));
+                        string m_WaveFileFolderName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + " files");
 
                         progressBar1.Value = 60;
                         progressBar1.Update();
