@@ -92,8 +92,8 @@ namespace WelreDor
         {
             FHost = "192.168.210.1";
             FPort = 3492;
-            FUser = Utils.GetDeviceUser(DeviceFamilyType.DEVICE_FAMILY_340);
-            FPwd = Utils.GetDevicePwd(DeviceFamilyType.DEVICE_FAMILY_340);
+            FUser = Utils.GetDeviceUser(DeviceFamilyType.GARRALIA340);
+            FPwd = Utils.GetDevicePwd(DeviceFamilyType.GARRALIA340);
             FServerResponseTimeout = 10000;
 
             session = null;
@@ -107,8 +107,8 @@ namespace WelreDor
         {
             FHost = host;
             FPort = 3492;
-            FPwd = Utils.GetDevicePwd(DeviceFamilyType.DEVICE_FAMILY_340);
-            FUser = Utils.GetDeviceUser(DeviceFamilyType.DEVICE_FAMILY_340);
+            FPwd = Utils.GetDevicePwd(DeviceFamilyType.GARRALIA340);
+            FUser = Utils.GetDeviceUser(DeviceFamilyType.GARRALIA340);
             FServerResponseTimeout = 60000;
 
             session = null;
@@ -424,7 +424,7 @@ namespace WelreDor
             {
                 JObject arg0 = JObject.Parse(json);
 
-                if ((Convert.ToByte(arg0["setsamplerate"]) == samplerate))
+                if ((Convert.ToUInt32(arg0["samplerate"]) == samplerate))
                     return true;
             }
             catch (Exception e)
@@ -651,17 +651,14 @@ namespace WelreDor
 
         private string GetAllUsersPublicFolder()
         {
-            if (Environment.OSVersion.Version.Major > 5)
-                return Environment.ExpandEnvironmentVariables("%PUBLIC%");					// Windows Vista and newer
-            else
-                return Environment.ExpandEnvironmentVariables("%ALLUSERSPROFILE%");   // Windows XP and older
+            return General.GetAllUsersPublicFolder();
         }
 
         public string GetDeviceUpdatePackageVersion()
         {
             try
             {
-                string localtempfile = GetAllUsersPublicFolder() + "\\updatePackageVersion.log";
+                string localtempfile = Path.Combine(GetAllUsersPublicFolder(), "updatePackageVersion.log");
 
                 if(DownloadFile("/var/garralia280info/Log/updatePackageVersion.log", localtempfile))
                 {
@@ -741,7 +738,7 @@ namespace WelreDor
         {
             string tempfolder = GetAllUsersPublicFolder();
             
-            string localtempfile = tempfolder + "\\sdtappInfo.xml";
+            string localtempfile = Path.Combine(tempfolder, "sdtappInfo.xml");
 
             if (DownloadFile("/var/garralia280info/sdtappInfo.xml", localtempfile))
                 return GetGARRALIA340AppVersion(localtempfile);
@@ -1228,7 +1225,7 @@ namespace WelreDor
             Console.WriteLine("GetMeasure2");
 
             if (is_ok)
-                OnServerMessage?.Invoke("Measurement finish successfully", LogLevel.Debug);
+                OnServerMessage?.Invoke("Measurement finish successfully", LogLevel.Verbose);
             else
                 OnServerMessage?.Invoke("Measurement failed", LogLevel.Warning);
 
@@ -1629,10 +1626,10 @@ namespace WelreDor
                 //Pas de connexion vers 192.168.210.1, on ne cherche pas à aller plus loin
                 Ping pingSender = new Ping();
                 
-                if (pingSender.Send("192.168.210.1", 500).Status == IPStatus.Success)
+                if (pingSender.Send(FHost, 500).Status == IPStatus.Success)
                 {
                     JSch jsch = new JSch();
-                    session = jsch.getSession("root", FHost);
+                    session = jsch.getSession(FUser, FHost);
                     Hashtable config = new Hashtable();
                     config.put("StrictHostKeyChecking", "no");
                     session.setConfig(config);
@@ -1674,7 +1671,7 @@ namespace WelreDor
             {
                 if (IsDeviceConnected())
                 { 
-                    OnServerMessage?.Invoke("GARRALIA340 device connected to PC", LogLevel.Debug);
+                    OnServerMessage?.Invoke("GARRALIA340 device connected to PC", LogLevel.Verbose);
 
                     Garralia280Stop(wait);
 
@@ -2506,14 +2503,14 @@ namespace WelreDor
 
                 if (Start(true))
                 {
-                    OnServerMessage?.Invoke("GARRALIA340 server launch.", LogLevel.Debug);
+                    OnServerMessage?.Invoke("GARRALIA340 server launch.", LogLevel.Verbose);
                     m_device340Info.p_GARRALIA340IsPlugged = true;
 
                     Thread.Sleep(500);
 
                     if (GetDeviceInfo(ref m_device340Info))
                     {
-                        OnServerMessage?.Invoke("GARRALIA340 device server started.", LogLevel.Debug);
+                        OnServerMessage?.Invoke("GARRALIA340 device server started.", LogLevel.Verbose);
                         GARRALIA340Status = true;
                         m_device340Info.p_ServerIsRunning = true;
                         m_device340Info.p_DeviceAppsVersionNo = GetGARRALIA340AppsInfoToJSONString(m_device340Info);
@@ -2574,10 +2571,10 @@ namespace WelreDor
                 garralia340deviceInfo.p_EquipmentNr = m_device340Info.p_EquipmentNr;
                 garralia340deviceInfo.p_PcbIssue = m_device340Info.p_PcbIssue;
                 garralia340deviceInfo.p_FpgaVersionNo = m_device340Info.p_FpgaVersionNo;
-                garralia340deviceInfo.p_FpgaVersionNo = m_device340Info.p_FpgaVersionNo;
+                garralia340deviceInfo.p_KernelVersionNo = m_device340Info.p_KernelVersionNo;
                 garralia340deviceInfo.p_WebServiceVersionNo = m_device340Info.p_WebServiceVersionNo;
                 garralia340deviceInfo.p_UbootVersionNo = m_device340Info.p_UbootVersionNo;
-                garralia340deviceInfo.p_DeviceType = DeviceType.TYPE_340;
+                garralia340deviceInfo.p_DeviceType = DeviceType.GARRALIA340;
                 garralia340deviceInfo.p_FramVersion = m_device340Info.p_FramVersion;
 
                 if (Int32.TryParse(m_device340Info.p_FirmwareVersionAsString.Replace(".", string.Empty), out ver))

@@ -1,7 +1,6 @@
 using System.Data.Common;
 using System.Xml.Serialization;
 using System.Security.Cryptography;
-using SSH;
 using Newtonsoft.Json;
 
 using GARRALIA.SharedClasses;

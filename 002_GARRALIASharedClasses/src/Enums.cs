@@ -103,7 +103,8 @@ namespace GARRALIA.SharedClasses.Enums
         GARRALIA340MAINBOARDTEST,
         UAS3,
         CONMONSENSETOOL,
-        STATIONSUITE
+        STATIONSUITE,
+        APPLICATION_GARRALIA340_BTONE
     }
 
     public enum UpdateImageType
