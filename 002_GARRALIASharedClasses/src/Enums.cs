@@ -90,6 +90,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         CALIB = 0,
         DATADUMP,
+        MiveDor = DATADUMP,
         UAS,
         UPDATE,
         VIRTUAL,
@@ -115,9 +116,13 @@ namespace GARRALIA.SharedClasses.Enums
         WEBSERVICE,
         UBOOT,
         PROG,
+        SERVER_IMAGE = PROG,
+        STARTUPMOD = PROG,
         LIB,
+        SO = LIB,
         TAR,
         DB,        
+        Database = DB,
         SDTUP,
         UNKNOWN
     }
@@ -279,6 +284,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         NoDevice,
         GARRALIA2xx,
+        GARRALIA270 = GARRALIA2xx,
         GARRALIA340,
         RAPSODYBOX,
         CHECKER,
