@@ -1,26 +1,21 @@
 #!/usr/bin/env bash
-# Starts all stand-ins (see README) in the background on ${STANDIN_IP:-127.0.0.1}, each after stopping its previous
-# instance for the same address, and returns once they listen. Logs and pid files: ${TMPDIR:-/tmp}/garralia-standins-ADDRESS/.
+# Starts every stand-in in the background on ${STANDIN_IP:-127.0.0.1} (stops a previous instance first);
+# returns once they listen.
+cd "$(dirname "$0")"
 IP="${STANDIN_IP:-127.0.0.1}"
-DIR="$(cd "$(dirname "$0")" && pwd)"
-RUN="${TMPDIR:-/tmp}/garralia-standins-$IP"
+PY=/usr/bin/python3
+RUN="/tmp/standins.$IP"
 mkdir -p "$RUN"
 
-# standin NAME "PORTS" COMMAND...
-standin() {
-    local name=$1 ports=$2 pid i port
-    shift 2
-    if [ -f "$RUN/$name.pid" ]; then
-        pid=$(cat "$RUN/$name.pid")
-        kill "$pid" 2>/dev/null
-        for i in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.1; done
-    fi
-    STANDIN_IP="$IP" nohup "$@" >"$RUN/$name.log" 2>&1 &
+start() {  # name port command...
+    local name=$1 port=$2; shift 2
+    [ -f "$RUN/$name.pid" ] && kill "$(cat "$RUN/$name.pid")" 2>/dev/null && sleep 0.3
+    "$@" >"$RUN/$name.log" 2>&1 &
     echo $! >"$RUN/$name.pid"
-    for port in $ports; do
-        for i in $(seq 150); do (echo >"/dev/tcp/$IP/$port") 2>/dev/null && break; sleep 0.2; done
-        (echo >"/dev/tcp/$IP/$port") 2>/dev/null || { echo "stand-in $name does not listen on $IP:$port (see $RUN/$name.log)" >&2; return 1; }
-    done
+    for i in $(seq 50); do (echo >"/dev/tcp/$IP/$port") 2>/dev/null && return 0; sleep 0.1; done
+    echo "stand-in $name did not start" >&2; cat "$RUN/$name.log" >&2; return 1
 }
 
-standin device "22 3492" /usr/bin/python3 "$DIR/device/device.py"
+start extranet 8470 $PY extranet/extranet.py "$IP" 8470
+start ftp 21 $PY ftp/ftp.py "$IP" 21
+start device 3492 $PY device/device.py "$IP"

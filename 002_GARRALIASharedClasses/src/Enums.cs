@@ -90,6 +90,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         CALIB = 0,
         DATADUMP,
+        MiveDor = DATADUMP,
         UAS,
         UPDATE,
         VIRTUAL,
@@ -116,9 +117,13 @@ namespace GARRALIA.SharedClasses.Enums
         WEBSERVICE,
         UBOOT,
         PROG,
+        SERVER_IMAGE = PROG,
+        STARTUPMOD = PROG,
         LIB,
+        SO = LIB,
         TAR,
         DB,        
+        Database = DB,
         SDTUP,
         UNKNOWN
     }
@@ -280,6 +285,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         NoDevice,
         GARRALIA2xx,
+        GARRALIA270 = GARRALIA2xx,
         GARRALIA340,
         RAPSODYBOX,
         CHECKER,

@@ -12,7 +12,7 @@ import xml.etree.ElementTree as ET
 import paramiko
 
 HERE = os.path.dirname(os.path.abspath(__file__))
-IP = os.environ.get("STANDIN_IP", "127.0.0.1")
+IP = sys.argv[1] if len(sys.argv) > 1 else os.environ.get("STANDIN_IP", "127.0.0.1")
 ROOT = os.path.join(tempfile.gettempdir(), "garralia-device-" + IP)
 CARD = "/mnt/media/card/records"
 CARD_SIZE_MB = 7580
@@ -306,8 +306,7 @@ def exec_command(chan, command):
         chan.close()
 
 
-def serve_ssh(host_key):
-    sock = listen(22)
+def serve_ssh(sock, host_key):
     while True:
         conn, _ = sock.accept()
         transport = paramiko.Transport(conn)
@@ -446,8 +445,7 @@ def serve_json_client(conn):
             conn.sendall(json.dumps(reply).encode())
 
 
-def serve_json():
-    sock = listen(3492)
+def serve_json(sock):
     while True:
         conn, _ = sock.accept()
         threading.Thread(target=serve_json_client, args=(conn,), daemon=True).start()
@@ -464,6 +462,6 @@ def listen(port):
 if __name__ == "__main__":
     logging.getLogger("paramiko").setLevel(logging.CRITICAL)  # port probes of the start script are no errors
     seed()
-    threading.Thread(target=serve_ssh, args=(paramiko.RSAKey.generate(2048),), daemon=True).start()
+    threading.Thread(target=serve_ssh, args=(listen(22), paramiko.RSAKey.generate(2048)), daemon=True).start()
     print("GARRALIA device stand-in on %s (ssh 22, app 3492), folders in %s" % (IP, ROOT), flush=True)
-    serve_json()
+    serve_json(listen(3492))
