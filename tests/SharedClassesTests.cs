@@ -9,6 +9,7 @@ using Xunit;
 
 namespace GARRALIA.Tests
 {
+    [Collection("PUBLIC folder")]
     public class SharedClassesTests
     {
         static XmlDocument Xml(string _text)
@@ -141,6 +142,7 @@ namespace GARRALIA.Tests
             Assert.True(Directory.Exists(General.GetUpdateFolder("SharedTestApp")));
             Assert.True(Directory.Exists(Path.Combine(folder, "Resources")));
             Directory.Delete(root, true);
+            System.Environment.SetEnvironmentVariable("PUBLIC", null);
         }
 
         [Fact]
@@ -155,6 +157,7 @@ namespace GARRALIA.Tests
             AppDomain.Unload(domain);
             Assert.True(Directory.Exists(Path.Combine(root, "Documents", "GARRALIA", "SharedClassesExample", "Update", "GARRALIAChecker")));
             Directory.Delete(root, true);
+            System.Environment.SetEnvironmentVariable("PUBLIC", null);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ namespace GARRALIA.Tests
     /// <summary>
     /// WelreDor jobs against the device stand-in (stubs/start-standins.sh) on STANDIN_IP
     /// </summary>
+    [Collection("PUBLIC folder")]
     public class WelreDorTests
     {
         private static readonly string m_Ip = Environment.GetEnvironmentVariable("STANDIN_IP") ?? "127.0.0.1";
