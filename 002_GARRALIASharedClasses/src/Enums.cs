@@ -90,6 +90,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         CALIB = 0,
         DATADUMP,
+        MiveDor = DATADUMP,
         UAS,
         UPDATE,
         VIRTUAL,
@@ -103,7 +104,8 @@ namespace GARRALIA.SharedClasses.Enums
         GARRALIA340MAINBOARDTEST,
         UAS3,
         CONMONSENSETOOL,
-        STATIONSUITE
+        STATIONSUITE,
+        APPLICATION_GARRALIA340_BTONE
     }
 
     public enum UpdateImageType
@@ -115,9 +117,13 @@ namespace GARRALIA.SharedClasses.Enums
         WEBSERVICE,
         UBOOT,
         PROG,
+        SERVER_IMAGE = PROG,
+        STARTUPMOD = PROG,
         LIB,
+        SO = LIB,
         TAR,
         DB,        
+        Database = DB,
         SDTUP,
         UNKNOWN
     }
@@ -279,6 +285,7 @@ namespace GARRALIA.SharedClasses.Enums
     {
         NoDevice,
         GARRALIA2xx,
+        GARRALIA270 = GARRALIA2xx,
         GARRALIA340,
         RAPSODYBOX,
         CHECKER,
