@@ -47,7 +47,7 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             if (appConfig_ == null && _appConfig_ == null)
             {
-                appConfig_ = System.Configuration.ConfigurationManager.OpenExeConfiguration(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                appConfig_ = System.Configuration.ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
             }
 
             _appConfig_ = (appConfig_ == null) ? _appConfig_ : appConfig_;
@@ -187,6 +187,18 @@ namespace GARRALIA.SharedClasses.Helpers
             appVersion.Append(ver.Revision.ToString().PadLeft(2, '0'));
 
             return Convert.ToInt32(appVersion.ToString());
+        }
+
+        /// <summary>
+        /// Converts a string to int
+        /// </summary>
+        /// <param name="_value">string to convert</param>
+        /// <param name="_default">value returned when the string is no number</param>
+        /// <returns>the number, or _default</returns>
+        static public int MyTryParse(string _value, int _default)
+        {
+            int result;
+            return int.TryParse(_value, out result) ? result : _default;
         }
 
         /// <summary>

@@ -25,7 +25,6 @@ using MiveDor.DAL;
 using MiveDor.Device.Update;
 using MiveDor.Properties;
 using MiveDor.Reports;
-using MiveDor.Reports.Export;
 using MiveDor.Tools;
 using MiveDor.Update;
 
@@ -40,8 +39,6 @@ using SingletonLogger.Logger;
 using GARRALIA2xxDriverInstallation.UIControls;
 
 using WebserviceInterface;
-
-using Starksoft.Net.Ftp;
 
 namespace MiveDor
 {
@@ -112,7 +109,7 @@ namespace MiveDor
         private string m_SubFolderName = String.Empty;
         private string m_WaveFileFolderName = String.Empty;
         private string m_ReportFolderName = BLShared.ReportFolder;
-        private string m_LayoutFolderName = BLShared.DataDumpFolder + "\\Reports\\Layout";
+        private string m_LayoutFolderName = Path.Combine(BLShared.DataDumpFolder, "Reports", "Layout");
         private string m_MyDocFolder = BLShared.GetAllUsersPublicFolder();
 
         // database local path
@@ -175,7 +172,7 @@ namespace MiveDor
                 else
                 {
                     UpdateImage updateImage = updateResponse.updateImages[0];
-                    string fileName = Path.Combine(Helpers.General.GetSaveStorageFolder() + @"Update", updateImage.fileName);
+                    string fileName = Path.Combine(General.GetSaveStorageFolder() + @"Update", updateImage.fileName);
 
                     //an update is available
                     if (updateImage.updateRequired)
@@ -274,27 +271,27 @@ namespace MiveDor
                 BLShared.CreateUpdateFolder();
 
                 //copies the resource files to disk
-                CopyResourceToDisk("MiveDor.Reports.Layout.nl.dumpFormatter.xsl", m_LayoutFolderName + "\\nl\\dumpFormatter.xsl");
-                ReplaceFileContent(m_LayoutFolderName + "\\nl\\dumpFormatter.xsl", "[GARRALIAStyle]", "<LINK href=\"" + m_LayoutFolderName + "\\Style.css\" rel=\"stylesheet\" type=\"text/css\" />");
-                ReplaceFileContent(m_LayoutFolderName + "\\nl\\dumpFormatter.xsl", "[GARRALIALogo]", m_LayoutFolderName + "\\GARRALIA.bmp");
+                CopyResourceToDisk("MiveDor.Reports.Layout.nl.dumpFormatter.xsl", Path.Combine(m_LayoutFolderName, "nl", "dumpFormatter.xsl"));
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "nl", "dumpFormatter.xsl"), "[GARRALIAStyle]", "<LINK href=\"" + Path.Combine(m_LayoutFolderName, "Style.css") + "\" rel=\"stylesheet\" type=\"text/css\" />");
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "nl", "dumpFormatter.xsl"), "[GARRALIALogo]", Path.Combine(m_LayoutFolderName, "GARRALIA.bmp"));
 
-                CopyResourceToDisk("MiveDor.Reports.Layout.fr.dumpFormatter.xsl", m_LayoutFolderName + "\\fr\\dumpFormatter.xsl");
-                ReplaceFileContent(m_LayoutFolderName + "\\fr\\dumpFormatter.xsl", "[GARRALIAStyle]", "<LINK href=\"" + m_LayoutFolderName + "\\Style.css\" rel=\"stylesheet\" type=\"text/css\" />");
-                ReplaceFileContent(m_LayoutFolderName + "\\fr\\dumpFormatter.xsl", "[GARRALIALogo]", m_LayoutFolderName + "\\GARRALIA.bmp");
+                CopyResourceToDisk("MiveDor.Reports.Layout.fr.dumpFormatter.xsl", Path.Combine(m_LayoutFolderName, "fr", "dumpFormatter.xsl"));
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "fr", "dumpFormatter.xsl"), "[GARRALIAStyle]", "<LINK href=\"" + Path.Combine(m_LayoutFolderName, "Style.css") + "\" rel=\"stylesheet\" type=\"text/css\" />");
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "fr", "dumpFormatter.xsl"), "[GARRALIALogo]", Path.Combine(m_LayoutFolderName, "GARRALIA.bmp"));
 
-                CopyResourceToDisk("MiveDor.Reports.Layout.en.dumpFormatter.xsl", m_LayoutFolderName + "\\en\\dumpFormatter.xsl");
-                ReplaceFileContent(m_LayoutFolderName + "\\en\\dumpFormatter.xsl", "[GARRALIAStyle]", "<LINK href=\"" + m_LayoutFolderName + "\\Style.css\" rel=\"stylesheet\" type=\"text/css\" />");
-                ReplaceFileContent(m_LayoutFolderName + "\\en\\dumpFormatter.xsl", "[GARRALIALogo]", m_LayoutFolderName + "\\GARRALIA.bmp");
+                CopyResourceToDisk("MiveDor.Reports.Layout.en.dumpFormatter.xsl", Path.Combine(m_LayoutFolderName, "en", "dumpFormatter.xsl"));
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "en", "dumpFormatter.xsl"), "[GARRALIAStyle]", "<LINK href=\"" + Path.Combine(m_LayoutFolderName, "Style.css") + "\" rel=\"stylesheet\" type=\"text/css\" />");
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "en", "dumpFormatter.xsl"), "[GARRALIALogo]", Path.Combine(m_LayoutFolderName, "GARRALIA.bmp"));
 
-                CopyResourceToDisk("MiveDor.Reports.Layout.de.dumpFormatter.xsl", m_LayoutFolderName + "\\de\\dumpFormatter.xsl");
-                ReplaceFileContent(m_LayoutFolderName + "\\de\\dumpFormatter.xsl", "[GARRALIAStyle]", "<LINK href=\"" + m_LayoutFolderName + "\\Style.css\" rel=\"stylesheet\" type=\"text/css\" />");
-                ReplaceFileContent(m_LayoutFolderName + "\\de\\dumpFormatter.xsl", "[GARRALIALogo]", m_LayoutFolderName + "\\GARRALIA.bmp");
+                CopyResourceToDisk("MiveDor.Reports.Layout.de.dumpFormatter.xsl", Path.Combine(m_LayoutFolderName, "de", "dumpFormatter.xsl"));
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "de", "dumpFormatter.xsl"), "[GARRALIAStyle]", "<LINK href=\"" + Path.Combine(m_LayoutFolderName, "Style.css") + "\" rel=\"stylesheet\" type=\"text/css\" />");
+                ReplaceFileContent(Path.Combine(m_LayoutFolderName, "de", "dumpFormatter.xsl"), "[GARRALIALogo]", Path.Combine(m_LayoutFolderName, "GARRALIA.bmp"));
 
                 //direct files
-                CopyResourceToDisk("MiveDor.Reports.Layout.javascript.js", m_LayoutFolderName + "\\javascript.js");
-                CopyResourceToDisk("MiveDor.Reports.Layout.GARRALIA.bmp", m_LayoutFolderName + "\\GARRALIA.bmp");
-                CopyResourceToDisk("MiveDor.Reports.Layout.Style.css", m_LayoutFolderName + "\\Style.css");
-                CopyResourceToDisk("MiveDor.Reports.Layout.yourStyle.css", m_LayoutFolderName + "\\yourStyle.css");
+                CopyResourceToDisk("MiveDor.Reports.Layout.javascript.js", Path.Combine(m_LayoutFolderName, "javascript.js"));
+                CopyResourceToDisk("MiveDor.Reports.Layout.GARRALIA.bmp", Path.Combine(m_LayoutFolderName, "GARRALIA.bmp"));
+                CopyResourceToDisk("MiveDor.Reports.Layout.Style.css", Path.Combine(m_LayoutFolderName, "Style.css"));
+                CopyResourceToDisk("MiveDor.Reports.Layout.yourStyle.css", Path.Combine(m_LayoutFolderName, "yourStyle.css"));
 
                 if (m_StartupCheckUpdatesThread != null && m_StartupCheckUpdatesThread.IsAlive == true)
                 {
@@ -345,7 +342,7 @@ namespace MiveDor
             {
                 string xmlDocument =
                     "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\r\n"
-                    + "<?xml-stylesheet type=\"text/xsl\" href=\"" + m_LayoutFolderName + "\\" + BLShared.CurrentUICulture.TwoLetterISOLanguageName + "\\dumpFormatter.xsl\"?>\r\n"
+                    + "<?xml-stylesheet type=\"text/xsl\" href=\"" + Path.Combine(m_LayoutFolderName, BLShared.CurrentUICulture.TwoLetterISOLanguageName, "dumpFormatter.xsl") + "\"?>\r\n"
                     + "<XmlDump df=\"" + BLShared.CurrentCulture.DateTimeFormat.ShortDatePattern + " " + BLShared.CurrentCulture.DateTimeFormat.ShortTimePattern + "\">\r\n";
 
                 //open database
@@ -623,7 +620,7 @@ namespace MiveDor
             XMLDeviceInfo xmlDeviceInfo = null;
 
             bool isValidIP = IsValidIP(IPAddress);
-            bool isPinging = SharedMethods.PingDevice(IPAddress, 120);
+            bool isPinging = isValidIP && General.Ping(IPAddress).Status == System.Net.NetworkInformation.IPStatus.Success;
 
             if (isValidIP == false || isPinging == false) return;
 
@@ -665,7 +662,7 @@ namespace MiveDor
                 try
                 {
                     status.Invalidate();
-                    this.DownloadDatabase(this.IPAddress, MiveDor.Helpers.General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 1));
+                    this.DownloadDatabase(this.IPAddress, General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 1));
                 }
                 catch (Exception ex)
                 {
@@ -697,7 +694,7 @@ namespace MiveDor
                 {
                     try
                     {
-                        if (this.DownloadDatabase(this.IPAddress, MiveDor.Helpers.General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 1), true) == true)
+                        if (this.DownloadDatabase(this.IPAddress, General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 1), true) == true)
                         {
                             // Search back measurements into UAS database
                             using (GARRALIA2xxDAL.GARRALIA2xxDAL dataAccessLayer = new GARRALIA2xxDAL.GARRALIA2xxDAL(m_LocalUASDbFullPath))
@@ -866,7 +863,7 @@ namespace MiveDor
 
                         try
                         {
-                            this.DownloadDatabase(this.IPAddress, MiveDor.Helpers.General.MyTryParse(xmldev.p_PCBIssue, 0));
+                            this.DownloadDatabase(this.IPAddress, General.MyTryParse(xmldev.p_PCBIssue, 0));
                             if (System.IO.File.Exists(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"))) System.IO.File.Delete(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"));
                             System.IO.File.Move(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "static.db"), string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"));
                         }
@@ -1294,7 +1291,7 @@ namespace MiveDor
                 {
                     status.Invalidate();
 
-                    DownloadDatabase(this.IPAddress, MiveDor.Helpers.General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 0));
+                    DownloadDatabase(this.IPAddress, General.MyTryParse(xmlDeviceInfo.p_PCBIssue, 0));
                 }
                 catch (Exception ex)
                 {
@@ -1467,7 +1464,7 @@ namespace MiveDor
             txtIPAddress.Text = Settings.Default.CustomIp;
 
             // product message only if evaluation server
-            lblNotReceivingProdUpdates.Visible = !WebserviceInterface.Helpers.General.GetAppSetting("Extranet.URL_BASE").Contains("extranet.vendor.example");
+            lblNotReceivingProdUpdates.Visible = !General.GetAppSetting("Extranet.URL_BASE").Contains("extranet.vendor.example");
         }
 
         private void ReplaceFileContent(string filename, string oldValue, string newValue)

@@ -1,7 +1,7 @@
 namespace MiveDor.Business
 {
     using GARRALIA.SharedClasses;
-    using MiveDor.Helpers;
+    using GARRALIA.SharedClasses.Helpers;
     using MiveDor.License;
     using MiveDor.Properties;
     using SingletonLogger.Logger;
@@ -18,12 +18,12 @@ namespace MiveDor.Business
         {
             this.m_UserName = _UserName;
             this.m_Password = _Password;
-            this.m_Extranet = new ExtranetProxy(this.m_UserName, this.m_Password, MiveDor.Helpers.General.GetAppSetting("APPNAME"), Settings.Default.Extranet_Debug_Trace_Enabled);
+            this.m_Extranet = new ExtranetProxy(this.m_UserName, this.m_Password, General.GetAppSetting("APPNAME"), Settings.Default.Extranet_Debug_Trace_Enabled);
         }
 
         public UpdateRequestResponse CreateDeviceUpdateRequest(GARRALIADeviceInfo _deviceInfo)
         {
-            int num = MiveDor.Helpers.General.GetAppVersion();
+            int num = General.GetAppVersion();
             Log.Instance.LogMsg("Current software version: " + num, Log.Level.Verbose);
             LicenseLogic logic = new LicenseLogic();
             HardwareUpdateRequest request = new HardwareUpdateRequest();
@@ -33,7 +33,7 @@ namespace MiveDor.Business
             request.requestingSoftwareInfo.serialNo = LicenseLogic.p_Serial;
             request.requestingSoftwareInfo.licenseNo = Convert.ToInt64(LicenseLogic.p_UpdateLicenceNumber);
             request.updatingSoftwareInfo.softwareCode = Settings.Default.App_SoftwareCode;
-            request.updatingSoftwareInfo.versionNo = MiveDor.Helpers.General.GetAppVersion();
+            request.updatingSoftwareInfo.versionNo = General.GetAppVersion();
             request.deviceInfo = _deviceInfo;
             ExtranetResponse response = this.Extranet.CreateUpdateRequest(request);
             if (response.status != ExtranetResponse.Status.OK)
@@ -45,7 +45,7 @@ namespace MiveDor.Business
 
         public UpdateRequestResponse CreateSoftwareUpdateRequest()
         {
-            int num = MiveDor.Helpers.General.GetAppVersion();
+            int num = General.GetAppVersion();
             Log.Instance.LogMsg("Current software version: " + num, Log.Level.Verbose);
             SoftwareUpdateRequest request = new SoftwareUpdateRequest();
             request.environment = Settings.Default.App_Environment;

@@ -2,7 +2,6 @@ namespace MiveDor.Device.Update
 {
     using GARRALIA.SharedClasses;
     using MiveDor.Business;
-    using MiveDor.Helpers;
     using SingletonLogger.Logger;
     using Starksoft.Net.Ftp;
     using System;

@@ -27,7 +27,7 @@ using Starksoft.Net.Ftp;
 using MiveDor.Base_Classes.XML;
 using Infragistics.Win.Misc;
 using MiveDor.Tools;
-using MiveDor.Helpers;
+using GARRALIA.SharedClasses.Helpers;
 using SingletonLogger.Logger;
 using System.Data;
 

@@ -1,0 +1,1 @@
+// Scripts of the GARRALIA270 XML report (none needed by the plain layout)
