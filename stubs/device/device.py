@@ -462,6 +462,8 @@ def listen(port):
 if __name__ == "__main__":
     logging.getLogger("paramiko").setLevel(logging.CRITICAL)  # port probes of the start script are no errors
     seed()
+    import garralia270
+    garralia270.install(sys.modules[__name__])
     threading.Thread(target=serve_ssh, args=(listen(22), paramiko.RSAKey.generate(2048)), daemon=True).start()
     print("GARRALIA device stand-in on %s (ssh 22, app 3492), folders in %s" % (IP, ROOT), flush=True)
     serve_json(listen(3492))
