@@ -91,7 +91,7 @@ namespace MiveDor.Business
 
         public static void AddPCInformation()
         {
-            PcInformation information = new PcInformation();
+            Persistency.Model.PcInformation information = new Persistency.Model.PcInformation();
             information.MajorVersion = new int?(Assembly.GetExecutingAssembly().GetName().Version.Major);
             information.MinorVersion = new int?(Assembly.GetExecutingAssembly().GetName().Version.Minor);
             information.Spare = 0;

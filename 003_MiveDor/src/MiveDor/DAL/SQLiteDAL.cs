@@ -9,7 +9,7 @@ namespace MiveDor.DAL
     class SQLiteDAL : GARRALIA2xxDAL.SQLite.SQLiteDAL
     {
 
-        static string m_defaultDbPath = MiveDor.Tools.BLShared.DataDumpFolder + "\\static.db";
+        static string m_defaultDbPath = System.IO.Path.Combine(MiveDor.Tools.BLShared.DataDumpFolder, "static.db");
 
         /// <summary>
         /// Constructor

@@ -304,7 +304,10 @@ namespace MiveDor.Reports
                             {
                                 System.Type excelType = assembly.GetType(mapping.ExcelObject);
 
-                                object excelMeasSens = Activator.CreateInstance(excelType);
+                                //Header and titles from the first measurement, as its constructor sets the culture's texts and unit
+                                object first = Activator.CreateInstance(assembly.GetType(mapping.Object));
+                                assembly.GetType(mapping.Object).GetMethod("LoadXML").Invoke(first, new object[] { xmlEle.SelectSingleNode(".//" + mapping.XmlTag).OuterXml });
+                                object excelMeasSens = Activator.CreateInstance(excelType, new object[] { first });
                                 
                                 column = currentColumn;
 

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml;
 using Persistency.Model;
-using GARRALIA_SharedClasses.Misc;
 using System.Globalization;
 
 namespace Persistency.Model

@@ -15,7 +15,7 @@ namespace MiveDor.DAL.SQLite
         /// <remarks>
         /// This attribute stores the name of the class for logging.
         /// </remarks>
-        private static string m_className = "AlarmHeader";
+        private static string m_className = "AlarmInNode";
 
         /// <summary>
         /// The SQLite-Database access object

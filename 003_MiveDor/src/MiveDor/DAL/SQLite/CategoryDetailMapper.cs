@@ -62,20 +62,20 @@ namespace MiveDor.DAL.SQLite
                     catDetail.p_intervalType = Convert.ToInt32(dataReader["intervel_type"].ToString());
                     catDetail.p_softId = dataReader["soft_id"].ToString();
                     float tmpValue;
-                    if (SQLiteDALHelper.HasColumn(dataReader,"samplerate") && float.TryParse(dataReader["emissivity"].ToString(), out tmpValue))
+                    if (SQLiteDALHelper.HasColumn(dataReader,"emissivity") && float.TryParse(dataReader["emissivity"].ToString(), out tmpValue))
                     {
                         catDetail.p_emissivity = tmpValue;
                     }
                     int tmpValueInt;
-                    if (SQLiteDALHelper.HasColumn(dataReader, "samplerate") && int.TryParse(dataReader["filter"].ToString(), out tmpValueInt))
+                    if (SQLiteDALHelper.HasColumn(dataReader, "filter") && int.TryParse(dataReader["filter"].ToString(), out tmpValueInt))
                     {
                         catDetail.p_filter = tmpValueInt;
                     }
-                    if (SQLiteDALHelper.HasColumn(dataReader, "samplerate") && int.TryParse(dataReader["mixer"].ToString(), out tmpValueInt))
+                    if (SQLiteDALHelper.HasColumn(dataReader, "mixer") && int.TryParse(dataReader["mixer"].ToString(), out tmpValueInt))
                     {
                         catDetail.p_mixer = tmpValueInt;
                     }
-                    if (SQLiteDALHelper.HasColumn(dataReader, "samplerate") && int.TryParse(dataReader["recordtime"].ToString(), out tmpValueInt))
+                    if (SQLiteDALHelper.HasColumn(dataReader, "recordtime") && int.TryParse(dataReader["recordtime"].ToString(), out tmpValueInt))
                     {
                         catDetail.p_recordtime = tmpValueInt;
                     }

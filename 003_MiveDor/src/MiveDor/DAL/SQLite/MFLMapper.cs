@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Data;
 using System.Data.SQLite;
-using MiveDor.Persistency.Model;
+using Persistency.Model;
 using SingletonLogger.Logger;
 
 namespace MiveDor.DAL.SQLite

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using Persistency.Model;
 
 
-namespace Persistency.DAL.SQLite
+namespace MiveDor.DAL.SQLite
 {
     /// <summary>
     /// Maps device information

@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.SQLite;
 using Persistency.Model;
 
-namespace Persistency.DAL.SQLite
+namespace MiveDor.DAL.SQLite
 {
     /// <summary>
     /// Mapper class for the SQLiteMeasNode, which represents a node in the tree.

@@ -4,9 +4,10 @@ using System.Data;
 using System.Data.SQLite;
 using System.Linq;
 using Persistency.Model;
+using GARRALIA2xxDAL.SQLite;
 using SingletonLogger.Logger;
 
-namespace Persistency.DAL.SQLite
+namespace MiveDor.DAL.SQLite
 {
     #region Temperature
     class TemperatureMapper : PersistenceLayerMapper

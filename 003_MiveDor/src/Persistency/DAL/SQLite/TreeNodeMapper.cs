@@ -3,13 +3,12 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SQLite;
 
-using Infragistics.Win.UltraWinGrid;
 
 using Persistency.Model;
 using MiveDor.Tools;
 using SingletonLogger.Logger;
 
-namespace Persistency.DAL.SQLite
+namespace MiveDor.DAL.SQLite
 {
     /// <summary>
     /// 

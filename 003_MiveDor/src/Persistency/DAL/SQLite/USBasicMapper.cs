@@ -1,9 +1,10 @@
 using System;
 using Persistency.Model;
+using GARRALIA2xxDAL.SQLite;
 using System.Collections.Generic;
 using System.Data.SQLite;
 
-namespace Persistency.DAL.SQLite
+namespace MiveDor.DAL.SQLite
 {
     /// <summary>
     /// Handles persistance of USBasicMeas.

@@ -1,9 +1,9 @@
 using System.Collections;
-using Persistency.DAL.SQLite;
+using MiveDor.DAL.SQLite;
 using Persistency.Model;
 using MiveDor.Tools;
 
-namespace Persistency.DAL.Version7
+namespace MiveDor.DAL.Version7
 {
     /// <summary>
     /// Persistence Layer for SQLite
@@ -45,7 +45,7 @@ namespace Persistency.DAL.Version7
             _mappers.Add(AcousticExtendedMapper.className, new AcousticExtendedMapper(EmptyDatabaseName));
             _mappers.Add(HumidityMeas.className, new HumidityMapper(EmptyDatabaseName));
             _mappers.Add(AcceleroBasicMeas.className, new AcceleroBasicMapper(EmptyDatabaseName));
-            _mappers.Add(AcceleroExtendedMeas.className, new Persistency.DAL.SQLite.Version7.AcceleroExtendedMapper(EmptyDatabaseName));
+            _mappers.Add(AcceleroExtendedMeas.className, new MiveDor.DAL.SQLite.Version7.AcceleroExtendedMapper(EmptyDatabaseName));
             _mappers.Add(MFLMeas.className, new MFLMapper(EmptyDatabaseName));
             _mappers.Add(RpmMeas.className, new RpmMapper(EmptyDatabaseName));
             _mappers.Add(TemperatureMeas.className, new TemperatureMapper(EmptyDatabaseName));

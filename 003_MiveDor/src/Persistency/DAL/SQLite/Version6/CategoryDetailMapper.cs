@@ -4,11 +4,10 @@ using System.Data;
 using System.Data.SQLite;
 using System.Linq;
 using Persistency.Model;
-using Persistency.ExportToExcel;
 
 
 
-namespace Persistency.DAL.SQLite.Version6
+namespace MiveDor.DAL.SQLite.Version6
 {
     class CategoryDetailMapper : PersistenceLayerMapper
     {

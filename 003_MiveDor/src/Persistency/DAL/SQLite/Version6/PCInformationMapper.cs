@@ -4,7 +4,7 @@ using System.Data;
 
 using Persistency.Model;
 using SingletonLogger.Logger;
-namespace Persistency.DAL.SQLite.Version6
+namespace MiveDor.DAL.SQLite.Version6
 {
     /// <summary>
     /// This class provides mapping methods between PcInformation inmemory-objects and the corresponding DB-table.

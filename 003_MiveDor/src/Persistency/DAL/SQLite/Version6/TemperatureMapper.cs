@@ -7,7 +7,7 @@ using System.Data.SQLite;
 
 using Persistency.Model;
 
-namespace Persistency.DAL.SQLite.Version6
+namespace MiveDor.DAL.SQLite.Version6
 {
     internal class TemperatureMapper : PersistenceLayerMapper
     {

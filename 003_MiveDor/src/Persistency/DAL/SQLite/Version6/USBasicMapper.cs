@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Persistency.DAL.SQLite;
+using MiveDor.DAL.SQLite;
 using System.Data;
 using System.Data.SQLite;
 using Persistency.Model;
 
-namespace Persistency.DAL.SQLite.Version6
+namespace MiveDor.DAL.SQLite.Version6
 {
-    internal class USBasicMapper : Persistency.DAL.SQLite.USBasicMapper
+    internal class USBasicMapper : MiveDor.DAL.SQLite.USBasicMapper
     {
         #region attributes
 

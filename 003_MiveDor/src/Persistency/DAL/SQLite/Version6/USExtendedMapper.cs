@@ -5,7 +5,7 @@ using System.Data;
 using Persistency.Model;
 using SingletonLogger.Logger;
 
-namespace Persistency.DAL.SQLite.Version6
+namespace MiveDor.DAL.SQLite.Version6
 {
     /// <summary>
     /// Mapper implementation for US measurements

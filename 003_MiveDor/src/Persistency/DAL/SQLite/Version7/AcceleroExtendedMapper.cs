@@ -6,7 +6,7 @@ using System.Data.SQLite;
 using Persistency.Model;
 
 
-namespace Persistency.DAL.SQLite.Version7
+namespace MiveDor.DAL.SQLite.Version7
 {
     /// <summary>
     /// Maps extended accelerometer measurements
