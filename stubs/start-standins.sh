@@ -18,3 +18,4 @@ start() {  # name port command...
 
 start extranet 8470 $PY extranet/extranet.py "$IP" 8470
 start ftp 21 $PY ftp/ftp.py "$IP" 21
+start device 3492 $PY device/device.py "$IP"
