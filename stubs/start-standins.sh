@@ -2,8 +2,6 @@
 # Starts every stand-in in the background on ${STANDIN_IP:-127.0.0.1} (stops a previous instance first);
 # returns once they listen.
 cd "$(dirname "$0")"
-# the stand-ins run on after this script: they must not keep a caller's open files (such as a flock lock) open
-exec 3>&- 4>&- 5>&- 6>&- 7>&- 8>&- 9>&-
 IP="${STANDIN_IP:-127.0.0.1}"
 PY=/usr/bin/python3
 RUN="/tmp/standins.$IP"
