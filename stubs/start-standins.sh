@@ -16,5 +16,5 @@ start() {  # name port command...
     echo "stand-in $name did not start" >&2; cat "$RUN/$name.log" >&2; return 1
 }
 
-start extranet 8470 $PY extranet/extranet.py "$IP" 8470
+start extranet 8380 $PY extranet/extranet.py "$IP" 8380
 start ftp 21 $PY ftp/ftp.py "$IP" 21

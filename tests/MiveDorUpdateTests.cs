@@ -18,7 +18,7 @@ namespace GARRALIA.Tests
         internal static void SetExtranet(bool live)
         {
             Configuration config = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = "none.config" }, ConfigurationUserLevel.None);
-            config.AppSettings.Settings.Add("Extranet.URL_BASE", "http://" + Ip + (live ? ":8470/" : ":9/"));
+            config.AppSettings.Settings.Add("Extranet.URL_BASE", "http://" + Ip + (live ? ":8380/" : ":9/"));
             GARRALIA.SharedClasses.Helpers.General.GetAppSetting("Extranet.URL_BASE", config);
         }
 

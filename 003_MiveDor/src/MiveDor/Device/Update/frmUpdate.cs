@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
-using FSM.DotNetSSH;
 using GARRALIA.SharedClasses;
 using GARRALIA.SharedClasses.Enums;
 using MiveDor.Base;
@@ -15,8 +14,6 @@ using MiveDor.Device.Update;
 using MiveDor.License;
 using MiveDor.Properties;
 using MiveDor.Strings;
-using MiveDor.UpdateControls;
-using MiveDor.WebserviceInterface;
 using WeldeTor.Synchronisation;
 using GARRALIA270Updater.GARRALIA270;
 using GARRALIA270Updater.GARRALIADevice;
@@ -25,7 +22,6 @@ using GARRALIA2xxDriverInstallation;
 using GARRALIA2xxDriverInstallation.UIControls;
 using Starksoft.Net.Ftp;
 using MiveDor.Base_Classes.XML;
-using Infragistics.Win.Misc;
 using MiveDor.Tools;
 using MiveDor.Helpers;
 using SingletonLogger.Logger;
@@ -45,7 +41,7 @@ namespace MiveDor.Device.Update
         public DelegateSetupProgressBar m_DelegateSetupProgressBar;
         public DelegateProcessInfo m_DelegateProcessInfo;
         private bool m_forceUpdate;
-        private String _imageBasePath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Resources\\firmware");
+        private String _imageBasePath = Path.Combine(System.Windows.Forms.Application.StartupPath, "Resources", "firmware");
         private List<UpdateImage> m_offlineUpdateImagesMK1;
         private List<UpdateImage> m_offlineUpdateImagesMK2;
         private bool m_checkUSB;
@@ -397,14 +393,14 @@ namespace MiveDor.Device.Update
         private void TestFTPTransfer(ref bool result) 
         {
             string file_oem = "garralia270app.r728";
-            string tempFile = BLShared.UpdateFolder + "\\ftpTestFile";
+            string tempFile = Path.Combine(BLShared.UpdateFolder, "ftpTestFile");
 
             string ftpPath = "GARRALIA270Firmware/Issue4";
 
             try
             {
                 ftp = new FtpConnection(this.UpdateProgressBar, this.SetupProgressBar);
-                ftp.SetupFTPParameters("ftp3.phpnet.org", "FTP_USER_PLACEHOLDER", "FTP_PASSWORD_PLACEHOLDER");
+                ftp.SetupFTPParameters(General.GetAppSetting("FtpTest.Host"), General.GetAppSetting("FtpTest.UserName"), General.GetAppSetting("FtpTest.Password"));
                 Log.Instance.LogMsg(String.Format("using timeout {0}ms", ftp.p_Timeout), Log.Level.Verbose);
                 Log.Instance.LogMsg(String.Format("downloading file {0} path {1}.", file_oem, ftpPath), Log.Level.Verbose);
                 ftp.DownloadFile(ftpPath, tempFile, file_oem);
