@@ -284,7 +284,6 @@ namespace GARRALIA.SharedClasses.Enums
     {
         NoDevice,
         GARRALIA2xx,
-        GARRALIA270 = GARRALIA2xx,
         GARRALIA340,
         RAPSODYBOX,
         CHECKER,

@@ -82,7 +82,7 @@ namespace MiveDor.Device.Update
             m_DelegateUpdateProgressBar = this.UpdateProgressBar;
             m_DelegateThreadFinished = this.ThreadFinished;
             m_DelegateProcessInfo = this.ProcessInfo;
-            garraLia2xxDriverCheckPanel1.p_DeviceDetection.DeviceFamilyCheck = DeviceFamilyType.GARRALIA270;
+            garraLia2xxDriverCheckPanel1.p_DeviceDetection.DeviceFamilyCheck = DeviceFamilyType.GARRALIA2xx;
             btn_USB.Checked = m_checkUSB;
             txtIPAddress.Enabled = !m_checkUSB;
             try
@@ -199,7 +199,7 @@ namespace MiveDor.Device.Update
         private void ForceDeviceUpdate(MAKE make, bool updateDb) {
             if (make == MAKE.MK1 || make == MAKE.MK2) {
                 GARRALIADeviceUserControl garraliaDevice = new GARRALIADeviceUserControl(SoftwareCode.MiveDor, Settings.Default.App_Environment, General.GetAppVersion());
-                garraliaDevice.CurrentConnectedDeviceFamily = DeviceFamilyType.GARRALIA270;
+                garraliaDevice.CurrentConnectedDeviceFamily = DeviceFamilyType.GARRALIA2xx;
                 OnlineMode onlineMode = garraliaDevice.Online;
                 onlineMode.Environment = Settings.Default.App_Environment;
                 onlineMode.DisableUsbOnReboot = false;
@@ -233,7 +233,7 @@ namespace MiveDor.Device.Update
                 if (BLShared.isValidIP(txtIPAddress.Text))
                 {
                     GARRALIADeviceUserControl garraliaDevice = new GARRALIADeviceUserControl(SoftwareCode.MiveDor, Settings.Default.App_Environment, General.GetAppVersion());
-                    garraliaDevice.CurrentConnectedDeviceFamily = DeviceFamilyType.GARRALIA270;
+                    garraliaDevice.CurrentConnectedDeviceFamily = DeviceFamilyType.GARRALIA2xx;
                     OnlineMode onlineMode = garraliaDevice.Online;
                     onlineMode.Environment = Settings.Default.App_Environment;
                     onlineMode.DisableUsbOnReboot = false;
