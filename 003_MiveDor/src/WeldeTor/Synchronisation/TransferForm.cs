@@ -19,7 +19,7 @@ namespace WeldeTor.Synchronisation
 {
     /// <summary>
     /// Window that runs the queued SSH/SCP work on a GARRALIA270 device with progress, then closes.
-    /// The device account is the one of the app settings DeviceUser.GARRALIA270 and DevicePwd.GARRALIA270.
+    /// The device account is the one of the app settings DeviceUser.GARRALIA2xx and DevicePwd.GARRALIA2xx.
     /// </summary>
     public class TransferForm : Form
     {
@@ -325,7 +325,7 @@ namespace WeldeTor.Synchronisation
 
         private ConnectionInfo GetConnectionInfo()
         {
-            return new PasswordConnectionInfo(m_ipAddress, Utils.GetDeviceUser(DeviceFamilyType.GARRALIA270), Utils.GetDevicePwd(DeviceFamilyType.GARRALIA270));
+            return new PasswordConnectionInfo(m_ipAddress, Utils.GetDeviceUser(DeviceFamilyType.GARRALIA2xx), Utils.GetDevicePwd(DeviceFamilyType.GARRALIA2xx));
         }
     }
 }
