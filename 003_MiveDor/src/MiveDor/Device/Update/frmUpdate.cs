@@ -23,7 +23,7 @@ using GARRALIA2xxDriverInstallation.UIControls;
 using Starksoft.Net.Ftp;
 using MiveDor.Base_Classes.XML;
 using MiveDor.Tools;
-using MiveDor.Helpers;
+using GARRALIA.SharedClasses.Helpers;
 using SingletonLogger.Logger;
 using System.Data;
 
