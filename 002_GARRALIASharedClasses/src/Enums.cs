@@ -104,7 +104,8 @@ namespace GARRALIA.SharedClasses.Enums
         GARRALIA340MAINBOARDTEST,
         UAS3,
         CONMONSENSETOOL,
-        STATIONSUITE
+        STATIONSUITE,
+        APPLICATION_GARRALIA340_BTONE
     }
 
     public enum UpdateImageType
