@@ -10,7 +10,8 @@ mkdir -p "$RUN"
 start() {  # name port command...
     local name=$1 port=$2; shift 2
     [ -f "$RUN/$name.pid" ] && kill "$(cat "$RUN/$name.pid")" 2>/dev/null && sleep 0.3
-    "$@" >"$RUN/$name.log" 2>&1 &
+    # fds 3-9 closed: a stand-in must not keep the lock of a caller such as `flock /tmp/main.lock ...`
+    "$@" >"$RUN/$name.log" 2>&1 3>&- 4>&- 5>&- 6>&- 7>&- 8>&- 9>&- &
     echo $! >"$RUN/$name.pid"
     for i in $(seq 50); do (echo >"/dev/tcp/$IP/$port") 2>/dev/null && return 0; sleep 0.1; done
     echo "stand-in $name did not start" >&2; cat "$RUN/$name.log" >&2; return 1
