@@ -7,6 +7,8 @@ using System.Text;
 using System.Windows.Forms;
 using GARRALIA.SharedClasses;
 using GARRALIA.SharedClasses.Enums;
+using MiveDor.Base_Classes.XML;
+using MiveDor.Device.Update;
 using MiveDor.Properties;
 using MiveDor.Tools;
 using MiveDor.Update;
@@ -117,6 +119,89 @@ namespace GARRALIA.Tests
             {
                 form.Show();
                 Assert.Contains("can't be reached", WaitForStatus(form, "lblStatus", "reached"));
+            }
+        }
+
+        [Fact]
+        public void UpdateFirmwareInstallsTheImagesOnTheDevice()
+        {
+            SetConfig(true);
+            SeedDevice();
+            using (frmUpdate form = new frmUpdate(false))
+            {
+                form.IPAddress = Ip;
+                form.Show();
+                Find<Button>(form, "btn_CheckForUpdates").PerformClick();
+                Assert.Contains("was updated", Find<Label>(form, "lbl_UpdateStatus").Text);
+
+                form.IPAddress = "192.168.300.1";
+                Find<Button>(form, "btn_CheckForUpdates").PerformClick();
+                Assert.Equal(new BLShared.InvalidIPValueException(3).Message, Find<Label>(form, "lbl_UpdateStatus").Text);
+            }
+            Assert.Equal(File.ReadAllText(Path.Combine(Stubs, "ftp", "files", "GARRALIA270Firmware", "MK2", "garralia270app.r20300")),
+                File.ReadAllText(Path.Combine(Device, "sbin", "garralia270app")));
+            Assert.True(File.Exists(Path.Combine(Device, "uboot", "garralia270mk2.bit.new")));
+        }
+
+        static XMLDeviceInfo DeviceInfo(int pcbIssue, int version)
+        {
+            BLShared.CreateDataDumpFolder();
+            File.WriteAllText(Path.Combine(BLShared.DataDumpFolder, "device.xml"), string.Format("<DeviceInformation><EqNr>27012345</EqNr><PcbNr>2701</PcbNr>" +
+                "<SerialNr>27AB01</SerialNr><PcbIssue>{0}</PcbIssue><KernelVersion>{1}</KernelVersion><FpgaVersion>{1}</FpgaVersion>" +
+                "<FirmwareVersion>{1}</FirmwareVersion><UBootVersion>{1}</UBootVersion></DeviceInformation>", pcbIssue, version));
+            XMLDeviceInfo info = new XMLDeviceInfo();
+            info.OpenDocument();
+            info.LoadDeviceInfo();
+            return info;
+        }
+
+        [Fact]
+        public void OfflineUpdateAvailableFromVersions()
+        {
+            using (frmUpdate form = new frmUpdate())
+            {
+                Assert.True(form.IsOfflineDeviceUpdateAvailable(DeviceInfo(3, 1130)));
+                Assert.False(form.IsOfflineDeviceUpdateAvailable(DeviceInfo(3, 1131)));
+                Assert.True(form.IsOfflineDeviceUpdateAvailable(DeviceInfo(9, 2006)));
+                Assert.False(form.IsOfflineDeviceUpdateAvailable(DeviceInfo(9, 30000)));
+                Assert.False(form.IsOfflineDeviceUpdateAvailable(DeviceInfo(0, 1)));
+            }
+        }
+
+        [Fact]
+        public void OfflineUpdatePutsTheImagesAndDatabaseOnTheDevice()
+        {
+            SetConfig(true);
+            SeedDevice();
+            string updatePath = BLShared.UpdateFolder;
+            BLShared.CreateUpdateFolder();
+            File.WriteAllText(Path.Combine(updatePath, "static.db"), "clean database");
+            using (frmUpdate form = new frmUpdate())
+            {
+                // the bundled images beside this test's output, not beside the test host (Application.StartupPath)
+                typeof(frmUpdate).GetField("_imageBasePath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(form, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Resources", "firmware"));
+                typeof(frmUpdate).GetMethod("initLastUpdateImagesInResources", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, null);
+                form.ForceUpdate = true;
+                form.RemoveUpdateImageFilesOfType(UpdateImageType.Database);
+                form.AddUpdateImageFile(new UpdateImage(null, UpdateImageType.Database, 9, "static.db", updatePath));
+                form.DeviceInfo = DeviceInfo(9, 960);
+                form.Show();
+                Assert.Contains("was updated", WaitForStatus(form, "lbl_UpdateStatus", "updated"));
+            }
+            Assert.Equal("clean database", File.ReadAllText(Path.Combine(Device, "home", "static.db")));
+            Assert.StartsWith("placeholder offline image garralia270app.r20258", File.ReadAllText(Path.Combine(Device, "sbin", "garralia270app")));
+            Assert.True(File.Exists(Path.Combine(Device, "sbin", "startupmod")));
+        }
+
+        [Fact]
+        public void CtrlTDownloadsTheFtpTestFile()
+        {
+            SetConfig(true);
+            using (frmUpdate form = new frmUpdate())
+            {
+                form.Show();
+                typeof(frmUpdate).GetMethod("ProcessDialogKey", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { Keys.Control | Keys.T });
+                Assert.StartsWith("10 of 10 successful transfers", Find<Label>(form, "lbl_UpdateStatus").Text);
             }
         }
     }

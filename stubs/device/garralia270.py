@@ -84,7 +84,7 @@ def install(dev):
     """Adds the GARRALIA270 to the device stand-in module dev: its files, commands, JSON seed request and key exchange port."""
 
     def seed(value=None, reply=None):
-        for folder in ('/home', '/var/lock'):
+        for folder in ('/home', '/var/lock', '/sbin', '/uboot', '/lib'):
             os.makedirs(dev.local(folder), exist_ok=True)
         for path in ('/home/static.db', '/home/predmain.db', '/home/garralia270.key', '/var/lock/garralia270dbshared'):
             if os.path.exists(dev.local(path)):
