@@ -151,7 +151,7 @@ namespace GARRALIA.Tests
         {
             MakeDeviceDb(Layer.SQLite, 9, "0x0901", Temperature());
             XmlDocument doc = Import();
-            string report = Path.Combine(BLShared.DataDumpFolder, "Reports", "dump.xml");
+            string report = Path.Combine(Path.GetTempPath(), "MiveDorReports", "dump.xml");
 
             FileWriter writer = new FileWriter();
             Assert.True(writer.CreateReportFile(report));
@@ -169,8 +169,8 @@ namespace GARRALIA.Tests
         {
             MakeFullDeviceDb();
             XmlDocument doc = Import();
-            string single = Path.Combine(BLShared.DataDumpFolder, "single.xlsx");
-            string multi = Path.Combine(BLShared.DataDumpFolder, "multi.xlsx");
+            string single = Path.Combine(Path.GetTempPath(), "single.xlsx");
+            string multi = Path.Combine(Path.GetTempPath(), "multi.xlsx");
 
             Excel.MultiTab(multi, doc);
             Excel.SingleTab(single, doc);
