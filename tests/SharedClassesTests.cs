@@ -133,6 +133,7 @@ namespace GARRALIA.Tests
         public void StorageFoldersUnderPublic()
         {
             string root = Path.Combine(Path.GetTempPath(), "shared-public-" + Guid.NewGuid().ToString("N"));
+            string before = System.Environment.GetEnvironmentVariable("PUBLIC");
             System.Environment.SetEnvironmentVariable("PUBLIC", root);
             string folder = General.GetSaveStorageFolder("SharedTestApp");
             Assert.Equal(Path.Combine(root, "Documents", "GARRALIA", "SharedTestApp") + Path.DirectorySeparatorChar, folder);
@@ -142,7 +143,7 @@ namespace GARRALIA.Tests
             Assert.True(Directory.Exists(General.GetUpdateFolder("SharedTestApp")));
             Assert.True(Directory.Exists(Path.Combine(folder, "Resources")));
             Directory.Delete(root, true);
-            System.Environment.SetEnvironmentVariable("PUBLIC", null);
+            System.Environment.SetEnvironmentVariable("PUBLIC", before);
         }
 
         [Fact]
@@ -150,6 +151,7 @@ namespace GARRALIA.Tests
         {
             // the folders without an app name need an entry assembly: run the README example in a domain of its own
             string root = Path.Combine(Path.GetTempPath(), "shared-public-" + Guid.NewGuid().ToString("N"));
+            string before = System.Environment.GetEnvironmentVariable("PUBLIC");
             System.Environment.SetEnvironmentVariable("PUBLIC", root);
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "SharedClassesExample.exe");
             AppDomain domain = AppDomain.CreateDomain("example", null, new AppDomainSetup { ApplicationBase = Path.GetDirectoryName(exe), ConfigurationFile = exe + ".config" });
@@ -157,7 +159,7 @@ namespace GARRALIA.Tests
             AppDomain.Unload(domain);
             Assert.True(Directory.Exists(Path.Combine(root, "Documents", "GARRALIA", "SharedClassesExample", "Update", "GARRALIAChecker")));
             Directory.Delete(root, true);
-            System.Environment.SetEnvironmentVariable("PUBLIC", null);
+            System.Environment.SetEnvironmentVariable("PUBLIC", before);
         }
 
         [Fact]
