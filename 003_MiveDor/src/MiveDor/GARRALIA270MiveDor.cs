@@ -325,7 +325,7 @@ namespace MiveDor
 
         private void btn_Download_Click(object sender, EventArgs e)
         {
-            string dest_path = Tools.BLShared.DataDumpFolder + "\\static.db";
+            string dest_path = Path.Combine(Tools.BLShared.DataDumpFolder, "static.db");
 
             try
             {

@@ -42,7 +42,7 @@ namespace SingletonLogger.Logger
         {
             if (m_writer == null)
             {
-                CreateReportFile(Path.Combine(General.GetLogFolder(), "dump_" + General.GetTimeStamp() + ".xml"));
+                CreateReportFile(Path.Combine(MiveDor.Tools.BLShared.p_LogFolder, "dump_" + General.GetTimeStamp() + ".xml"));
             }
             m_writer.Write(dump);
             m_writer.Flush();

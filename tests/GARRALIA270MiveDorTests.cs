@@ -1,0 +1,148 @@
+using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using MiveDor;
+using MiveDor.Tools;
+using Xunit;
+
+namespace GARRALIA.Tests
+{
+    /// <summary>
+    /// The jobs of the test-database tool GARRALIA270MiveDor, clicked as a user would (under Xvfb, against the device stand-in)
+    /// </summary>
+    [Collection("PUBLIC folder")]
+    public class GARRALIA270MiveDorTests
+    {
+        static GARRALIA270MiveDorTests()
+        {
+            BLShared.CreateDataDumpFolder();
+        }
+
+        static readonly string Ip = System.Environment.GetEnvironmentVariable("STANDIN_IP") ?? "127.0.0.1";
+        static readonly string DeviceHome = Path.Combine(Path.GetTempPath(), "garralia-device-" + Ip, "home");
+
+        /// <summary>
+        /// Clicks a button of the window; the modal dialogs it opens (message boxes, file dialogs) are cancelled and their texts returned
+        /// </summary>
+        static List<string> Click(Form form, string button)
+        {
+            List<string> dialogs = new List<string>();
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form dialog in Application.OpenForms.Cast<Form>().Where(f => f.Modal && !(f is WeldeTor.Synchronisation.TransferForm)).ToArray())
+                {
+                    FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
+                    dialogs.Add(text != null ? (string)text.GetValue(dialog) : dialog.Text);
+                    dialog.Close();
+                }
+            };
+            timer.Start();
+            ((Button)form.Controls[button]).PerformClick();
+            timer.Stop();
+            return dialogs;
+        }
+
+        static GARRALIA270MiveDor Generated(string nodes, int levels, bool usBasic)
+        {
+            GARRALIA270MiveDor form = new GARRALIA270MiveDor();
+            form.Show();
+            form.Controls["txt_nodes"].Text = nodes;
+            form.Controls["txt_IPAddress"].Text = Ip;
+            ((NumericUpDown)form.Controls["num_Level"]).Value = levels;
+            ((CheckBox)form.Controls["chk_USBasic"]).Checked = usBasic;
+            ((NumericUpDown)form.Controls["num_USBasicNodes"]).Value = 2;
+            ((NumericUpDown)form.Controls["num_USBasicMeas"]).Value = 3;
+            Assert.Empty(Click(form, "btn_Generate"));
+            return form;
+        }
+
+        static TreeNode[] Shown(Form form)
+        {
+            Func<TreeNodeCollection, IEnumerable<TreeNode>> all = null;
+            all = nodes => nodes.Cast<TreeNode>().SelectMany(n => new[] { n }.Concat(all(n.Nodes)));
+            return all(((TreeView)form.Controls["treeView"]).Nodes).ToArray();
+        }
+
+        static long Count(string table)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + Path.Combine(BLShared.DataDumpFolder, "static.db")))
+            {
+                connection.Open();
+                return (long)new SQLiteCommand("SELECT COUNT(*) FROM " + table, connection).ExecuteScalar();
+            }
+        }
+
+        // ---- jobs ----
+
+        [Fact]
+        public void GenerateShowsTheTreeWithUSBasicNodes()
+        {
+            using (GARRALIA270MiveDor form = Generated("20", 3, true))
+            {
+                TreeNode[] nodes = Shown(form);
+                Assert.Equal("Factory", nodes[0].Text);
+                Assert.Equal(1 + 20 + 2, nodes.Length);
+                Assert.Equal(2, nodes.Count(n => n.Text.StartsWith("US Basic ") && n.Nodes.Count == 0));
+                Assert.True(form.Controls["btn_Export"].Enabled);
+            }
+        }
+
+        [Fact]
+        public void GenerateWithNonNumericNodeCountGivesItsMessage()
+        {
+            using (GARRALIA270MiveDor form = new GARRALIA270MiveDor())
+            {
+                form.Show();
+                form.Controls["txt_nodes"].Text = "twenty";
+                Assert.Contains("format", Assert.Single(Click(form, "btn_Generate")));
+                Assert.Equal("Factory", Assert.Single(Shown(form)).Text);
+            }
+        }
+
+        [Fact]
+        public void ExportWritesNodesAndMeasurementsToTheDatabase()
+        {
+            using (GARRALIA270MiveDor form = Generated("20", 3, true))
+            {
+                Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export"));
+                Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
+                Assert.Equal(2 * 3, Count("tbl_tran_measur_ultrabasic"));
+            }
+        }
+
+        [Fact]
+        public void ImportDumpsTheDatabaseToXml()
+        {
+            using (GARRALIA270MiveDor form = Generated("5", 2, true))
+            {
+                Click(form, "btn_Export");
+                Click(form, "btn_Import");
+                string dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
+                Assert.Contains("US Basic", File.ReadAllText(dump));
+            }
+        }
+
+        // ---- rules ----
+
+        [Fact]
+        public void GenerateKeepsToTheLevelsAndLeavesOutUnwantedUSBasicNodes()
+        {
+            using (GARRALIA270MiveDor form = Generated("12", 1, false))
+            {
+                TreeNode[] nodes = Shown(form);
+                Assert.Equal(12, nodes[0].Nodes.Count);
+                Assert.DoesNotContain(nodes, n => n.Text.StartsWith("US Basic"));
+            }
+            using (GARRALIA270MiveDor form = Generated("30", 3, true))
+            {
+                Assert.DoesNotContain(Shown(form), n => n.Text.StartsWith("Motor") || n.Text.StartsWith("Bearing"));
+            }
+        }
+    }
+}
