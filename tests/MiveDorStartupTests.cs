@@ -122,6 +122,7 @@ namespace GARRALIA.Tests
         {
             using (PreferencesForm form = new PreferencesForm())
             {
+                form.Show();
                 Field<ComboBox>(form, "cmbLanguage").SelectedItem = "de";
                 Field<Button>(form, "btnOK").PerformClick();
                 Assert.Equal(DialogResult.OK, form.DialogResult);
