@@ -23,7 +23,9 @@ namespace GARRALIA.Tests
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void SetPublicFolder()
         {
-            Environment.SetEnvironmentVariable("PUBLIC", Path.Combine(Path.GetTempPath(), "garralia-tests-" + Process.GetCurrentProcess().Id));
+            string root = Path.Combine(Path.GetTempPath(), "garralia-tests-" + Process.GetCurrentProcess().Id);
+            Directory.CreateDirectory(root);
+            Environment.SetEnvironmentVariable("PUBLIC", root);
         }
     }
 }
