@@ -89,6 +89,41 @@ namespace GARRALIA.Tests
         }
 
         [Fact]
+        public void RequiredUpdateOpensUpdateForm()
+        {
+            // the startup check's thread stops at GetSaveStorageFolder() under the test host (no entry assembly): its answer is handed on here
+            SetConfig(true, GARRALIA.SharedClasses.Enums.Environment.TEST);
+            UpdateRequestResponse response = new MiveDor.Business.ExtranetProxyClient("", "").CreateSoftwareUpdateRequest();
+            Assert.True(response.updateImages[0].updateRequired);
+            string shown = "";
+            Timer closer = new Timer { Interval = 300 };
+            closer.Tick += (s, e) =>
+            {
+                foreach (Form open in new System.Collections.ArrayList(Application.OpenForms))
+                {
+                    if (open is UpdateForm)
+                    {
+                        shown = Find<Label>(open, "lblStatus").Text;
+                    }
+                    if (open.Modal && !shown.StartsWith("Checking"))
+                    {
+                        open.Close();
+                    }
+                }
+            };
+            closer.Start();
+            using (MiveDor.DumpForm form = new MiveDor.DumpForm())
+            {
+                form.Show();
+                typeof(MiveDor.DumpForm).GetMethod("UpdateChecker", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(MiveDor.DumpForm.UpdateCheck), typeof(UpdateRequestResponse) }, null)
+                    .Invoke(form, new object[] { MiveDor.DumpForm.UpdateCheck.RequiredUpdate, response });
+            }
+            closer.Dispose();
+            SetConfig(false);
+            Assert.Contains("version 999999999 is available (a required update)", shown);
+        }
+
+        [Fact]
         public void CheckForUpdateShowsAndFetchesTheUpdate()
         {
             SetConfig(true);

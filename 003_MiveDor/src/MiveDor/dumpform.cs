@@ -864,8 +864,8 @@ namespace MiveDor
                         try
                         {
                             this.DownloadDatabase(this.IPAddress, General.MyTryParse(xmldev.p_PCBIssue, 0));
-                            if (System.IO.File.Exists(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"))) System.IO.File.Delete(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"));
-                            System.IO.File.Move(string.Format("{0}\\{1}", BLShared.DataDumpFolder, "static.db"), string.Format("{0}\\{1}", BLShared.DataDumpFolder, "\\Log\\static.fu.backup"));
+                            if (System.IO.File.Exists(Path.Combine(BLShared.p_LogFolder, "static.fu.backup"))) System.IO.File.Delete(Path.Combine(BLShared.p_LogFolder, "static.fu.backup"));
+                            System.IO.File.Move(Path.Combine(BLShared.DataDumpFolder, "static.db"), Path.Combine(BLShared.p_LogFolder, "static.fu.backup"));
                         }
                         catch (Exception ex)
                         {
