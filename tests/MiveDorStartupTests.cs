@@ -55,12 +55,12 @@ namespace GARRALIA.Tests
                 ProcessStartInfo start = new ProcessStartInfo("mono", exe) { UseShellExecute = false };
                 start.EnvironmentVariables["PUBLIC"] = Path.Combine(Path.GetTempPath(), "MiveDorStartupTests");
                 Process program = Process.Start(start);
-                string window = Run("xdotool search --sync --name 'GARRALIA Datadump licence' | head -1").Trim();
+                string window = Run("timeout 60 xdotool search --sync --name 'GARRALIA Datadump licence' | head -1").Trim();
                 Assert.NotEqual("", window);
                 Run("xdotool windowfocus --sync " + window + "; sleep 1; xdotool " + typing[i]);
                 if (i == 1)
                 {
-                    Assert.NotEqual("", Run("xdotool search --sync --name 'License warning' | head -1").Trim());
+                    Assert.NotEqual("", Run("timeout 60 xdotool search --sync --name 'License warning' | head -1").Trim());
                     Run("sleep 1; xdotool key Return");
                 }
                 Assert.True(program.WaitForExit(30000));
