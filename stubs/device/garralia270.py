@@ -2,13 +2,15 @@
 
 Files: /var/lock/garralia270appInfo.xml (the device XML), /home/static.db (a measurement database of the current schema,
 version 9, its tables made from the CREATE TABLE statements of the program's own mappers, with tree and measurement nodes,
-measurements of several types and tbl_trans_wavefiles rows whose .wav files exist) and /home/predmain.db (the UAS database).
+measurements of several types (sensor serial numbers 41, 42, 51, ... 82) and tbl_trans_wavefiles rows whose .wav files exist)
+and the UAS database (/home/predmain_garralia270_mk2.db of this mk2, PCB issue 9).
 Commands beside device.py's: the app's start (/sbin/garralia270app; it stops with kill $(pidof garralia270app)), the database
 shared mode (touch / rm -f /var/lock/garralia270dbshared), test -e, and reboot starting the app again.
 The key upload exchange of MiveDor's Synchronisation/Base/Messages.cs on the port of the app setting GARRALIA270.KeyPort:
 the key received is kept in /home/garralia270.key.
 The JSON request {"garralia270seed": 1} on 3492 lays the device out anew (a test's starting point); with "empty" instead of 1,
-its /home/static.db holds no measurements.
+it is an mk1 (PCB issue 3, UAS database /home/predmain.db) whose /home/static.db holds no measurements; with "old", its kernel
+version is 900.
 """
 import os
 import re
@@ -56,7 +58,7 @@ def insert(db, table, values):
         typ = typ.lower()
         if col not in row and not pk:
             row[col] = ('2026-11-0%d 10:15:00' % (1 + values.get('mes_id', 1)) if 'date' in typ else 0 if 'bit' in typ
-                        else 12.5 if 'float' in typ or 'double' in typ else 1 if 'int' in typ else 'x')
+                        else 12.0 if 'float' in typ or 'double' in typ else 1 if 'int' in typ else 'x')
     db.execute('INSERT INTO %s (%s) VALUES (%s)' % (table, ','.join(row), ','.join('?' * len(row))), list(row.values()))
 
 
@@ -72,7 +74,8 @@ def make_database(path, measurements=True):
         if soft_id:
             insert(db, 'tbl_mast_categorydetail', {'node_id': node_id, 'soft_id': soft_id})
             for mes_id in (1, 2) if measurements else ():
-                insert(db, table, {'mes_id': mes_id, 'node_id': node_id, 'mes_softid': soft_id, 'mes_flag': mes_id % 2})
+                insert(db, table, {'mes_id': mes_id, 'node_id': node_id, 'mes_softid': soft_id, 'mes_flag': mes_id % 2,
+                                   'mes_senserial': node_id * 10 + mes_id})
                 if table == WAVE_TABLE:
                     insert(db, 'tbl_trans_wavefiles', {'mes_id': mes_id, 'node_id': node_id, 'wave_name': '/home/rec_%04d.wav' % mes_id,
                                                        'sample_rate': 8000, 'noof_samples': 800, 'bits_persample': 16})
@@ -86,13 +89,14 @@ def install(dev):
     def seed(value=None, reply=None):
         for folder in ('/home', '/var/lock'):
             os.makedirs(dev.local(folder), exist_ok=True)
-        for path in ('/home/static.db', '/home/predmain.db', '/home/garralia270.key', '/var/lock/garralia270dbshared'):
+        for path in ('/home/static.db', '/home/predmain.db', '/home/predmain_garralia270_mk2.db', '/home/garralia270.key',
+                     '/var/lock/garralia270dbshared'):
             if os.path.exists(dev.local(path)):
                 os.remove(dev.local(path))
         with open(dev.local('/var/lock/garralia270appInfo.xml'), 'w') as f:
-            f.write(DEVICE_XML)
+            f.write(DEVICE_XML.replace('960', '900' if value == 'old' else '960').replace('>9<', '>3<' if value == 'empty' else '>9<'))
         make_database(dev.local('/home/static.db'), value != 'empty')
-        make_database(dev.local('/home/predmain.db'))
+        make_database(dev.local('/home/predmain.db' if value == 'empty' else '/home/predmain_garralia270_mk2.db'))
         for mes_id in (1, 2):
             with wave.open(dev.local('/home/rec_%04d.wav' % mes_id), 'wb') as w:
                 w.setnchannels(1), w.setsampwidth(2), w.setframerate(8000)

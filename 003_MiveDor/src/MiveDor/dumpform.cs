@@ -468,7 +468,7 @@ namespace MiveDor
             Log.Instance.LogMsg("Downloading device information from device " + ipAddress, Log.Level.Verbose);
             try
             {
-                transferForm.AddDownloadScpFile(BLShared.DataDumpFolder + "\\device.xml", "/var/lock/garralia270appInfo.xml");
+                transferForm.AddDownloadScpFile(Path.Combine(BLShared.DataDumpFolder, "device.xml"), "/var/lock/garralia270appInfo.xml");
                 transferForm.ShowDialog();
 
                 if (transferForm.p_result == false)
@@ -759,11 +759,11 @@ namespace MiveDor
                     }
 
                     // build file name (INITIAL)
-                    string fileName = string.Format("{0}\\report_{1}_{2}.{3}", folderName, xmlDeviceInfo.p_eqNr, System.DateTime.Now.ToString("yyyy-MM-dd"), ext);
+                    string fileName = Path.Combine(folderName, string.Format("report_{0}_{1}.{2}", xmlDeviceInfo.p_eqNr, System.DateTime.Now.ToString("yyyy-MM-dd"), ext));
                     while (File.Exists(fileName) == true)
                     {
                         fileCounter++;
-                        fileName = string.Format("{0}\\report_{1}_{2} ({3}).{4}", folderName, xmlDeviceInfo.p_eqNr, System.DateTime.Now.ToString("yyyy-MM-dd"), fileCounter, ext);
+                        fileName = Path.Combine(folderName, string.Format("report_{0}_{1} ({2}).{3}", xmlDeviceInfo.p_eqNr, System.DateTime.Now.ToString("yyyy-MM-dd"), fileCounter, ext));
                     }
 
                     //show save dialog
@@ -1064,7 +1064,7 @@ namespace MiveDor
                             waveFileTimestamp = waveFileTimestamp.Replace(":", ".");
                             waveFileTimestamp = waveFileTimestamp.Replace("/", "-");
                             waveFileTimestamp = waveFileTimestamp.Replace("T", "_");
-                            string waveFilename = folderName + "\\Recording - " + waveFileTimestamp + ".wav";
+                            string waveFilename = Path.Combine(folderName, "Recording - " + waveFileTimestamp + ".wav");
 
                             TransferForm transferForm = new TransferForm(IPAddress, false, null, null, null);
 
