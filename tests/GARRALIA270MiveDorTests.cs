@@ -124,7 +124,8 @@ namespace GARRALIA.Tests
                 Click(form, "btn_Export");
                 Click(form, "btn_Import");
                 string dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
-                Assert.Contains("US Basic", File.ReadAllText(dump));
+                Assert.Contains("<name>US Basic ", File.ReadAllText(dump));
+                Assert.Contains("<USBasicMeasurement>", File.ReadAllText(dump));
             }
         }
 

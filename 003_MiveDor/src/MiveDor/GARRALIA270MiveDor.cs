@@ -22,6 +22,7 @@ namespace MiveDor
 
             System.Threading.Thread.CurrentThread.CurrentCulture
                 = new System.Globalization.CultureInfo("en-US");
+            Persistency.Model.USBasicMeas.p_xmlCulture = Tools.BLShared.CurrentCulture; // as DumpForm does, for Import
             Log.Instance.RegisterObserver(new DebugLogger());
         }
 

@@ -12,6 +12,14 @@ namespace MiveDor.Base
         static Random r = new Random();
 
         /// <summary>
+        /// An end point is stored as a measurement node
+        /// </summary>
+        public EndPointNode()
+        {
+            m_nodeKey = (int)Persistency.Model.SQLiteTreeNode.TreeNodeTypes.Measurement;
+        }
+
+        /// <summary>
         /// Takes the first free id and hangs the end point under a random node of the list that is no end point itself
         /// </summary>
         public override string Generate(ArrayList nodelist, Int32 rootNode, Int32 level)
