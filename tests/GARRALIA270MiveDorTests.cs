@@ -48,15 +48,15 @@ namespace GARRALIA.Tests
             return dialogs;
         }
 
-        static GARRALIA270MiveDor Generated(string nodes, int levels, bool usBasic)
+        static GARRALIA270MiveDor Generated(string nodes, int levels, int usBasicNodes)
         {
             GARRALIA270MiveDor form = new GARRALIA270MiveDor();
             form.Show();
             form.Controls["txt_nodes"].Text = nodes;
             form.Controls["txt_IPAddress"].Text = Ip;
             ((NumericUpDown)form.Controls["num_Level"]).Value = levels;
-            ((CheckBox)form.Controls["chk_USBasic"]).Checked = usBasic;
-            ((NumericUpDown)form.Controls["num_USBasicNodes"]).Value = 2;
+            ((CheckBox)form.Controls["chk_USBasic"]).Checked = usBasicNodes > 0;
+            ((NumericUpDown)form.Controls["num_USBasicNodes"]).Value = usBasicNodes;
             ((NumericUpDown)form.Controls["num_USBasicMeas"]).Value = 3;
             Assert.Empty(Click(form, "btn_Generate"));
             return form;
@@ -83,7 +83,7 @@ namespace GARRALIA.Tests
         [Fact]
         public void GenerateShowsTheTreeWithUSBasicNodes()
         {
-            using (GARRALIA270MiveDor form = Generated("20", 3, true))
+            using (GARRALIA270MiveDor form = Generated("20", 3, 2))
             {
                 TreeNode[] nodes = Shown(form);
                 Assert.Equal("Factory", nodes[0].Text);
@@ -108,7 +108,7 @@ namespace GARRALIA.Tests
         [Fact]
         public void ExportWritesNodesAndMeasurementsToTheDatabase()
         {
-            using (GARRALIA270MiveDor form = Generated("20", 3, true))
+            using (GARRALIA270MiveDor form = Generated("20", 3, 2))
             {
                 Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export"));
                 Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
@@ -119,7 +119,7 @@ namespace GARRALIA.Tests
         [Fact]
         public void ImportDumpsTheDatabaseToXml()
         {
-            using (GARRALIA270MiveDor form = Generated("5", 2, true))
+            using (GARRALIA270MiveDor form = Generated("20", 2, 5))
             {
                 Click(form, "btn_Export");
                 Click(form, "btn_Import");
@@ -129,18 +129,36 @@ namespace GARRALIA.Tests
             }
         }
 
+        [Fact]
+        public void UploadAndDownloadReachTheDevice()
+        {
+            File.WriteAllText("predmain.db", "predmain " + Guid.NewGuid());
+            using (GARRALIA270MiveDor form = Generated("1", 1, 0))
+            using (FileSystemWatcher watcher = new FileSystemWatcher(BLShared.DataDumpFolder, "static.db") { EnableRaisingEvents = true })
+            {
+                Assert.Empty(Click(form, "btn_Upload"));
+                Assert.Equal(File.ReadAllText("predmain.db"), File.ReadAllText(Path.Combine(DeviceHome, "predmain.db")));
+                File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
+                bool fetched = false;
+                watcher.Created += (s, e) => fetched = true;
+                Assert.Empty(Click(form, "btn_Download"));
+                Thread.Sleep(300);
+                Assert.True(fetched);
+            }
+        }
+
         // ---- rules ----
 
         [Fact]
         public void GenerateKeepsToTheLevelsAndLeavesOutUnwantedUSBasicNodes()
         {
-            using (GARRALIA270MiveDor form = Generated("12", 1, false))
+            using (GARRALIA270MiveDor form = Generated("12", 1, 0))
             {
                 TreeNode[] nodes = Shown(form);
                 Assert.Equal(12, nodes[0].Nodes.Count);
                 Assert.DoesNotContain(nodes, n => n.Text.StartsWith("US Basic"));
             }
-            using (GARRALIA270MiveDor form = Generated("30", 3, true))
+            using (GARRALIA270MiveDor form = Generated("30", 3, 2))
             {
                 Assert.DoesNotContain(Shown(form), n => n.Text.StartsWith("Motor") || n.Text.StartsWith("Bearing"));
             }
