@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
+using System.Text;
 using System.Xml;
 using GARRALIA.SharedClasses.Helpers;
 using MiveDor.Tools;
@@ -9,7 +11,7 @@ namespace MiveDor.License
 {
     /// <summary>
     /// The software licence: the file license.xml in the data dump folder holds the serial number,
-    /// the licence key issued for this serial number and this PC's hardware code, and the update licence number.
+    /// the licence key the maker issued (signed) for this serial number and this PC's hardware code, and the update licence number.
     /// </summary>
     public class LicenseLogic
     {
@@ -92,12 +94,35 @@ namespace MiveDor.License
         }
 
         /// <summary>
-        /// A licence key is valid for a serial number on this PC when it is the MD5 hash of the serial number and the hardware code
+        /// Public part of the key the maker signs licences with. Its private part is not in this code base:
+        /// only a key issued by the maker passes the check.
+        /// </summary>
+        private const string m_MakerPublicKey = "<RSAKeyValue><Modulus>1VW+awZj9ZgqPdWYc+P393nPSo4hNepK0b/y4BudIJHcoiKICQcm/4Kc4CJou0Obd3ULgX5Ptxg3chFOb5cnbZBfWCHKX5OKjDJNxHnjaXCbsr6aK0Yh23XOH+SnpAaWD/8gGIIFBHc5vQawsGfqv5mCAbf5dmQdKhqEjNhSPt3oK9WuL6to8VAkI343jTvTc12kCmE/iDbkTcLWBIBzEc9OsgEiLXif4BQAA5n+FVnRImnU0zCwqtrZ083bSKht2yfWUXMjkKxavQlF2ShMudbFhnHDP812flXgheh1LnATxC/TlSsR6wqnIngtbYkMFXZYDWe5SZypjQJi2SsomQ==</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
+
+        /// <summary>
+        /// A licence key is valid for a serial number on this PC when it is the maker's signature (base64, RSA SHA-256)
+        /// of the serial number and the hardware code
         /// </summary>
         public static bool IsValidKey(int serial, string key)
         {
-            return serial > 0 && key != null
-                && String.Equals(key.Replace("-", "").Trim(), General.GetMD5Hash(serial + ":" + p_HardwareCode), StringComparison.OrdinalIgnoreCase);
+            if (serial <= 0 || key == null)
+            {
+                return false;
+            }
+            try
+            {
+                using (RSACryptoServiceProvider rsa = new RSACryptoServiceProvider())
+                {
+                    rsa.FromXmlString(m_MakerPublicKey);
+                    byte[] signature = Convert.FromBase64String(key.Trim());
+                    return signature.Length == rsa.KeySize / 8
+                        && rsa.VerifyData(Encoding.UTF8.GetBytes(serial + ":" + p_HardwareCode), CryptoConfig.MapNameToOID("SHA256"), signature);
+                }
+            }
+            catch (Exception ex) when (ex is FormatException || ex is CryptographicException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
