@@ -224,8 +224,10 @@ namespace GARRALIA.Tests
         public void CtrlUClearsTheWaveFilesAndUploadsTheUploadDatabase()
         {
             Seed();
+            BLShared.CreateDataDumpFolder();
             string upload = BLShared.DataDumpFolder + "\\static.db.upload";
             File.WriteAllText(upload, "upload");
+            Run(m_Ip, null, "ProcessDialogKey", Keys.ControlKey | Keys.Control);
             Run(m_Ip, null, "ProcessDialogKey", Keys.Control | Keys.U);
 
             Assert.Equal("upload", File.ReadAllText(Download("/home/static.db")));

@@ -1001,7 +1001,7 @@ namespace MiveDor
             }
             finally
             {
-                if (File.Exists(BLShared.DataDumpFolder + "\\static.db.upload") == true)
+                if (keyData == (Keys.Control | Keys.U) && File.Exists(BLShared.DataDumpFolder + "\\static.db.upload") == true)
                 {
                     File.Delete(BLShared.DataDumpFolder + "\\static.db.upload");
                 }
