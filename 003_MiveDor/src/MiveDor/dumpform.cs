@@ -647,9 +647,9 @@ namespace MiveDor
                     status.Invalidate();
 
                     //remove local database tbl_linux_files we don't want it
-                    if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                    if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                     {
-                        File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                        File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
                     }
 
                     return;
@@ -672,9 +672,9 @@ namespace MiveDor
                     MessageBox.Show(hcMessages.GetString("String16", BLShared.CurrentUICulture).Replace("\\n", "\n") + ex.Message);
 
                     //remove local database tbl_linux_files we don't want it
-                    if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                    if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                     {
-                        File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                        File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
                     }
 
                     return;
@@ -827,9 +827,9 @@ namespace MiveDor
                             MessageBox.Show(hcMessages.GetString("String16", BLShared.CurrentUICulture).Replace("\\n", "\n") + ex.Message);
 
                             //remove local database tbl_linux_files we don't want it
-                            if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                            if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                             {
-                                File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                                File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
 
                             }
 
@@ -875,9 +875,9 @@ namespace MiveDor
                             MessageBox.Show(hcMessages.GetString("String16", BLShared.CurrentUICulture).Replace("\\n", "\n") + ex.Message);
 
                             //remove local database tbl_linux_files we don't want it
-                            if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                            if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                             {
-                                File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                                File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
                             }
 
                             return;
@@ -1278,9 +1278,9 @@ namespace MiveDor
                     status.Invalidate();
 
                     //remove local database tbl_linux_files we don't want it
-                    if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                    if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                     {
-                        File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                        File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
                     }
 
                     return;
@@ -1301,9 +1301,9 @@ namespace MiveDor
                     MessageBox.Show(hcMessages.GetString("String16", BLShared.CurrentUICulture).Replace("\\n", "\n") + ex.Message);
 
                     //remove local database tbl_linux_files we don't want it
-                    if (File.Exists(BLShared.DataDumpFolder + "\\static.db") == true)
+                    if (File.Exists(Path.Combine(BLShared.DataDumpFolder, "static.db")) == true)
                     {
-                        File.Delete(BLShared.DataDumpFolder + "\\static.db");
+                        File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
                     }
 
                     return;

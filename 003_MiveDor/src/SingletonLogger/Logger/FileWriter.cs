@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
@@ -57,7 +58,15 @@ namespace SingletonLogger.Logger
             {
                 m_writer.Flush();
             }
-            Process.Start(m_fileName);
+            try
+            {
+                Process.Start(m_fileName);
+            }
+            catch (Win32Exception ex)
+            {
+                // no program is associated with the file (Mono opens no documents): it stays where it was written
+                Log.Instance.LogMsg("Cannot show " + m_fileName + ": " + ex.Message, Log.Level.Warning);
+            }
         }
 
         /// <summary>
