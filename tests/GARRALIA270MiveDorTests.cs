@@ -112,6 +112,7 @@ namespace GARRALIA.Tests
             {
                 Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export"));
                 Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
+                Assert.Equal(2, Count("tbl_mast_nodes WHERE node_key = 2"));
                 Assert.Equal(2 * 3, Count("tbl_tran_measur_ultrabasic"));
             }
         }
