@@ -123,7 +123,7 @@ namespace GARRALIA.Tests
             using (GARRALIA270MiveDor form = Generated("20", 2, 5))
             {
                 Click(form, "btn_Export");
-                Click(form, "btn_Import");
+                Assert.Empty(Click(form, "btn_Import"));
                 string dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
                 Assert.Contains("<name>US Basic ", File.ReadAllText(dump));
                 Assert.Contains("<USBasicMeasurement>", File.ReadAllText(dump));
