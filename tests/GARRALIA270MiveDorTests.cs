@@ -112,6 +112,7 @@ namespace GARRALIA.Tests
             {
                 Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export"));
                 Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
+                Assert.Equal(2, Count("tbl_mast_nodes WHERE node_key = 2"));
                 Assert.Equal(2 * 3, Count("tbl_tran_measur_ultrabasic"));
             }
         }
@@ -122,7 +123,7 @@ namespace GARRALIA.Tests
             using (GARRALIA270MiveDor form = Generated("20", 2, 5))
             {
                 Click(form, "btn_Export");
-                Click(form, "btn_Import");
+                Assert.Empty(Click(form, "btn_Import"));
                 string dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
                 Assert.Contains("<name>US Basic ", File.ReadAllText(dump));
                 Assert.Contains("<USBasicMeasurement>", File.ReadAllText(dump));
