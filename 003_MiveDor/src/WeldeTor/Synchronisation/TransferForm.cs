@@ -122,7 +122,7 @@ namespace WeldeTor.Synchronisation
         /// <param name="background">True to start it in the background without waiting for it</param>
         public void AddSystemCommandScp(string command, bool background)
         {
-            m_jobs.Add(new Job { m_type = JobType.Command, m_remotePath = background ? "nohup " + command + " > /dev/null 2>&1 &" : command });
+            m_jobs.Add(new Job { m_type = JobType.Command, m_remotePath = DeviceCommand(command, background) });
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace WeldeTor.Synchronisation
         /// </summary>
         public void AddProcessScp(string processName)
         {
-            AddSystemCommandScp("kill $(pidof " + processName + ")", false);
+            AddSystemCommandScp(KillCommand(processName), false);
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace WeldeTor.Synchronisation
         /// </summary>
         public void StopGARRALIA270app()
         {
-            RunCommand("kill $(pidof " + APP_NAME + ")");
+            RunCommand(KillCommand(APP_NAME));
         }
 
         /// <summary>
@@ -266,7 +266,7 @@ namespace WeldeTor.Synchronisation
         /// </summary>
         public void StartGARRALIA270app()
         {
-            RunCommand("nohup /sbin/" + APP_NAME + " > /dev/null 2>&1 &");
+            RunCommand(DeviceCommand("/sbin/" + APP_NAME, true));
         }
 
         /// <summary>
@@ -310,6 +310,22 @@ namespace WeldeTor.Synchronisation
         /// <summary>
         /// Runs one command on the device and returns its exit status
         /// </summary>
+        /// <summary>
+        /// The device command line of a program, detached from the session when it runs in the background
+        /// </summary>
+        private static string DeviceCommand(string command, bool background)
+        {
+            return background ? "nohup " + command + " > /dev/null 2>&1 &" : command;
+        }
+
+        /// <summary>
+        /// The device command line that stops a running program
+        /// </summary>
+        private static string KillCommand(string processName)
+        {
+            return "kill $(pidof " + processName + ")";
+        }
+
         private int RunCommand(string command)
         {
             using (SshClient ssh = new SshClient(GetConnectionInfo()))
