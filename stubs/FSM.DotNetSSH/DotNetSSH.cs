@@ -81,6 +81,7 @@ namespace FSM.DotNetSSH
             if (Directory.Exists(localPath))
                 localPath = Path.Combine(localPath, Path.GetFileName(remoteFile));
 
+            File.Delete(localPath);   // SSH.NET writes over an existing file without truncating it
             Transfer(remoteFile, localPath, () => m_Client.Download(remoteFile, new FileInfo(localPath)));
         }
 

@@ -177,6 +177,7 @@ namespace WeldeTor.Synchronisation
                             {
                                 scp.Downloading += (s, e) => ShowProgress(e.Downloaded, e.Size);
                                 scp.Connect();
+                                File.Delete(job.m_localPath);   // SSH.NET writes over an existing file without truncating it
                                 scp.Download(job.m_remotePath, new FileInfo(job.m_localPath));
                             }
                             break;
