@@ -152,7 +152,10 @@ namespace GARRALIA.Tests
             Seed();
             Settings.Default.ReportType = reportType;
             string report = Path.Combine(TempFolder(), "dump.xlsx");
-            Run(m_Ip, report, "btn_DumpData_Click", null, EventArgs.Empty);
+            List<string> messages = Run(m_Ip, report, "btn_DumpData_Click", null, EventArgs.Empty);
+
+            // no error after the report is written (Mono opens no workbook): the dump goes on to the device-update question
+            Assert.Equal(new[] { m_Messages.GetString("String49").Replace("\\n", "\n") }, messages);
 
             using (ExcelPackage package = new ExcelPackage(new FileInfo(report)))
             {
@@ -233,6 +236,21 @@ namespace GARRALIA.Tests
             Assert.Equal("upload", File.ReadAllText(Download("/home/static.db")));
             Assert.False(OnDevice("/home/rec_0001.wav"));
             Assert.False(File.Exists(upload));
+        }
+
+        [Fact]
+        public void DownloadOverALongerLocalFileLeavesExactlyTheRemoteFile()
+        {
+            Seed();
+            string remote = Download("/var/lock/garralia270appInfo.xml");
+            string local = Path.Combine(TempFolder(), "device.xml");
+            File.WriteAllText(local, File.ReadAllText(remote) + "<!-- older and longer -->");
+            using (TransferForm transferForm = new TransferForm(m_Ip, false, null, null, null))
+            {
+                transferForm.AddDownloadScpFile(local, "/var/lock/garralia270appInfo.xml");
+                transferForm.ShowDialog();
+            }
+            Assert.Equal(File.ReadAllBytes(remote), File.ReadAllBytes(local));
         }
 
         [Fact]

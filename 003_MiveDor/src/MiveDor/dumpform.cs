@@ -420,12 +420,12 @@ namespace MiveDor
 
                         case ReportType.ExcelMultiTab:
                             Excel.MultiTab(fileName, doc);
-                            Process.Start(fileName);
+                            FileWriter.ViewDump(fileName);
                             break;
 
                         case ReportType.ExcelSingleTab:
                             Excel.SingleTab(fileName, doc);
-                            Process.Start(fileName);
+                            FileWriter.ViewDump(fileName);
                             break;
 
                         default:

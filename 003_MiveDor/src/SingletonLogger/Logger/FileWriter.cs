@@ -58,14 +58,22 @@ namespace SingletonLogger.Logger
             {
                 m_writer.Flush();
             }
+            ViewDump(m_fileName);
+        }
+
+        /// <summary>
+        /// Opens a report file (XML or Excel) in the program associated with it
+        /// </summary>
+        public static void ViewDump(string fileName)
+        {
             try
             {
-                Process.Start(m_fileName);
+                Process.Start(fileName);
             }
             catch (Win32Exception ex)
             {
                 // no program is associated with the file (Mono opens no documents): it stays where it was written
-                Log.Instance.LogMsg("Cannot show " + m_fileName + ": " + ex.Message, Log.Level.Warning);
+                Log.Instance.LogMsg("Cannot show " + fileName + ": " + ex.Message, Log.Level.Warning);
             }
         }
 
