@@ -1,8 +1,11 @@
 using System;
 using System.Configuration;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Resources;
+using System.Threading;
 using System.Windows.Forms;
 using MiveDor;
 using MiveDor.Tools;
@@ -31,6 +34,7 @@ namespace GARRALIA.Tests
         private static DumpForm OpenMainWindow()
         {
             BLShared.SetUICulture();
+            Thread.CurrentThread.CurrentUICulture = BLShared.CurrentUICulture;
             DumpForm form = new DumpForm();
             form.Show();
             Application.DoEvents();
@@ -120,6 +124,7 @@ namespace GARRALIA.Tests
         [Fact]
         public void Preferences_SaveTheLanguage_UsedAtTheNextStart()
         {
+            CultureInfo culture = Thread.CurrentThread.CurrentUICulture;
             using (PreferencesForm form = new PreferencesForm())
             {
                 form.Show();
@@ -129,12 +134,23 @@ namespace GARRALIA.Tests
             }
             Settings.Reload();
             Assert.Equal("de", Settings["Language"]);
-            BLShared.SetUICulture();
-            Assert.Equal("de", BLShared.CurrentUICulture.Name);
-
-            Settings["Language"] = "";
-            Settings.Save();
-            BLShared.SetUICulture();
+            try
+            {
+                // issue 13: the next start is in German, its menus and its messages
+                using (DumpForm form = OpenMainWindow())
+                {
+                    Assert.Equal("de", BLShared.CurrentUICulture.Name);
+                    Assert.Equal("&Datei", Field<ToolStripMenuItem>(form, "fileToolStripMenuItem").Text);
+                    Assert.Equal("Verbindungsfehler", Field<ResourceManager>(form, "hcMessages").GetString("String46", BLShared.CurrentUICulture));
+                }
+            }
+            finally
+            {
+                Settings["Language"] = "";
+                Settings.Save();
+                Thread.CurrentThread.CurrentUICulture = culture;
+                BLShared.SetUICulture();
+            }
         }
 
         [Fact]
