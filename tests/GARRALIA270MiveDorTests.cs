@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MiveDor;
+using MiveDor.Base;
 using MiveDor.Tools;
 using Xunit;
 
@@ -78,6 +79,23 @@ namespace GARRALIA.Tests
             }
         }
 
+        static List<string> Names(string query)
+        {
+            using (SQLiteConnection connection = new SQLiteConnection("Data Source=" + Path.Combine(BLShared.DataDumpFolder, "static.db")))
+            {
+                connection.Open();
+                List<string> names = new List<string>();
+                using (SQLiteDataReader reader = new SQLiteCommand(query, connection).ExecuteReader())
+                {
+                    while (reader.Read())
+                    {
+                        names.Add(reader.GetString(0));
+                    }
+                }
+                return names;
+            }
+        }
+
         // ---- jobs ----
 
         [Fact]
@@ -114,6 +132,13 @@ namespace GARRALIA.Tests
                 Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
                 Assert.Equal(2, Count("tbl_mast_nodes WHERE node_key = 2"));
                 Assert.Equal(2 * 3, Count("tbl_tran_measur_ultrabasic"));
+                Node[] nodes = ((NodeTree)typeof(GARRALIA270MiveDor).GetField("nodetree", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).p_list.Cast<Node>().ToArray();
+                USBasicLogic us = (USBasicLogic)typeof(GARRALIA270MiveDor).GetField("usLogic", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                Func<int, string> name = id => nodes.Single(n => n.m_id == id).m_name;
+                Assert.Equal(nodes.Skip(1).Select(n => n.m_name + " < " + name(n.m_parentId)),
+                    Names("SELECT c.node_name || ' < ' || p.node_name FROM tbl_mast_nodes c JOIN tbl_mast_nodes p ON p.node_id = c.node_parentid ORDER BY c.node_id"));
+                Assert.Equal(us.p_meas_list.Cast<USBasicMeasurement>().Select(m => name(m.nodeId)),
+                    Names("SELECT n.node_name FROM tbl_tran_measur_ultrabasic m JOIN tbl_mast_nodes n ON n.node_id = m.node_id ORDER BY m.mes_id"));
             }
         }
 

@@ -45,7 +45,7 @@ namespace MiveDor
             this.treeView.Nodes.Clear();
 
             TreeNode root = new TreeNode();
-            root.Name = "5";
+            root.Name = "1";
             root.Text = "Factory";
             this.treeView.Nodes.Add(root);
 

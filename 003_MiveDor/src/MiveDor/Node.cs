@@ -47,7 +47,7 @@ namespace MiveDor
             try
             {
             
-                this.m_id = 0;
+                this.m_id = 1;
 
 
                 while (found)
@@ -165,7 +165,7 @@ namespace MiveDor
 
         
         private int MAX_LEVEL = 5;
-        private int MIN_LEVEL1_NODES = 3;
+        private int MIN_LEVEL1_NODES = 5;
 
     }
 }

@@ -20,7 +20,7 @@ namespace MiveDor
         public void GenerateNodes(int number, int level)
         {
 
-            int rootId = 5;
+            int rootId = 1;
             Node node1 = new Node(rootId, "root", 0, 0);
 
             m_list.Add(node1);

@@ -24,7 +24,7 @@ namespace MiveDor.Base
         /// </summary>
         public override string Generate(ArrayList nodelist, Int32 rootNode, Int32 level)
         {
-            this.m_id = 0;
+            this.m_id = 1;
             while (nodelist.Cast<Node>().Any(n => n.m_id == this.m_id))
             {
                 this.m_id = this.m_id + 1;
