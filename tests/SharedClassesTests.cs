@@ -56,6 +56,14 @@ namespace GARRALIA.Tests
         }
 
         [Fact]
+        public void DeviceTypeFromMk2AEquipmentNumber()
+        {
+            DeviceTypeInfo info = new DeviceTypeInfo(530000123);
+            Assert.Equal(DeviceType.GARRALIA200MK2, info.p_DeviceType);
+            Assert.Equal("GARRALIA200", info.p_DeviceTypeName);
+        }
+
+        [Fact]
         public void DeviceInfoFromDeviceXml()
         {
             string file = Path.GetTempFileName();

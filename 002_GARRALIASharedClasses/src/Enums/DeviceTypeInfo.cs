@@ -31,6 +31,7 @@ namespace GARRALIA.SharedClasses.Enums
         private void GetDeviceTypeInfo(Int64 eqNo)
         {
             m_deviceType = DeviceType.Undefined;
+            m_deviceTypeName = String.Empty;
             Int64 deviceTypeCode;
             if (eqNo > 0 && eqNo.ToString().Length >= 3 && Int64.TryParse(eqNo.ToString().Substring(0, 3), out deviceTypeCode))
             {
@@ -81,9 +82,19 @@ namespace GARRALIA.SharedClasses.Enums
                             InitDeviceTypeInfo(DeviceType.GARRALIA270MK2, DevicePrefix.GARRALIA270MK2, "GARRALIA270");
                             break;
                         }
+                    case DevicePrefix.GARRALIA270MK2A:
+                        {
+                            InitDeviceTypeInfo(DeviceType.GARRALIA270MK2, DevicePrefix.GARRALIA270MK2A, "GARRALIA270");
+                            break;
+                        }
                     case DevicePrefix.KMUSMK2:
                         {
                             InitDeviceTypeInfo(DeviceType.KMUSMK2, DevicePrefix.KMUSMK2, "KMUS");
+                            break;
+                        }
+                    case DevicePrefix.KMUSMK2A:
+                        {
+                            InitDeviceTypeInfo(DeviceType.KMUSMK2, DevicePrefix.KMUSMK2A, "KMUS");
                             break;
                         }
                     case DevicePrefix.BLOKMK2:
@@ -91,9 +102,19 @@ namespace GARRALIA.SharedClasses.Enums
                             InitDeviceTypeInfo(DeviceType.BLOKMK2, DevicePrefix.BLOKMK2, "BLOK");
                             break;
                         }
+                    case DevicePrefix.BLOKMK2A:
+                        {
+                            InitDeviceTypeInfo(DeviceType.BLOKMK2, DevicePrefix.BLOKMK2A, "BLOK");
+                            break;
+                        }
                     case DevicePrefix.GARRALIA200MK2:
                         {
                             InitDeviceTypeInfo(DeviceType.GARRALIA200MK2, DevicePrefix.GARRALIA200MK2, "GARRALIA200");
+                            break;
+                        }
+                    case DevicePrefix.GARRALIA200MK2A:
+                        {
+                            InitDeviceTypeInfo(DeviceType.GARRALIA200MK2, DevicePrefix.GARRALIA200MK2A, "GARRALIA200");
                             break;
                         }
                     case DevicePrefix.GARRALIA340:
