@@ -447,12 +447,14 @@ namespace GARRALIA.SharedClasses.Helpers
 
                 foreach (var file in files)
                 {
-                    File.Copy(file, file.Replace(source_path, System.IO.Path.Combine(BaseDirectory, @"Resources\GARRALIAChecker")), true);
+                    string target_file = file.Replace(source_path, System.IO.Path.Combine(BaseDirectory, @"Resources\GARRALIAChecker"));
+                    Directory.CreateDirectory(Path.GetDirectoryName(target_file));
+                    File.Copy(file, target_file, true);
                 }
             }
             catch (Exception ex)
             {
-                Console.WriteLine(ex.Message);
+                throw ex;
             }
         }
 
@@ -537,16 +539,17 @@ namespace GARRALIA.SharedClasses.Helpers
         /// <returns>Result of the ping action</returns>
         static public System.Net.NetworkInformation.PingReply Ping(string _address)
         {
-            System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping();
+            using (System.Net.NetworkInformation.Ping pingSender = new System.Net.NetworkInformation.Ping())
+            {
+                // Create a buffer of 32 bytes of data to be transmitted.
+                PingOptions options = new PingOptions();
+                options.DontFragment = true;
+                string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
+                byte[] buffer = System.Text.Encoding.ASCII.GetBytes(data);
+                int timeout = 1000; //Timeout for T-Sonic 1 seconds
 
-            // Create a buffer of 32 bytes of data to be transmitted.
-            PingOptions options = new PingOptions();
-            options.DontFragment = true;
-            string data = "aaaaaaaaaaaaaaaaaaaaaaaaaaaaaaaa";
-            byte[] buffer = System.Text.Encoding.ASCII.GetBytes(data);
-            int timeout = 1000; //Timeout for T-Sonic 1 seconds
-
-            return pingSender.Send(_address, timeout, buffer, options);
+                return pingSender.Send(_address, timeout, buffer, options);
+            }
         }
 
         /// <summary>
@@ -598,7 +601,7 @@ namespace GARRALIA.SharedClasses.Helpers
                 string[] versions = Directory.GetFiles(updateFolder, "*.bru");
                 if (versions.Count() > 0)
                 {
-                    string[] tableVersion = Path.GetFileName(versions[0]).Split('-');
+                    string[] tableVersion = Path.GetFileName(versions.OrderByDescending(v => new Version(Path.GetFileName(v).Split('-')[0])).First()).Split('-');
                     if (tableVersion.Count() > 0)
                     {
                         return tableVersion[0];
@@ -639,6 +642,10 @@ namespace GARRALIA.SharedClasses.Helpers
                 catch (Exception ex)
                 {
                     throw ex;
+                }
+                finally
+                {
+                    process.Dispose();
                 }
             }
         }
