@@ -19,17 +19,30 @@ namespace GARRALIA.SharedClasses
                 // Installed .NET Framework Versions
                 // http://msdn.microsoft.com/en-US/library/kw3x8f9f.aspx
                 
-                foreach (var keyname in Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP").GetSubKeyNames().Where(keyname => Regex.IsMatch(keyname, "^v\\d") ))
+                string[] ndpKeyNames;
+                using (RegistryKey ndpKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP"))
+                {
+                    ndpKeyNames = ndpKey.GetSubKeyNames();
+                }
+                foreach (var keyname in ndpKeyNames.Where(keyname => Regex.IsMatch(keyname, "^v\\d") ))
                 {
                     switch (keyname)
                     {
                         case "v4": // *** 4 root version group found
                             // *** determine sub folders immediately
                             subKeyName = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\" + keyname;
-                            foreach (var sub4Key in Registry.LocalMachine.OpenSubKey(subKeyName).GetSubKeyNames())
+                            string[] sub4KeyNames;
+                            using (RegistryKey v4Key = Registry.LocalMachine.OpenSubKey(subKeyName))
+                            {
+                                sub4KeyNames = v4Key.GetSubKeyNames();
+                            }
+                            foreach (var sub4Key in sub4KeyNames)
                             {
                                 subKeyName = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\" + keyname + @"\" + sub4Key;
-                                actVersion = Registry.LocalMachine.OpenSubKey(subKeyName).GetValue("Version").ToString();
+                                using (RegistryKey versionKey = Registry.LocalMachine.OpenSubKey(subKeyName))
+                                {
+                                    actVersion = versionKey.GetValue("Version").ToString();
+                                }
                                 actVersion = String.Format("{0} ({1})", actVersion, sub4Key);
                                 installedVersions.Add(actVersion);
                             }
@@ -48,7 +61,10 @@ namespace GARRALIA.SharedClasses
                             try
                             {
                                 subKeyName = @"SOFTWARE\Microsoft\NET Framework Setup\NDP\" + keyname;
-                                actVersion = Registry.LocalMachine.OpenSubKey(subKeyName).GetValue("Version").ToString();
+                                using (RegistryKey versionKey = Registry.LocalMachine.OpenSubKey(subKeyName))
+                                {
+                                    actVersion = versionKey.GetValue("Version").ToString();
+                                }
                                 installedVersions.Add(actVersion);
                             }
                             catch(Exception)

@@ -147,7 +147,11 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             get
             {
-                m_ReportDocPath = ReportDocDir + ReportDocName;
+                if ((m_ReportDocPath == null) || (m_ReportDocPath == string.Empty))
+                {
+                    return ReportDocDir + ReportDocName;
+                }
+
                 return m_ReportDocPath;
             }
             set
