@@ -188,7 +188,7 @@ namespace Persistency.Model
         public string ToXMLExtended(UnitSystem _unitsystem)
         {
             //convert to mm or inch depending on unitsystem
-            m_speed = Distance.Value(m_speed,0.001f);
+            float? speed = Distance.Value(m_speed, 0.001f);
             m_speedUnit = Distance.AccelerometrySpeedUnit();
 
             // Calculate Crest Factor
@@ -196,17 +196,17 @@ namespace Persistency.Model
             if (m_realpeak.HasValue && m_rms.HasValue)
                 calculatedCrestFactor = m_realpeak / m_rms;
 
-            StringBuilder s = new StringBuilder(string.Format("<AccBasicMeasurement>", m_xmlCulture));
+            StringBuilder s = new StringBuilder(string.Format(m_xmlCulture, "<AccBasicMeasurement>"));
             s.Append(string.Format("<id>{0}</id>", m_id));
             s.Append(string.Format("<nodeId>{0}</nodeId>", m_nodeId));
-            s.Append(string.Format("<rms>{0}</rms>", m_rms));
-            s.Append(string.Format("<realpeak>{0}</realpeak>", m_realpeak));
-            s.Append(string.Format("<sensitivity>{0}</sensitivity>", m_sensitivity));
+            s.Append(string.Format(m_xmlCulture, "<rms>{0}</rms>", m_rms));
+            s.Append(string.Format(m_xmlCulture, "<realpeak>{0}</realpeak>", m_realpeak));
+            s.Append(string.Format(m_xmlCulture, "<sensitivity>{0}</sensitivity>", m_sensitivity));
             s.Append(string.Format("<filter>{0}</filter>", m_filter));
             s.Append(string.Format("<resonant>{0}</resonant>", m_resonant));
             s.Append(string.Format("<mixer>{0}</mixer>", m_mixer));
-            s.Append(string.Format("<speed unit=\"{0}\">{1}</speed>", m_speedUnit, m_speed));
-            s.Append(string.Format("<crestfactor>{0}</crestfactor>", calculatedCrestFactor));
+            s.Append(string.Format(m_xmlCulture, "<speed unit=\"{0}\">{1}</speed>", m_speedUnit, speed));
+            s.Append(string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor));
             s.Append(string.Format("<recordtime>{0}</recordtime>", m_recordtime));
             s.Append(string.Format("<samplerate>{0}</samplerate>", m_samplerate));
             s.Append(string.Format("<timestamp>{0}</timestamp>", m_timestamp.ToString("yyyy-MM-dd HH:mm:ss")));
@@ -229,7 +229,7 @@ namespace Persistency.Model
         {
 
             //convert to mm or inch depending on unitsystem
-            m_speed = Distance.Value(m_speed, 0.001f);
+            float? speed = Distance.Value(m_speed, 0.001f);
             m_speedUnit = Distance.AccelerometrySpeedUnit();
 
             // Calculate Crest Factor
@@ -237,16 +237,16 @@ namespace Persistency.Model
             if (m_realpeak.HasValue && m_rms.HasValue)
                 calculatedCrestFactor = m_realpeak / m_rms;
 
-            StringBuilder s = new StringBuilder(string.Format("<AccBasicMeasurement>", m_xmlCulture));
+            StringBuilder s = new StringBuilder(string.Format(m_xmlCulture, "<AccBasicMeasurement>"));
             s.Append(string.Format("<id>{0}</id>", m_id));
-            s.Append(string.Format("<rms unit=\"g\">{0}</rms>", m_rms));
-            s.Append(string.Format("<realpeak unit=\"g\">{0}</realpeak>", m_realpeak));
-            s.Append(string.Format("<sensitivity unit=\"mV/g\">{0}</sensitivity>", m_sensitivity));
+            s.Append(string.Format(m_xmlCulture, "<rms unit=\"g\">{0}</rms>", m_rms));
+            s.Append(string.Format(m_xmlCulture, "<realpeak unit=\"g\">{0}</realpeak>", m_realpeak));
+            s.Append(string.Format(m_xmlCulture, "<sensitivity unit=\"mV/g\">{0}</sensitivity>", m_sensitivity));
             s.Append(string.Format("<filter>{0}</filter>", m_filter));
             s.Append(string.Format("<resonant>{0}</resonant>", m_resonant));
             s.Append(string.Format("<mixer>{0}</mixer>", m_mixer));
-            s.Append(string.Format("<speed unit=\"{0}\">{1}</speed>", m_speedUnit, m_speed));
-            s.Append(string.Format("<crestfactor>{0}</crestfactor>", calculatedCrestFactor));
+            s.Append(string.Format(m_xmlCulture, "<speed unit=\"{0}\">{1}</speed>", m_speedUnit, speed));
+            s.Append(string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor));
             s.Append(string.Format("<recordtime>{0}</recordtime>", m_recordtime));
             s.Append(string.Format("<samplerate>{0}</samplerate>", m_samplerate));
             s.Append(string.Format("<timestamp>{0}</timestamp>", m_timestamp.ToString("yyyy-MM-dd HH:mm:ss")));
@@ -267,12 +267,30 @@ namespace Persistency.Model
             System.Xml.XmlDocument m_xml = new System.Xml.XmlDocument();
             m_xml.LoadXml(xml);
 
-            m_sensorSerial = System.Convert.ToInt32(m_xml.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            m_rms = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("rms").InnerText);
-            m_realpeak = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("realpeak").InnerText);
-            m_sensitivity = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("sensitivity").InnerText);
-            m_crestfactor = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("crestfactor").InnerText);
-            m_speed = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("speed").InnerText);
+            if (m_xml.DocumentElement.SelectSingleNode("sensorSerial").InnerText != String.Empty)
+            {
+                m_sensorSerial = System.Convert.ToInt32(m_xml.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (m_xml.DocumentElement.SelectSingleNode("rms").InnerText != String.Empty)
+            {
+                m_rms = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+            }
+            if (m_xml.DocumentElement.SelectSingleNode("realpeak").InnerText != String.Empty)
+            {
+                m_realpeak = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("realpeak").InnerText, m_xmlCulture);
+            }
+            if (m_xml.DocumentElement.SelectSingleNode("sensitivity").InnerText != String.Empty)
+            {
+                m_sensitivity = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("sensitivity").InnerText, m_xmlCulture);
+            }
+            if (m_xml.DocumentElement.SelectSingleNode("crestfactor").InnerText != String.Empty)
+            {
+                m_crestfactor = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("crestfactor").InnerText, m_xmlCulture);
+            }
+            if (m_xml.DocumentElement.SelectSingleNode("speed").InnerText != String.Empty)
+            {
+                m_speed = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("speed").InnerText, m_xmlCulture);
+            }
             m_timestamp = System.Convert.ToDateTime(m_xml.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
             return this;
         }
