@@ -153,18 +153,18 @@ namespace Persistency.Model
             float? dry = m_dry;
             float? dewpoint = p_dewpoint;
             string unit = m_unit;
-            if (m_unitSystem == UnitSystem.Imperial)
+            if (m_unitSystem == UnitSystem.Imperial && m_unit != "F")
             {
                 dry = dry == null ? dry : (float)new Temperature((decimal)dry.Value).Fahrenheit;
                 dewpoint = dewpoint == null ? dewpoint : (float)new Temperature((decimal)dewpoint.Value).Fahrenheit;
                 unit = "F";
             }
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern));
+            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             return string.Format("<HumidityMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
-                + string.Format("<dry unit=\"{0}\">{1}</dry>", unit, dry)
-                + string.Format("<relativehumidity unit=\"%\">{0}</relativehumidity>", m_relativehumidity)
-                + string.Format("<dewpoint unit=\"{0}\">{1}</dewpoint>", unit, dewpoint)
+                + string.Format(m_xmlCulture, "<dry unit=\"{0}\">{1}</dry>", unit, dry)
+                + string.Format(m_xmlCulture, "<relativehumidity unit=\"%\">{0}</relativehumidity>", m_relativehumidity)
+                + string.Format(m_xmlCulture, "<dewpoint unit=\"{0}\">{1}</dewpoint>", unit, dewpoint)
                 + string.Format("<timestamp>{0}</timestamp>", temp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
@@ -177,13 +177,22 @@ namespace Persistency.Model
             doc.XmlResolver = null;
             doc.LoadXml(xml);
 
-            m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            m_dry = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("dry").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != "")
+            {
+                m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("dry").InnerText != "")
+            {
+                m_dry = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("dry").InnerText, m_xmlCulture);
+            }
             m_unit = doc.DocumentElement.SelectSingleNode("dry").Attributes["unit"].Value;
-            m_relativehumidity = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("relativehumidity").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("relativehumidity").InnerText != "")
+            {
+                m_relativehumidity = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("relativehumidity").InnerText, m_xmlCulture);
+            }
             if (doc.DocumentElement.SelectSingleNode("dewpoint").InnerText != "")
             {
-                m_dewpoint = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("dewpoint").InnerText);
+                m_dewpoint = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("dewpoint").InnerText, m_xmlCulture);
             }
             p_timestamp = Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
             return this;

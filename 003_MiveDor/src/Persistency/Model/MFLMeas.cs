@@ -101,7 +101,7 @@ namespace Persistency.Model
                 string.Format("<MFLMeasurement>") + 
                 String.Format("<id>{0}</id>", m_id) +
                 String.Format("<nodeId>{0}</nodeId>", m_nodeId) + 
-                String.Format("<rms unit=\"sccm\">{0}</rms>", m_rms) + 
+                String.Format(m_xmlCulture, "<rms unit=\"sccm\">{0}</rms>", m_rms) + 
                 String.Format("<timestamp>{0}</timestamp>", timestamp) + 
 
                 String.Format("<isManual>{0}</isManual>", m_isManual) +
@@ -119,7 +119,7 @@ namespace Persistency.Model
             String xml =
                 string.Format("<MFLMeasurement>") +
                 String.Format("<id>{0}</id>", m_id) +
-                String.Format("<rms unit=\"sccm\">{0}</rms>", m_rms) +
+                String.Format(m_xmlCulture, "<rms unit=\"sccm\">{0}</rms>", m_rms) +
                 String.Format("<timestamp>{0}</timestamp>", timestamp) + 
                 String.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial) +
                 String.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial) +
@@ -132,8 +132,14 @@ namespace Persistency.Model
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(xml);
-            m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != "")
+            {
+                m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("rms").InnerText != "")
+            {
+                m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+            }
 
             p_timestamp = Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
 

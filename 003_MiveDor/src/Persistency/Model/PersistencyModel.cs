@@ -113,8 +113,8 @@ namespace Persistency.Model
             return string.Format("<TemperatureMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
                 + string.Format("<nodeId>{0}</nodeId>", m_nodeId)
-                + string.Format("<rms>{0}</rms>", m_rms)
-                + string.Format("<emissivity>{0}</emissivity>", m_emissivity)
+                + string.Format(m_xmlCulture, "<rms>{0}</rms>", m_rms)
+                + string.Format(m_xmlCulture, "<emissivity>{0}</emissivity>", m_emissivity)
                 + string.Format("<timestamp>{0}</timestamp>", temp)
                 + string.Format("<isManual>{0}</isManual>", m_isManual)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
@@ -156,16 +156,16 @@ namespace Persistency.Model
         {
             float? rms = m_rms;
             string unit = m_unit;
-            if (unitsystem==UnitSystem.Imperial)
+            if (unitsystem==UnitSystem.Imperial && m_unit != "F")
             {
-                rms = (float)new Temperature((decimal)m_rms.Value).Fahrenheit;
+                rms = rms == null ? rms : (float)new Temperature((decimal)rms.Value).Fahrenheit;
                 unit = "F";
             }
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern));
+            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             return string.Format("<TemperatureMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
-                + string.Format("<rms unit=\"{0}\">{1}</rms>", unit, rms)
-                + string.Format("<emissivity>{0}</emissivity>", m_emissivity)
+                + string.Format(m_xmlCulture, "<rms unit=\"{0}\">{1}</rms>", unit, rms)
+                + string.Format(m_xmlCulture, "<emissivity>{0}</emissivity>", m_emissivity)
                 + string.Format("<timestamp>{0}</timestamp>", temp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
@@ -179,12 +179,18 @@ namespace Persistency.Model
             doc.LoadXml(xml);
 
 
-            m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != "")
+            {
+                m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("rms").InnerText != "")
+            {
+                m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+            }
             m_unit = doc.DocumentElement.SelectSingleNode("rms").Attributes["unit"].Value;
             if (doc.DocumentElement.SelectSingleNode("emissivity").InnerText != "")
             {
-                this.p_emissivity = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("emissivity").InnerText);
+                this.p_emissivity = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("emissivity").InnerText, m_xmlCulture);
             }
             p_timestamp = Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
             return this;
@@ -375,16 +381,16 @@ namespace Persistency.Model
             return string.Format("<USBasicMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
                 + string.Format("<nodeId>{0}</nodeId>", m_nodeId)
-                + string.Format("<rms unit=\"dBµV\">{0}</rms>", m_rms)
-                + string.Format("<peak unit=\"dBµV\">{0}</peak>", m_peak)
+                + string.Format(m_xmlCulture, "<rms unit=\"dBµV\">{0}</rms>", m_rms)
+                + string.Format(m_xmlCulture, "<peak unit=\"dBµV\">{0}</peak>", m_peak)
                 + string.Format("<resonant>{0}</resonant>", m_resonant)
                 + string.Format("<filter>{0}</filter>", m_filter)
                 + string.Format("<mixer>{0}</mixer>", m_mixer)
                 + string.Format("<amplification>{0}</amplification>", m_sensitivity)
-                + string.Format("<realpeak unit=\"dBµV\">{0}</realpeak>", m_realpeak)
+                + string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", m_realpeak)
                 + string.Format("<recordtime>{0}</recordtime>", m_recordtime)
                 + string.Format("<samplerate>{0}</samplerate>", m_samplerate)
-                + string.Format("<crestfactor>{0}</crestfactor>", m_crestfactor)
+                + string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", m_crestfactor)
                 + string.Format("<timestamp>{0}</timestamp>", temp)
                 + string.Format("<isManual>{0}</isManual>", m_isManual)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
@@ -396,20 +402,20 @@ namespace Persistency.Model
 
         public string ToXML()
         {
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern));
+            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             #region version beta 1.12
             if (m_realpeak != null && m_rms != null)
                 this.m_crestfactor = (float)(Math.Pow(10, (double)m_realpeak / 20) / Math.Pow(10, (double)m_rms / 20));
             #endregion
             return string.Format("<USBasicMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
-                + string.Format("<rms unit=\"dBµV\">{0}</rms>", m_rms)
-                + string.Format("<peak unit=\"dBµV\">{0}</peak>", m_peak)
-                + string.Format("<realpeak unit=\"dBµV\">{0}</realpeak>", m_realpeak)
+                + string.Format(m_xmlCulture, "<rms unit=\"dBµV\">{0}</rms>", m_rms)
+                + string.Format(m_xmlCulture, "<peak unit=\"dBµV\">{0}</peak>", m_peak)
+                + string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", m_realpeak)
                 + string.Format("<amplification>{0}</amplification>", m_sensitivity)
                 + string.Format("<recordtime unit=\"s\">{0}</recordtime>", m_recordtime)
                 + string.Format("<samplerate unit=\"Hz\">{0}</samplerate>", m_samplerate)
-                + string.Format("<crestfactor>{0}</crestfactor>", m_crestfactor)
+                + string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", m_crestfactor)
                 + string.Format("<timestamp>{0}</timestamp>", temp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
@@ -423,12 +429,21 @@ namespace Persistency.Model
             doc.LoadXml(xml);
 
 
-            m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText);
-            m_peak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("peak").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != "")
+            {
+                m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("rms").InnerText != "")
+            {
+                m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+            }
+            if (doc.DocumentElement.SelectSingleNode("peak").InnerText != "")
+            {
+                m_peak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("peak").InnerText, m_xmlCulture);
+            }
             if (doc.DocumentElement.SelectSingleNode("realpeak").InnerText != "")
             {
-                this.p_realpeak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("realpeak").InnerText);
+                this.p_realpeak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("realpeak").InnerText, m_xmlCulture);
             }
             if (doc.DocumentElement.SelectSingleNode("amplification").InnerText != "")
             {
@@ -436,7 +451,15 @@ namespace Persistency.Model
             }
             if (doc.DocumentElement.SelectSingleNode("crestfactor").InnerText != "")
             {
-                this.m_crestfactor = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("crestfactor").InnerText);
+                this.m_crestfactor = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("crestfactor").InnerText, m_xmlCulture);
+            }
+            if (doc.DocumentElement.SelectSingleNode("recordtime").InnerText != "")
+            {
+                this.m_recordtime = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("recordtime").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("samplerate").InnerText != "")
+            {
+                this.m_samplerate = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("samplerate").InnerText);
             }
             p_timestamp = Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
             return this;

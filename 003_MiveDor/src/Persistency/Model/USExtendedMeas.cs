@@ -157,15 +157,15 @@ namespace Persistency.Model
             return string.Format("<USExtendedMeasurement>") +
                    string.Format("<id>{0}</id>", this.m_id) +
                    string.Format("<nodeId>{0}</nodeId>", this.m_nodeId) +
-                   string.Format("<rms unit=\"dBµV\">{0}</rms>", this.m_rms) +
-                   string.Format("<peak unit=\"dBµV\">{0}</peak>", this.m_peak) +
+                   string.Format(m_xmlCulture, "<rms unit=\"dBµV\">{0}</rms>", this.m_rms) +
+                   string.Format(m_xmlCulture, "<peak unit=\"dBµV\">{0}</peak>", this.m_peak) +
                    string.Format("<resonant>{0}</resonant>", this.m_resonant) +
                    string.Format("<filter>{0}</filter>", this.m_filter) +
                    string.Format("<mixer>{0}</mixer>", this.m_mixer) +
                    string.Format("<amplification>{0}</amplification>", this.m_sensitivity) +
                    string.Format("<avgrpm>{0}</avgrpm>", this.m_avgrpm) +
-                   string.Format("<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
-                   string.Format("<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
+                   string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
+                   string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
                    string.Format("<recordtime unit=\"s\">{0}</recordtime>", this.m_recordtime) +
                    string.Format("<timestamp>{0}</timestamp>", str) +
                    string.Format("<isManual>{0}</isManual>", this.m_isManual) +
@@ -184,7 +184,7 @@ namespace Persistency.Model
         {
             string str = this.m_timestamp.ToString(string.Format("{0} {1}",
                                                                  m_xmlCulture.DateTimeFormat.ShortDatePattern,
-                                                                 m_xmlCulture.DateTimeFormat.ShortTimePattern));
+                                                                 m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
 
             double? calculatedCrestFactor = null;
             if ((this.m_realpeak != null) && (this.m_rms != null))
@@ -195,14 +195,14 @@ namespace Persistency.Model
             return
                 string.Format("<USExtendedMeasurement>") +
                 string.Format("<id>{0}</id>", this.m_id) +
-                string.Format("<rms unit=\"dBµV\">{0}</rms>", this.m_rms) +
-                string.Format("<peak unit=\"dBµV\">{0}</peak>", this.m_peak) +
+                string.Format(m_xmlCulture, "<rms unit=\"dBµV\">{0}</rms>", this.m_rms) +
+                string.Format(m_xmlCulture, "<peak unit=\"dBµV\">{0}</peak>", this.m_peak) +
                 string.Format("<amplification>{0}</amplification>", this.m_sensitivity) +
                 string.Format("<mixer>{0}</mixer>", this.m_mixer) +
                 string.Format("<filter>{0}</filter>", this.m_filter) +
                 string.Format("<avgrpm>{0}</avgrpm>", this.m_avgrpm) +
-                string.Format("<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
-                string.Format("<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
+                string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
+                string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
                 string.Format("<recordtime unit=\"s\">{0}</recordtime>", this.m_recordtime) +
                 string.Format("<timestamp>{0}</timestamp>", str) +
                 string.Format("<instrumentSerial>{0}</instrumentSerial>", this.m_instrumentSerial) +
@@ -218,13 +218,22 @@ namespace Persistency.Model
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(xml);
 
-            this.m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
-            this.m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText);
-            this.m_peak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("peak").InnerText);
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != "")
+            {
+                this.m_sensorSerial = Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+            }
+            if (doc.DocumentElement.SelectSingleNode("rms").InnerText != "")
+            {
+                this.m_rms = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+            }
+            if (doc.DocumentElement.SelectSingleNode("peak").InnerText != "")
+            {
+                this.m_peak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("peak").InnerText, m_xmlCulture);
+            }
 
             if (doc.DocumentElement.SelectSingleNode("realpeak").InnerText != "")
             {
-                this.p_realpeak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("realpeak").InnerText);
+                this.p_realpeak = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("realpeak").InnerText, m_xmlCulture);
             }
             if (doc.DocumentElement.SelectSingleNode("amplification").InnerText != "")
             {
@@ -232,7 +241,7 @@ namespace Persistency.Model
             }
             if (doc.DocumentElement.SelectSingleNode("crestfactor").InnerText != "")
             {
-                this.m_crestfactor = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("crestfactor").InnerText);
+                this.m_crestfactor = (float)Convert.ToDouble(doc.DocumentElement.SelectSingleNode("crestfactor").InnerText, m_xmlCulture);
             }
             this.p_timestamp = Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp")
                 .InnerText, m_xmlCulture.DateTimeFormat);
