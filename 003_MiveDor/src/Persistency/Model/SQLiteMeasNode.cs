@@ -114,7 +114,7 @@ namespace Persistency.Model
             string str = string.Format("<MeasurementNode>");
             str += string.Format("<id>{0}</id>", p_id);
             str += string.Format("<key>{0}</key>", p_key);
-            str += string.Format("<name>{0}</name>", p_name);
+            str += string.Format("<name>{0}</name>", System.Security.SecurityElement.Escape(p_name));
             str += string.Format("<order>{0}</order>", p_order);
             str += string.Format("<softId>{0}</softId>", m_softId);
 
@@ -288,7 +288,7 @@ namespace Persistency.Model
         {
             string str = string.Format("<MeasurementNode>");
             str += string.Format("<id>{0}</id>", p_id);
-            str += string.Format("<name>{0}</name>", p_name);
+            str += string.Format("<name>{0}</name>", System.Security.SecurityElement.Escape(p_name));
             str += string.Format("<softId>{0}</softId>", m_softId);
 
             switch (m_softId)

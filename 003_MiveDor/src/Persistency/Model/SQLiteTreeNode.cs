@@ -61,14 +61,14 @@ namespace Persistency.Model
         {
             string str = string.Format("<TreeNode>");
             str += string.Format("<id>{0}</id>", m_id);
-            str += string.Format("<name>{0}</name>", m_name);
+            str += string.Format("<name>{0}</name>", System.Security.SecurityElement.Escape(m_name));
 
             if (m_measNodes.Count() > 0)
             {
                 str += string.Format("\r\n<MeasurementNodes>\r\n");
                 foreach (var meas in m_measNodes)
                 {
-                    str += string.Format(meas.ToXML());
+                    str += meas.ToXML();
                 }
                 str += string.Format("</MeasurementNodes>\r\n");
             }
