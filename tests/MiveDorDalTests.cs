@@ -165,6 +165,64 @@ namespace GARRALIA.Tests
         }
 
         [Fact]
+        public void DumpOfUnsetValuesAndOddNamesLoadsBackInTheXmlCulture()
+        {
+            CultureInfo threadCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Null(new AcceleroBasicMeas().LoadXML(new AcceleroBasicMeas { p_timestamp = m_time }.ToXML()).p_rms);
+                Assert.Null(new AcceleroExtendedMeas().LoadXML(new AcceleroExtendedMeas { p_timestamp = m_time }.ToXML()).p_avgrpm);
+                Assert.Null(new MFLMeas().LoadXML(new MFLMeas { p_timestamp = m_time }.ToXML()).p_rms);
+                Assert.Null(new RpmMeas().LoadXML(new RpmMeas { p_timestamp = m_time }.ToXML()).p_rms);
+                Assert.Null(new USExtendedMeas().LoadXML(new USExtendedMeas { p_timestamp = m_time }.ToXML()).p_peak);
+                Assert.Null(new USBasicMeas().LoadXML(new USBasicMeas { p_timestamp = m_time }.ToXML()).p_peak);
+                Assert.Null(new TemperatureMeas().LoadXML(new TemperatureMeas { p_timestamp = m_time }.ToXML()).p_rms);
+                Assert.Null(new HumidityMeas().LoadXML(new HumidityMeas { p_timestamp = m_time }.ToXML()).p_dry);
+
+                // numbers and dates in the XML culture (en-US), not in the thread's
+                Assert.Contains("<rms unit=\"g\">1.5</rms>", new AcceleroBasicMeas { p_rms = 1.5f, p_timestamp = m_time }.ToXML());
+                Assert.Contains("<dry unit=\"C\">20.5</dry>", new HumidityMeas { p_dry = 20.5f, p_timestamp = m_time }.ToXML());
+                Assert.Contains("<timestamp>1/2/2024 ", new USExtendedMeas { p_timestamp = m_time }.ToXML());
+
+                SQLiteTreeNode route = new SQLiteTreeNode { p_name = "R&D <1>" };
+                route.p_measNodes.Add(new SQLiteMeasNode { p_name = "Pump {1}", p_softId = "0x0801" });
+                XmlDocument doc = new XmlDocument();
+                doc.LoadXml(route.ToXML());
+                Assert.Equal("R&D <1>", doc.SelectSingleNode("TreeNode/name").InnerText);
+                Assert.Equal("Pump {1}", doc.SelectSingleNode("//MeasurementNode/name").InnerText);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = threadCulture;
+            }
+        }
+
+        [Fact]
+        public void ImperialExportTwiceOrOfALoadedMeasurementKeepsItsValues()
+        {
+            Distance.p_unitSystem = UnitSystem.Imperial;
+            HumidityMeas.p_unitSystem = HumidityMeas.UnitSystem.Imperial;
+            try
+            {
+                AcceleroBasicMeas basic = new AcceleroBasicMeas { p_speed = 25.4f, p_timestamp = m_time };
+                Assert.Equal(basic.ToXML(), basic.ToXML());
+                AcceleroExtendedMeas extended = new AcceleroExtendedMeas { p_speed = 25.4f, p_timestamp = m_time };
+                Assert.Equal(extended.ToXMLExtended(UnitSystem.Imperial), extended.ToXMLExtended(UnitSystem.Imperial));
+
+                string temperature = new TemperatureMeas { p_rms = 21.5f, p_timestamp = m_time }.ToXML(TemperatureMeas.UnitSystem.Imperial);
+                Assert.Equal(temperature, new TemperatureMeas().LoadXML(temperature).ToXML(TemperatureMeas.UnitSystem.Imperial));
+                string humidity = new HumidityMeas { p_dry = 20f, p_relativehumidity = 50f, p_timestamp = m_time }.ToXML();
+                Assert.Equal(humidity, new HumidityMeas().LoadXML(humidity).ToXML());
+            }
+            finally
+            {
+                Distance.p_unitSystem = UnitSystem.Metric;
+                HumidityMeas.p_unitSystem = HumidityMeas.UnitSystem.Metric;
+            }
+        }
+
+        [Fact]
         public void ExcelReportsHoldEveryMeasurementType()
         {
             MakeFullDeviceDb();
