@@ -1116,10 +1116,12 @@ namespace WelreDor
                 {
                     float out_rms = 0;
                     rmsIndicator indicator = new rmsIndicator();
-                    GetRms(ref out_rms, ref indicator);
-                    rms += out_rms;
+                    if (GetRms(ref out_rms, ref indicator))
+                    {
+                        rms += out_rms;
 
-                    nb_rms++;
+                        nb_rms++;
+                    }
                     Console.Write(String.Format("{0:N3} ",out_rms));
                     Thread.Sleep(1000);
                 }
@@ -1305,6 +1307,7 @@ namespace WelreDor
             }
             catch (Exception ex)
             {
+                sshConnection.Close();
                 OnServerException?.Invoke(ex.Message);
             }
 
@@ -1443,7 +1446,10 @@ namespace WelreDor
                             result = true;
                         }
                         else
+                        {
                             OnServerException?.Invoke(errOut);
+                            result = false;
+                        }
 
                         connexionSsh.Close();
                     }
@@ -1556,7 +1562,7 @@ namespace WelreDor
             while (!tscConnected.Task.IsCompleted && !tscTo.Task.IsCompleted)
                 delegateDoEvents?.Invoke();
 
-            return tscConnected.Task.Result;
+            return tscConnected.Task.IsCompleted && tscConnected.Task.Result;
         }
 
         public void _waitForDevice(TaskCompletionSource<bool> tsc, TaskCompletionSource<bool> tscTimer)
@@ -1907,10 +1913,12 @@ namespace WelreDor
             }
             catch (SocketException)
             {
+                sshConnection.Close();
                 OnServerException?.Invoke("No response from the device, could not create connection");
             }
             catch (JSchException)
             {
+                sshConnection.Close();
                 OnServerException?.Invoke("No response from the device, could not create connection");
             }
             catch (Exception ex)
@@ -2079,8 +2087,10 @@ namespace WelreDor
             int totalBytesReceived = 0;
             int bytesReceived = 1;
             byte[] rcvBytes = new byte[1];
+            int depth = 0;
 
-            while (FSocketClient.Available > 0)
+            // A reply is one JSON object: read on until its braces close, the rest may come in later segments
+            while (FSocketClient.Available > 0 || (depth > 0 && WaitResponse()))
             {
                 bytesReceived = FSocketClient.Receive(rcvBytes, 1, SocketFlags.None);
 
@@ -2090,7 +2100,10 @@ namespace WelreDor
                 totalBytesReceived += bytesReceived;
 
                 for (int i = 0; i < bytesReceived; i++)
+                {
                     result_list.Add(rcvBytes[i]);
+                    depth += (rcvBytes[i] == '{') ? 1 : (rcvBytes[i] == '}') ? -1 : 0;
+                }
             }
 
             return result_list.ToArray();
@@ -2193,6 +2206,9 @@ namespace WelreDor
                 {
                     string arg = string.Empty;
 
+                    if (tscTimer.Task.IsCompleted)
+                        break;
+
                     OnServerMessage?.Invoke("Waiting for server to complete measurement", LogLevel.Info);
 
                     if (FSocketClient.Available > 0)
@@ -2214,6 +2230,8 @@ namespace WelreDor
 
                         Thread.Sleep(500);
                     }
+                    else
+                        FSocketClient.Poll(100000, SelectMode.SelectRead);
                 }
                 catch(Exception ex)
                 {
@@ -2430,7 +2448,6 @@ namespace WelreDor
                 scp.Close();
 
                 result = tscTransfert.Task.IsCompleted && !tscTransfert.Task.IsCanceled;
-                result = true;
             }
             catch (Exception ex)
             {
@@ -2480,7 +2497,6 @@ namespace WelreDor
                 scp.Close();
 
                 result = tscTransfert.Task.IsCompleted && !tscTransfert.Task.IsCanceled;
-                result = true;
             }
             catch (Exception ex)
             {
