@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using WelreDor;
 using Xunit;
 
@@ -91,6 +92,12 @@ namespace GARRALIA.Tests
             Assert.True(device.GetCompensation(4, ref black, ref red));
             Assert.Equal(new[] { 1.5f, 2f, 2.25f }, black);
             Assert.Equal(new[] { 0.5f, 1f, 1.75f }, red);
+            float[] table = Enumerable.Range(0, 200).Select(i => i / 4f).ToArray();
+            black = new float[200];
+            red = new float[200];
+            Assert.True(device.SetCompensation(5, table, table));
+            Assert.True(device.GetCompensation(5, ref black, ref red));
+            Assert.Equal(table, red);
             Assert.True(device.ResetCompensation());
             Assert.False(device.GetCompensation(4, ref black, ref red));
             Assert.True(device.SetFPGACompensation(1.25f));
@@ -201,6 +208,9 @@ namespace GARRALIA.Tests
             Assert.Equal("GARRALIA", File.ReadAllText(back));
             Assert.True(device.UploadAndRunUpdatPackage(package, false));
             Assert.Equal("1.3.0", device.GetDeviceUpdatePackageVersion());
+            File.WriteAllText(package, "#!/bin/sh\nexit 1\nversion=1.4.0\n");
+            Assert.False(device.UploadAndRunUpdatPackage(package, false));
+            Assert.Equal("1.3.0", device.GetDeviceUpdatePackageVersion());
         }
 
         [Fact]
@@ -224,6 +234,9 @@ namespace GARRALIA.Tests
             Assert.False(device.Start(true));
             device.Connect340();
             Assert.False(device.p_GARRALIA340Status);
+            Task<bool> powerOn = Task.Run(() => device.WaitForDevicePowerOn(1));
+            Assert.True(powerOn.Wait(10000));
+            Assert.False(powerOn.Result);
         }
 
         [Fact]

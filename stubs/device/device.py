@@ -16,6 +16,7 @@ IP = sys.argv[1] if len(sys.argv) > 1 else os.environ.get("STANDIN_IP", "127.0.0
 ROOT = os.path.join(tempfile.gettempdir(), "garralia-device-" + IP)
 CARD = "/mnt/media/card/records"
 CARD_SIZE_MB = 7580
+SEGMENT = 1448  # TCP payload of one Ethernet frame
 
 settings = {a.get("key"): a.get("value") for a in ET.parse(os.path.join(HERE, "device.config")).iter("add")}
 ACCOUNTS = {(settings[k], settings["DevicePwd." + k.split(".", 1)[1]]) for k in settings if k.startswith("DeviceUser.")}
@@ -173,13 +174,19 @@ def sd_card(args, out, err):
 
 
 def update_package(args, out, err):
-    """Runs /home/updatePackage.self: records the version the package names (version=X.Y.Z)."""
+    """Runs /home/updatePackage.self: records the version the package names (version=X.Y.Z),
+    or ends with the status of the package's own "exit N" line when N is not 0."""
     path = local("/home/updatePackage.self")
     if not os.access(path, os.X_OK):
         err.append("sh: /home/updatePackage.self: Permission denied\n")
         return 126
     with open(path, "rb") as f:
-        found = re.search(rb"version=([0-9.]+)", f.read())
+        package = f.read()
+    failed = re.search(rb"^exit ([1-9][0-9]*)", package, re.M)
+    if failed:
+        err.append("updatePackage: update failed\n")
+        return int(failed.group(1))
+    found = re.search(rb"version=([0-9.]+)", package)
     if found:
         INFO["updatepackage_version"] = found.group(1).decode()
         with open(local("/var/garralia280info/Log/updatePackageVersion.log"), "w") as f:
@@ -442,7 +449,10 @@ def serve_json_client(conn):
             if reply.pop("ack", False):
                 conn.sendall(b"ack")
                 time.sleep(0.2)
-            conn.sendall(json.dumps(reply).encode())
+            data = json.dumps(reply).encode()
+            for i in range(0, len(data), SEGMENT):  # as over the device's link: a long reply comes in segments, a moment apart
+                time.sleep(0.2 if i else 0)
+                conn.sendall(data[i:i + SEGMENT])
 
 
 def serve_json(sock):
