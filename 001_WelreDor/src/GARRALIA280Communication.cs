@@ -2326,6 +2326,9 @@ namespace WelreDor
                 catch (Exception e)
                 {
                     OnServerException?.Invoke(e.Message);
+
+                    if (tscTimer.Task.IsCompleted)
+                        break;
                 }
             }
 
