@@ -259,13 +259,29 @@ namespace GARRALIA.Tests
             Seed();
             using (TransferForm transferForm = new TransferForm(m_Ip, false, null, null, null))
             {
-                transferForm.AddProcessScp("notrunning");
+                transferForm.AddSystemCommandScp("/sbin/none", false);
                 transferForm.AddSystemCommandScp("rm -rf /home/*.wav", false);
                 transferForm.ShowDialog();
                 Assert.False(transferForm.p_result);
             }
             Assert.True(OnDevice("/home/rec_0001.wav"));
             Assert.Null(Download("/home/none.db"));
+        }
+
+        [Fact]
+        public void StoppingAProcessThatIsNotRunningGoesOnWithTheQueue()
+        {
+            Seed();
+            using (TransferForm transferForm = new TransferForm(m_Ip, false, null, null, null))
+            {
+                transferForm.AddProcessScp("notrunning");
+                transferForm.AddProcessScp("garralia270app");
+                transferForm.AddSystemCommandScp("rm -f /home/rec_0001.wav", false);
+                transferForm.ShowDialog();
+                Assert.True(transferForm.p_result);
+            }
+            Assert.Empty(DeviceCommand("pidof garralia270app"));
+            Assert.False(OnDevice("/home/rec_0001.wav"));
         }
     }
 }

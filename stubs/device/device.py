@@ -197,21 +197,28 @@ SSH_COMMANDS = {
 
 
 def run_line(line):
-    """Acts out a command line: ';'-separated commands, $(pidof X), nohup, redirections and '&' as a shell would read them."""
+    """Acts out a command line: ';'-separated commands, ||, !, $(pidof X), nohup, redirections and '&' as a shell would read them."""
     out, err, status = [], [], 0
     with lock:
         line = re.sub(r"\$\(pidof (\w+)\)", lambda m: str(state["procs"].get(m.group(1), "")), line)
         for part in line.split(";"):
-            words = [w for w in shlex.split(part) if w not in ("&", "2>&1", "nohup")]
-            words = [w for i, w in enumerate(words) if w != ">" and (i == 0 or words[i - 1] != ">")]
-            if not words:
-                continue
-            handler = SSH_COMMANDS.get(words[0])
-            if handler is None:
-                err.append("sh: %s: not found\n" % words[0])
-                status = 127
-            else:
-                status = handler(words[1:], out, err)
+            for alternative in part.split("||"):  # a || b: b runs only when a fails
+                words = [w for w in shlex.split(alternative) if w not in ("&", "2>&1", "nohup")]
+                words = [w for i, w in enumerate(words) if w != ">" and (i == 0 or words[i - 1] != ">")]
+                negate = words[:1] == ["!"]
+                words = words[1:] if negate else words
+                if not words:
+                    continue
+                handler = SSH_COMMANDS.get(words[0])
+                if handler is None:
+                    err.append("sh: %s: not found\n" % words[0])
+                    status = 127
+                else:
+                    status = handler(words[1:], out, err)
+                if negate:
+                    status = 0 if status else 1
+                if status == 0:
+                    break
     return "".join(out), "".join(err), status
 
 

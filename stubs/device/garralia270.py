@@ -4,7 +4,7 @@ Files: /var/lock/garralia270appInfo.xml (the device XML), /home/static.db (a mea
 version 9, its tables made from the CREATE TABLE statements of the program's own mappers, with tree and measurement nodes,
 measurements of several types (sensor serial numbers 41, 42, 51, ... 82) and tbl_trans_wavefiles rows whose .wav files exist)
 and the UAS database (/home/predmain_garralia270_mk2.db of this mk2, PCB issue 9).
-Commands beside device.py's: the app's start (/sbin/garralia270app; it stops with kill $(pidof garralia270app)), the database
+Commands beside device.py's: the app's start (/sbin/garralia270app; it stops with ! pidof garralia270app > /dev/null || kill $(pidof garralia270app)), the database
 shared mode (touch / rm -f /var/lock/garralia270dbshared), test -e, and reboot starting the app again.
 The key upload exchange of MiveDor's Synchronisation/Base/Messages.cs on the port of the app setting GARRALIA270.KeyPort:
 the key received is kept in /home/garralia270.key.

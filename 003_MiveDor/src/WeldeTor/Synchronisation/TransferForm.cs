@@ -320,11 +320,11 @@ namespace WeldeTor.Synchronisation
         }
 
         /// <summary>
-        /// The device command line that stops a running program
+        /// The device command line that stops a running program (and succeeds when it is not running)
         /// </summary>
         private static string KillCommand(string processName)
         {
-            return "kill $(pidof " + processName + ")";
+            return "! pidof " + processName + " > /dev/null || kill $(pidof " + processName + ")";
         }
 
         private int RunCommand(string command)
