@@ -283,5 +283,20 @@ namespace GARRALIA.Tests
             Assert.Empty(DeviceCommand("pidof garralia270app"));
             Assert.False(OnDevice("/home/rec_0001.wav"));
         }
+
+        [Fact]
+        public void DumpWithoutReportFileTellsWhenTheLogFolderCannotBeMade()
+        {
+            string publicFolder = System.Environment.GetEnvironmentVariable("PUBLIC");
+            System.Environment.SetEnvironmentVariable("PUBLIC", Path.GetTempFileName());
+            try
+            {
+                Assert.Throws<IOException>(() => new SingletonLogger.Logger.FileWriter().DumpMsg("<XmlDump/>"));
+            }
+            finally
+            {
+                System.Environment.SetEnvironmentVariable("PUBLIC", publicFolder);
+            }
+        }
     }
 }

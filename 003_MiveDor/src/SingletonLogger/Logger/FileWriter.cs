@@ -43,7 +43,10 @@ namespace SingletonLogger.Logger
         {
             if (m_writer == null)
             {
-                CreateReportFile(Path.Combine(MiveDor.Tools.BLShared.p_LogFolder, "dump_" + General.GetTimeStamp() + ".xml"));
+                if (!CreateReportFile(Path.Combine(MiveDor.Tools.BLShared.p_LogFolder, "dump_" + General.GetTimeStamp() + ".xml")))
+                {
+                    throw new IOException("The dump file could not be created in " + MiveDor.Tools.BLShared.p_LogFolder);
+                }
             }
             m_writer.Write(dump);
             m_writer.Flush();
