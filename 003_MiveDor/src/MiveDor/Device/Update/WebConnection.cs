@@ -43,7 +43,7 @@ namespace MiveDor.Device.Update
         private List<FTPFile> m_libImagesList = null;
         private List<FTPFile> m_programImagesList = null;
         private List<FTPFile> m_tarImagesList = null;
-        private string m_url = "http://updates.example/license/Service/DeviceUpdateRequest.php";
+        private string m_url = "https://updates.example/license/Service/DeviceUpdateRequest.php";
 
         private string m_remoteEnv = "";
         #endregion
@@ -69,6 +69,7 @@ namespace MiveDor.Device.Update
             m_pcbNr = pcbNr;
             m_pcbId = pcbId;
             m_eqNr = eqNr;
+            m_pcbIssue = pcbIssue;
             m_kernelVersion = kernelVersion;
             m_firmwareVersion = firmwareVersion;
             m_fpgaVersion = fpgaVersion;
@@ -138,13 +139,13 @@ namespace MiveDor.Device.Update
                 postData += String.Format("&softwareVersion={0}", System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString());
                 postData += String.Format("&serialNr={0}", m_serialNr);
                 postData += String.Format("&hardwareNr={0}", m_hardwareNr);
-                postData += String.Format("&pcbId={0}", m_pcbId);
-                postData += String.Format("&pcbNr={0}", m_pcbNr);
-                postData += String.Format("&eqNr={0}", m_eqNr);
-                postData += String.Format("&pcbIssue={0}", m_pcbIssue);
-                postData += String.Format("&kernelVersion={0}", m_kernelVersion);
-                postData += String.Format("&firmwareVersion={0}", m_firmwareVersion);
-                postData += String.Format("&fpgaVersion={0}", m_fpgaVersion);
+                postData += String.Format("&pcbId={0}", WebUtility.UrlEncode(m_pcbId));
+                postData += String.Format("&pcbNr={0}", WebUtility.UrlEncode(m_pcbNr));
+                postData += String.Format("&eqNr={0}", WebUtility.UrlEncode(m_eqNr));
+                postData += String.Format("&pcbIssue={0}", WebUtility.UrlEncode(m_pcbIssue));
+                postData += String.Format("&kernelVersion={0}", WebUtility.UrlEncode(m_kernelVersion));
+                postData += String.Format("&firmwareVersion={0}", WebUtility.UrlEncode(m_firmwareVersion));
+                postData += String.Format("&fpgaVersion={0}", WebUtility.UrlEncode(m_fpgaVersion));
                 if(m_remoteEnv == "TEST")
                 {
                 postData += String.Format("&remote_env={0}", m_remoteEnv);
@@ -157,29 +158,32 @@ namespace MiveDor.Device.Update
                 myRequest.ContentType = "application/x-www-form-urlencoded";
                 myRequest.ContentLength = data.Length;
 
-                Stream newStream = myRequest.GetRequestStream();
-                newStream.Write(data, 0, data.Length);
-                newStream.Close();
-                
-                HttpWebResponse myResponse = (HttpWebResponse)myRequest.GetResponse();
-                Stream streamResponse = myResponse.GetResponseStream();
-
-                StreamReader streamRead = new StreamReader(streamResponse);
-                Char[] readBuff = new Char[256];
-                int count = streamRead.Read(readBuff, 0, 256);
-                string strResult = "";
-                SingletonLogger.Logger.Log.Instance.LogMsg("WebConnection gathering data", SingletonLogger.Logger.Log.Level.Verbose);
-                while (count > 0)
+                using (Stream newStream = myRequest.GetRequestStream())
                 {
-                    strResult += new String(readBuff, 0, count);
-                    count = streamRead.Read(readBuff, 0, 256);
+                    newStream.Write(data, 0, data.Length);
+                    newStream.Close();
                 }
+                
+                using (HttpWebResponse myResponse = (HttpWebResponse)myRequest.GetResponse())
+                using (Stream streamResponse = myResponse.GetResponseStream())
+                using (StreamReader streamRead = new StreamReader(streamResponse))
+                {
+                    Char[] readBuff = new Char[256];
+                    int count = streamRead.Read(readBuff, 0, 256);
+                    string strResult = "";
+                    SingletonLogger.Logger.Log.Instance.LogMsg("WebConnection gathering data", SingletonLogger.Logger.Log.Level.Verbose);
+                    while (count > 0)
+                    {
+                        strResult += new String(readBuff, 0, count);
+                        count = streamRead.Read(readBuff, 0, 256);
+                    }
 
-                // Cleanup the streams and the response.
-                streamRead.Close();
-                streamResponse.Close();
-                myResponse.Close();
-                m_xml = strResult;
+                    // Cleanup the streams and the response.
+                    streamRead.Close();
+                    streamResponse.Close();
+                    myResponse.Close();
+                    m_xml = strResult;
+                }
                 SingletonLogger.Logger.Log.Instance.LogMsg("WebConnection response received, length: " + m_xml.Length, SingletonLogger.Logger.Log.Level.Verbose);
             }
             catch (Exception exp)
