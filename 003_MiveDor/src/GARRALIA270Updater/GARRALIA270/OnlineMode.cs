@@ -70,20 +70,22 @@ namespace GARRALIA270Updater.GARRALIA270
             }
 
             Status("Installing " + images.Count + " image(s) on the device " + ipAddress + "...");
-            TransferForm transfer = new TransferForm(ipAddress, true, null, null, null);
-            transfer.AddProcessScp(APP_NAME);
-            foreach (UpdateImage image in images)
+            using (TransferForm transfer = new TransferForm(ipAddress, true, null, null, null))
             {
-                Log.Instance.LogMsg("Installing " + image.imageDescription + " at " + image.fullTargetFilePath, Log.Level.Verbose);
-                transfer.AddUploadScpFile(Path.Combine(image.filePath, image.fileName), image.fullTargetFilePath);
-            }
-            transfer.AddCommandScp(APP_NAME, true, true);
-            transfer.ShowDialog();
-            transfer.ClearFiles();
-            if (!transfer.p_result)
-            {
-                Status("The device update failed.");
-                return false;
+                transfer.AddProcessScp(APP_NAME);
+                foreach (UpdateImage image in images)
+                {
+                    Log.Instance.LogMsg("Installing " + image.imageDescription + " at " + image.fullTargetFilePath, Log.Level.Verbose);
+                    transfer.AddUploadScpFile(Path.Combine(image.filePath, image.fileName), image.fullTargetFilePath);
+                }
+                transfer.AddCommandScp(APP_NAME, true, true);
+                transfer.ShowDialog();
+                transfer.ClearFiles();
+                if (!transfer.p_result)
+                {
+                    Status("The device update failed.");
+                    return false;
+                }
             }
             Status("The device was updated: " + string.Join(", ", images.ConvertAll(i => i.imageDescription)) + ". It restarts now.");
             return true;
@@ -97,13 +99,15 @@ namespace GARRALIA270Updater.GARRALIA270
         {
             string infoFile = Path.Combine(BLShared.UpdateFolder, "garralia270appInfo.xml");
             Status("Reading the device information...");
-            TransferForm transfer = new TransferForm(ipAddress, true, null, null, null);
-            transfer.AddDownloadScpFile(infoFile, DEVICE_INFO_PATH);
-            transfer.ShowDialog();
-            if (!transfer.p_result)
+            using (TransferForm transfer = new TransferForm(ipAddress, true, null, null, null))
             {
-                Status("The device " + ipAddress + " can't be reached.");
-                return null;
+                transfer.AddDownloadScpFile(infoFile, DEVICE_INFO_PATH);
+                transfer.ShowDialog();
+                if (!transfer.p_result)
+                {
+                    Status("The device " + ipAddress + " can't be reached.");
+                    return null;
+                }
             }
             GARRALIADeviceInfo deviceInfo = new GARRALIADeviceInfo();
             deviceInfo.LoadFromDeviceXml(infoFile);

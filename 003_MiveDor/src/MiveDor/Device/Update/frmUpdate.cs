@@ -514,40 +514,42 @@ namespace MiveDor.Device.Update
                 ipaddress = "192.168.200.1";
             }
             
-            TransferForm _ts1 = new TransferForm(ipaddress, true, null, null, null);
-            try
+            using (TransferForm _ts1 = new TransferForm(ipaddress, true, null, null, null))
             {
-                _ts1.AddProcessScp("garralia270app");
-                _ts1.ShowDialog();
-                _ts1.ClearFiles();
-                if (_ts1.p_result == false)
+                try
+                {
+                    _ts1.AddProcessScp("garralia270app");
+                    _ts1.ShowDialog();
+                    _ts1.ClearFiles();
+                    if (_ts1.p_result == false)
+                    {
+                        result = false;
+                        MessageBox.Show(hcMessages.GetString("String26", BLShared.CurrentUICulture).Replace("\\n", "\n"));
+                        return false; //to indicate that we could not transfer scp.
+                    }
+                }
+                catch (Exception ex)
                 {
                     result = false;
-                    MessageBox.Show(hcMessages.GetString("String26", BLShared.CurrentUICulture).Replace("\\n", "\n"));
-                    return false; //to indicate that we could not transfer scp.
+                    MessageBox.Show(ex.Message);
                 }
-            }
-            catch (Exception ex)
-            {
-                result = false;
-                MessageBox.Show(ex.Message);
-            }
-            try
-            {
-                _ts1.AddCommandScp("garralia270app", true, true); //true is for reboot.
-                _ts1.ShowDialog();
-                _ts1.ClearFiles();
-                if (_ts1.p_result == false)
+                try
+                {
+                    _ts1.AddCommandScp("garralia270app", true, true); //true is for reboot.
+                    _ts1.ShowDialog();
+                    _ts1.ClearFiles();
+                    if (_ts1.p_result == false)
+                    {
+                        result = false;
+                        MessageBox.Show(hcMessages.GetString("String44", BLShared.CurrentUICulture).Replace("\\n", "\n"));
+                        return false; //to indicate that we could not transfer scp.
+                    }
+                }
+                catch ( Exception ex )
                 {
                     result = false;
-                    MessageBox.Show(hcMessages.GetString("String44", BLShared.CurrentUICulture).Replace("\\n", "\n"));
-                    return false; //to indicate that we could not transfer scp.
+                    MessageBox.Show(ex.Message);
                 }
-            }
-            catch ( Exception ex )
-            {
-                result = false;
-                MessageBox.Show(ex.Message);
             }
             Log.Instance.LogMsg(String.Format("End Restart device: {0}", result), Log.Level.Verbose);
             return result;
@@ -560,16 +562,19 @@ namespace MiveDor.Device.Update
         /// <returns>Returns true if operation is success.</returns>
         private bool RestartDevice(string ipAddress)
         {
-            TransferForm _ts = new TransferForm(ipAddress, true, null, null, null);
-            _ts.AddSystemCommandScp("reboot", false);
-            _ts.ShowDialog();
-            if (_ts.p_result == false)
+            using (TransferForm _ts = new TransferForm(ipAddress, true, null, null, null))
             {
+                _ts.AddSystemCommandScp("reboot", false);
+                _ts.ShowDialog();
+                if (_ts.p_result == false)
+                {
+                    _ts.ClearFiles();
+                    return false; //to indicate that we could not transfer scp.
+                }
+                
                 _ts.ClearFiles();
-                return false; //to indicate that we could not transfer scp.
+                return true;
             }
-            
-            return true;
         }
 
         /// <summary>
@@ -579,18 +584,20 @@ namespace MiveDor.Device.Update
         /// <param name="ipAddress">Address of the device.</param>
         private bool StopProcess(string processName, string ipAddress)
         {
-            TransferForm _ts = new TransferForm(ipAddress, true, null, null, null);
-            _ts.AddProcessScp(processName);
-            _ts.ShowDialog();
-            if (_ts.p_result == false)
+            using (TransferForm _ts = new TransferForm(ipAddress, true, null, null, null))
             {
+                _ts.AddProcessScp(processName);
+                _ts.ShowDialog();
+                if (_ts.p_result == false)
+                {
+                    _ts.ClearFiles();
+                    return false; //to indicate that we could not transfer scp.
+                }
+                
+                Log.Instance.LogMsg("Stopped process.", Log.Level.Verbose);
                 _ts.ClearFiles();
-                return false; //to indicate that we could not transfer scp.
+                return true;
             }
-            
-            Log.Instance.LogMsg("Stopped process.", Log.Level.Verbose);
-            _ts.ClearFiles();
-           return true;
         }
 
         private void ToggleUSB(bool _enable)
