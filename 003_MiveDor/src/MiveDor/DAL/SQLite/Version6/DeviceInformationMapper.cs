@@ -46,13 +46,13 @@ namespace MiveDor.DAL.SQLite.Version6
                     deviceInfo.p_EquipmentSerial = ReadInt(reader, "dev_eqNr");
                     deviceInfo.p_PcbSerial = ReadInt(reader, "dev_pcbNr");
                     deviceInfo.p_PcbId = ReadInt(reader, "pcbId");
-                    if (SQLiteDALHelper.HasColumn(reader, "dev_calibDate") && reader["dev_calibDate"] != DBNull.Value)
+                    if (SQLiteDALHelper.HasColumn(reader, "dev_calibDate") && !reader.IsDBNull(reader.GetOrdinal("dev_calibDate")) && reader.GetString(reader.GetOrdinal("dev_calibDate")) != string.Empty)
                     {
-                        deviceInfo.p_CalibDate = Convert.ToDateTime(reader["dev_calibDate"].ToString());
+                        deviceInfo.p_CalibDate = Convert.ToDateTime(reader.GetString(reader.GetOrdinal("dev_calibDate")));
                     }
-                    if (SQLiteDALHelper.HasColumn(reader, "dev_creationDate") && reader["dev_creationDate"] != DBNull.Value)
+                    if (SQLiteDALHelper.HasColumn(reader, "dev_creationDate") && !reader.IsDBNull(reader.GetOrdinal("dev_creationDate")) && reader.GetString(reader.GetOrdinal("dev_creationDate")) != string.Empty)
                     {
-                        deviceInfo.p_CreationDate = Convert.ToDateTime(reader["dev_creationDate"].ToString());
+                        deviceInfo.p_CreationDate = Convert.ToDateTime(reader.GetString(reader.GetOrdinal("dev_creationDate")));
                     }
                     deviceInformationList.Add(deviceInfo);
                 }
