@@ -363,9 +363,9 @@ namespace MiveDor.DAL.SQLite
                 query = string.Format("insert into {0} ",
                     m_tableName);
 
-                query += "(node_id, mes_flag, mes_dry, mes_relativehumidity, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}','{4}',{5},'{6}','{7}','{8}');";
+                query += "(node_id, mes_flag, mes_dry, mes_relativehumidity, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate, mes_softid) values ({0},'{1}','{2}','{3}','{4}',{5},'{6}','{7}','{8}','{9}');";
 
-                query = string.Format(query,  rh.p_nodeId, rh.p_isManual, rh.p_dry, rh.p_relativehumidity, rh.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"), rh.p_sensorSerial, rh.p_instrumentSerial, rh.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), rh.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"));
+                query = string.Format(query,  rh.p_nodeId, rh.p_isManual, rh.p_dry, rh.p_relativehumidity, rh.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"), rh.p_sensorSerial, rh.p_instrumentSerial, rh.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), rh.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), EscapeSqlValue(rh.p_softId));
 
                 m_sqliteDAL.ExecuteNonQuery(query, true);
 

@@ -315,7 +315,7 @@ namespace MiveDor.DAL.SQLite
             {
 
                 query = string.Format("insert into {0} ", m_tableName);
-                query += "(node_id, mes_flag, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}',{4},{5},'{6}','{7}');";
+                query += "(node_id, mes_flag, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate, mes_softid) values ({0},'{1}','{2}','{3}',{4},{5},'{6}','{7}','{8}');";
                 query = string.Format(query, tempNode.p_nodeId,
                                                                 tempNode.p_isManual,
                                                                 tempNode.p_rms,
@@ -323,7 +323,8 @@ namespace MiveDor.DAL.SQLite
                                                                 tempNode.p_sensorSerial,
                                                                 tempNode.p_instrumentSerial,
                                                                 tempNode.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"),
-                                                                tempNode.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss")
+                                                                tempNode.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"),
+                                                                tempNode.p_softId == null ? null : tempNode.p_softId.Replace("'", "''")
                                                                                                             );
 
                 m_sqliteDAL.ExecuteNonQuery(query, true);
