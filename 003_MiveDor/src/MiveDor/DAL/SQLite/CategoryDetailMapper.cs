@@ -330,13 +330,18 @@ namespace MiveDor.DAL.SQLite
             string sqlCommand = null;
             try
             {
-                sqlCommand = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id) VALUES ",
+                sqlCommand = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id, emissivity, filter, mixer, recordtime, samplerate) VALUES ",
                                             m_tableName);  
-                sqlCommand += string.Format("( {0}, {1}, {2}, '{3}');",
+                sqlCommand += string.Format("( {0}, {1}, {2}, '{3}', {4}, {5}, {6}, {7}, {8});",
                                             category.p_nodeId,
-                                            0,
-                                            0,
-                                            category.p_softId == null ? null : category.p_softId.Replace("'", "''"));
+                                            category.p_interval ?? 0,
+                                            category.p_intervalType ?? 0,
+                                            category.p_softId == null ? null : category.p_softId.Replace("'", "''"),
+                                            category.p_emissivity == null ? "null" : category.p_emissivity.Value.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                                            (object)category.p_filter ?? "null",
+                                            (object)category.p_mixer ?? "null",
+                                            (object)category.p_recordtime ?? "null",
+                                            (object)category.p_samplerate ?? "null");
 
                 m_sqliteDAL.ExecuteNonQuery(sqlCommand, true);
                 SingletonLogger.Logger.Log.Instance.LogMsg("SQLiteCategoryDetailMapper - catDetail inserted to DB " + category.ToString(), SingletonLogger.Logger.Log.Level.Verbose);
