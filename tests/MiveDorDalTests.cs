@@ -60,6 +60,7 @@ namespace GARRALIA.Tests
                     continue;
                 }
                 meas.GetType().GetProperty("p_nodeId").SetValue(meas, node.p_id);
+                meas.GetType().GetProperty("p_softId").SetValue(meas, node.p_softId);
                 facade.Set(meas);
             }
             facade.CloseDatabase();
@@ -190,6 +191,28 @@ namespace GARRALIA.Tests
             }
         }
 
+        [Fact]
+        public void StoredMeasurementsAndCategoryDetailsKeepTheirSoftIdAndSettings()
+        {
+            MakeDeviceDb(Layer.SQLite, 9,
+                "0x0301", new USExtendedMeas { p_rms = 31f, p_peak = 41f, p_sensitivity = 2, p_filter = 1, p_resonant = 1, p_mixer = 1, p_avgrpm = 1500, p_realpeak = 45f, p_recordtime = 10, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 },
+                "0x0801", new RpmMeas { p_rms = 1480f, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 },
+                "0x0A01", new MFLMeas { p_rms = 12f, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 },
+                "0x0B01", new HumidityMeas { p_dry = 20f, p_relativehumidity = 50f, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 },
+                "0x0E01", new CategoryDetail { p_interval = 2, p_intervalType = 1, p_emissivity = 0.95f, p_filter = 1, p_mixer = 2, p_recordtime = 10, p_samplerate = 1000 });
+            PersistenceFacade facade = PersistenceFacade.GetInstance;
+            facade.LazynessLevel = 0;
+
+            Assert.Equal("0x0301", ((USExtendedMeas)Assert.Single(facade.Get(new USExtendedMeas { p_softId = "0x0301" }, USExtendedMeas.className))).p_softId);
+            Assert.Equal("0x0801", ((RpmMeas)Assert.Single(facade.Get(new RpmMeas { p_softId = "0x0801" }, RpmMeas.className))).p_softId);
+            Assert.Equal("0x0A01", ((MFLMeas)Assert.Single(facade.Get(new MFLMeas { p_softId = "0x0A01" }, MFLMeas.className))).p_softId);
+            Assert.Equal("0x0B01", ((HumidityMeas)Assert.Single(facade.Get(new HumidityMeas { p_softId = "0x0B01" }, HumidityMeas.className))).p_softId);
+            CategoryDetail detail = (CategoryDetail)Assert.Single(facade.Get(new CategoryDetail { p_softId = "0x0E01", p_interval = 2 }, CategoryDetail.className));
+            Assert.Equal(new object[] { 2, 1, 0.95f, 1, 2, 10, 1000 },
+                new object[] { detail.p_interval, detail.p_intervalType, detail.p_emissivity, detail.p_filter, detail.p_mixer, detail.p_recordtime, detail.p_samplerate });
+            facade.CloseDatabase();
+        }
+
         private static string Cells(ExcelWorksheet sheet)
         {
             string text = "|";
@@ -201,13 +224,13 @@ namespace GARRALIA.Tests
         }
 
         [Theory]
-        [InlineData(900, 1100, 6)]
-        [InlineData(1000, 900, 7)]
-        [InlineData(1000, 1100, 9)]
-        public void CleanDatabaseFollowsDeviceKernelAndFirmware(int kernel, int firmware, int version)
+        [InlineData(900, 1100, 6, "'2024-01-01 00:00:00'")]
+        [InlineData(1000, 900, 7, "''")]
+        [InlineData(1000, 1100, 9, "null")]
+        public void CleanDatabaseFollowsDeviceKernelAndFirmware(int kernel, int firmware, int version, string dates)
         {
             MakeDeviceDb(Layer.SQLite, 9);
-            new RawDAL(m_db).ExecuteNonQueryQueue(string.Format("insert into tbl_device_information (dev_firmware, dev_fpga, dev_kernel, dev_eqNr, dev_pcbNr, pcbId) values ({0}, 1, {1}, 22, 33, 1);", firmware, kernel));
+            new RawDAL(m_db).ExecuteNonQueryQueue(string.Format("insert into tbl_device_information (dev_firmware, dev_fpga, dev_kernel, dev_eqNr, dev_pcbNr, pcbId, dev_calibDate, dev_creationDate) values ({0}, 1, {1}, 22, 33, 1, {2}, {2});", firmware, kernel, dates));
             File.Delete(m_cleanDb);
 
             Database.CreateCleanDatabase(false);
