@@ -140,9 +140,9 @@ namespace MiveDor.DAL
             }
             else
             {
-                // return empty list
+                // unknown class: nothing found
                 Log.Instance.LogMsg(string.Format("Unhandled class type ({0}) in DAL.", className), Log.Level.Error);
-                return new List<object>();
+                return null;
             }
 
         }

@@ -183,6 +183,7 @@ namespace MiveDor.DAL.SQLite
 
             if (acceleroBasicMeas == null)
             {
+                PersistenceFacade.GetInstance.CallDepth--;
                 throw new Exception("Passed entity object is not of AcceleroBasicMeas type");
             }
 

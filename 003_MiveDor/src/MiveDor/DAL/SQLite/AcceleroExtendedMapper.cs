@@ -173,6 +173,7 @@ namespace MiveDor.DAL.SQLite
             Persistency.Model.AcceleroExtendedMeas meas = entity as Persistency.Model.AcceleroExtendedMeas;
             if (meas == null)
             {
+                pLayerInstance.CallDepth--;
                 throw new System.Exception("Passed entity object is not of AcceleroExtendedMeas type");
             }
 

@@ -168,6 +168,7 @@ namespace MiveDor.DAL.SQLite
             Persistency.Model.CategoryDetail catDetail = entity as Persistency.Model.CategoryDetail;
             if (catDetail == null)
             {
+                pLayerInstance.CallDepth--;
                 throw new System.Exception("Passed entity object is not of CategoryDetail type");
             }
 

@@ -42,8 +42,8 @@ namespace MiveDor.DAL.SQLite
             string query = null;
             try
             {
-                string message = narrative.m_message == null ? null : narrative.m_message.Replace("'", "''");
-                query = string.Format("INSERT INTO {0} ( nar_message) values ('{1}');", m_tableName, message);
+                string message = narrative.m_message == null ? "null" : "'" + narrative.m_message.Replace("'", "''") + "'";
+                query = string.Format("INSERT INTO {0} ( nar_message) values ({1});", m_tableName, message);
                 m_sqliteDAL.ExecuteNonQuery(query, true);
 
                 Log.Instance.LogMsg("EventNarrativeMapper - Inserted to DB: "+narrative.ToString(), Log.Level.Verbose);

@@ -176,6 +176,7 @@ namespace MiveDor.DAL.SQLite
 
             if (rh == null)
             {
+                PersistenceFacade.GetInstance.CallDepth--;
                 throw new Exception("Passed entity object is not of HumidityMeas type");
             }
 

@@ -151,6 +151,7 @@ namespace MiveDor.DAL.SQLite
 
             if (tempMeas == null)
             {
+                PersistenceFacade.GetInstance.CallDepth--;
                 throw new Exception("Passed entity object is not of MFLMeas type");
             }
 

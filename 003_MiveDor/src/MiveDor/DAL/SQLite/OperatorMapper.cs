@@ -39,8 +39,8 @@ namespace MiveDor.DAL.SQLite
             string query = null;
             try
             {
-                string name = op.m_name == null ? null : op.m_name.Replace("'", "''");
-                query = string.Format("INSERT INTO {0}(op_name) values ('{1}');", m_tableName, name);
+                string name = op.m_name == null ? "null" : "'" + op.m_name.Replace("'", "''") + "'";
+                query = string.Format("INSERT INTO {0}(op_name) values ({1});", m_tableName, name);
                 m_sqliteDAL.ExecuteNonQuery(query, true);
 
                 Log.Instance.LogMsg("OperatorMapper - Inserted to DB: " + op.ToString(), Log.Level.Verbose);

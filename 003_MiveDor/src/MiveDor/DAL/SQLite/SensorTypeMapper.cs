@@ -112,6 +112,7 @@ namespace MiveDor.DAL.SQLite
 
             if (sg == null)
             {
+                PersistenceFacade.GetInstance.CallDepth--;
                 throw new Exception("Passed entity object is not of SensorGroup type");
             }
 
