@@ -190,6 +190,31 @@ namespace GARRALIA.Tests
             }
         }
 
+        [Fact]
+        public void ExcelMultiTabReportTakesRoutesOfTheSameOrAnyName()
+        {
+            MakeDeviceDb(Layer.SQLite, 9, "0x0901", Temperature());
+            XmlDocument doc = Import();
+            XmlNode route = doc.SelectSingleNode("XmlDump/TreeNode[name='Route 1']");
+            string[] names = { "ROUTE 1", "Hall [A/B]: pumps? * \\ north, and the rest of a long name" };
+            foreach (string name in names)
+            {
+                XmlNode copy = route.CloneNode(true);
+                copy.SelectSingleNode("name").InnerText = name;
+                route.ParentNode.AppendChild(copy);
+            }
+            string multi = Path.Combine(Path.GetTempPath(), "routes.xlsx");
+
+            Excel.MultiTab(multi, doc);
+
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(multi)))
+            {
+                Assert.Equal(3, package.Workbook.Worksheets.Count);
+                Assert.All(package.Workbook.Worksheets, sheet => Assert.Contains("|21.5|", Cells(sheet)));
+                Assert.Contains("|" + names[1] + "|", Cells(package.Workbook.Worksheets[3]));
+            }
+        }
+
         private static string Cells(ExcelWorksheet sheet)
         {
             string text = "|";

@@ -274,8 +274,11 @@ namespace MiveDor.Reports
                     sheet = sheet + 1;
                     i = 0;
                     sheetName = nodeTag.SelectSingleNode("name").InnerText;
-                    excel.Workbook.Worksheets.Add(sheetName);
-                    workSheet = excel.Workbook.Worksheets[sheetName];
+                    //Sheet names: at most 31 characters, none of : \ / ? * [ ], unique in any case (a name taken gets the route's number)
+                    string tabName = System.Text.RegularExpressions.Regex.Replace(sheetName, @"[:\\/?*\[\]]", " ");
+                    tabName = tabName.Substring(0, Math.Min(tabName.Length, 31));
+                    if (excel.Workbook.Worksheets[tabName] != null) tabName = tabName.Substring(0, Math.Min(tabName.Length, 24)) + " (" + (excel.Workbook.Worksheets.Count + 1) + ")";
+                    workSheet = excel.Workbook.Worksheets.Add(tabName);
 
                     //Variables of new sheet != previous sheet
                     row = startRow;
