@@ -137,6 +137,13 @@ namespace GARRALIA.Tests
         }
 
         [Fact]
+        public void DeviceDatabaseOfANewerVersionIsRefused()
+        {
+            MakeDeviceDb(Layer.SQLite, 10, "0x0901", Temperature());
+            Assert.Equal("Incompatible database.", Assert.Throws<NotSupportedException>(() => Import()).Message);
+        }
+
+        [Fact]
         public void DatabaseWithoutMeasurementsContainsNone()
         {
             MakeDeviceDb(Layer.SQLite, 9);

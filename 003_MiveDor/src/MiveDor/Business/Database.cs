@@ -259,10 +259,14 @@ namespace MiveDor.Business
                     {
                         if (information.SQLiteVersion > 9)
                         {
-                            throw new Exception("Incompatible database.");
+                            throw new NotSupportedException("Incompatible database.");
                         }
                         nullable = 9;
                     }
+                }
+                catch (NotSupportedException)
+                {
+                    throw;
                 }
                 catch (Exception)
                 {
