@@ -26,11 +26,14 @@ namespace GARRALIA.Tests
 
         static readonly string Ip = System.Environment.GetEnvironmentVariable("STANDIN_IP") ?? "127.0.0.1";
         static readonly string DeviceHome = Path.Combine(Path.GetTempPath(), "garralia-device-" + Ip, "home");
+        static readonly string Chosen = Path.Combine(Path.GetTempPath(), "GARRALIA270MiveDor-export.db");
+        static readonly string Db = Path.Combine(BLShared.DataDumpFolder, "static.db");
 
         /// <summary>
-        /// Clicks a button of the window; the modal dialogs it opens (message boxes, file dialogs) are cancelled and their texts returned
+        /// Clicks a button of the window; the modal dialogs it opens (message boxes, file dialogs) are cancelled and their texts returned,
+        /// but a file dialog is answered with the file name saveAs when one is given
         /// </summary>
-        static List<string> Click(Form form, string button)
+        static List<string> Click(Form form, string button, string saveAs = null)
         {
             List<string> dialogs = new List<string>();
             System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -40,6 +43,13 @@ namespace GARRALIA.Tests
                 {
                     FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
                     dialogs.Add(text != null ? (string)text.GetValue(dialog) : dialog.Text);
+                    Button save = dialog.Controls.OfType<Button>().FirstOrDefault(b => b.Text == "Save");
+                    if (saveAs != null && save != null)
+                    {
+                        dialog.Controls.OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown).Text = saveAs;
+                        save.PerformClick();
+                        continue;
+                    }
                     dialog.Close();
                 }
             };
@@ -119,7 +129,8 @@ namespace GARRALIA.Tests
                 form.Show();
                 form.Controls["txt_nodes"].Text = "twenty";
                 Assert.Contains("format", Assert.Single(Click(form, "btn_Generate")));
-                Assert.Equal("Factory", Assert.Single(Shown(form)).Text);
+                Assert.Empty(Shown(form));
+                Assert.False(form.Controls["btn_Export"].Enabled);
             }
         }
 
@@ -128,7 +139,10 @@ namespace GARRALIA.Tests
         {
             using (GARRALIA270MiveDor form = Generated("20", 3, 2))
             {
+                File.Delete(Db);
                 Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export"));
+                Assert.False(File.Exists(Db));
+                Assert.Equal(new[] { "Save As" }, Click(form, "btn_Export", Chosen));
                 Assert.Equal(1 + 20 + 2, Count("tbl_mast_nodes"));
                 Assert.Equal(2, Count("tbl_mast_nodes WHERE node_key = 2"));
                 Assert.Equal(2 * 3, Count("tbl_tran_measur_ultrabasic"));
@@ -147,11 +161,16 @@ namespace GARRALIA.Tests
         {
             using (GARRALIA270MiveDor form = Generated("20", 2, 5))
             {
-                Click(form, "btn_Export");
+                Click(form, "btn_Export", Chosen);
                 Assert.Empty(Click(form, "btn_Import"));
                 string dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
                 Assert.Contains("<name>US Basic ", File.ReadAllText(dump));
                 Assert.Contains("<USBasicMeasurement>", File.ReadAllText(dump));
+
+                Assert.Empty(Click(form, "btn_Download"));
+                Assert.Empty(Click(form, "btn_Import"));
+                dump = Directory.GetFiles(BLShared.p_LogFolder, "dump_*.xml").OrderBy(File.GetLastWriteTime).Last();
+                Assert.Contains("<name>Pump A</name>", File.ReadAllText(dump));
             }
         }
 
@@ -160,20 +179,33 @@ namespace GARRALIA.Tests
         {
             File.WriteAllText("predmain.db", "predmain " + Guid.NewGuid());
             using (GARRALIA270MiveDor form = Generated("1", 1, 0))
-            using (FileSystemWatcher watcher = new FileSystemWatcher(BLShared.DataDumpFolder, "static.db") { EnableRaisingEvents = true })
             {
                 Assert.Empty(Click(form, "btn_Upload"));
                 Assert.Equal(File.ReadAllText("predmain.db"), File.ReadAllText(Path.Combine(DeviceHome, "predmain.db")));
-                File.Delete(Path.Combine(BLShared.DataDumpFolder, "static.db"));
-                bool fetched = false;
-                watcher.Created += (s, e) => fetched = true;
+                File.Delete(Db);
                 Assert.Empty(Click(form, "btn_Download"));
-                Thread.Sleep(300);
-                Assert.True(fetched);
+                Assert.Equal(File.ReadAllBytes(Path.Combine(DeviceHome, "static.db")), File.ReadAllBytes(Db));
             }
         }
 
         // ---- rules ----
+
+        [Fact]
+        public void GeneratedNodeKeepsItsIdWhenItsParentIsFoundAfterAFullNode()
+        {
+            System.Collections.ArrayList list = new System.Collections.ArrayList { new Node(1, "root", 0, 0) };
+            for (int id = 2; id <= 6; id++)
+            {
+                list.Add(new Node(id, "Full" + id, 1, 1) { m_level = 2 });
+            }
+            for (int n = 0; n < 20; n++)
+            {
+                Node node = new Node();
+                node.Generate(list, 1, 2);
+                Assert.Equal(node.m_parentId == 1 ? 7 : -1, node.m_id);
+                Thread.Sleep(20);   // the next node's random picks are seeded anew
+            }
+        }
 
         [Fact]
         public void GenerateKeepsToTheLevelsAndLeavesOutUnwantedUSBasicNodes()

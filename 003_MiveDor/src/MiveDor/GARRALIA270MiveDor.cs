@@ -39,6 +39,7 @@ namespace MiveDor
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message);
+                return;
             }
 
 
@@ -174,6 +175,10 @@ namespace MiveDor
                     File.Delete(sfd.FileName);
                 }
 
+            }
+            else
+            {
+                ierror = 1;
             }
 
 
@@ -322,11 +327,17 @@ namespace MiveDor
             {
                 MessageBox.Show(ex.Message);
             }
+
+            finally
+            {
+                PersistenceFacade.GetInstance.CloseDatabase();
+            }
         }
 
         private void btn_Download_Click(object sender, EventArgs e)
         {
             string dest_path = Path.Combine(Tools.BLShared.DataDumpFolder, "static.db");
+            bool downloaded = false;
 
             try
             {
@@ -334,6 +345,7 @@ namespace MiveDor
                 WeldeTor.Synchronisation.TransferForm transferForm = new WeldeTor.Synchronisation.TransferForm(this.txt_IPAddress.Text, false, null, null, null);
                 transferForm.AddDownloadScpFile(dest_path, "/home/static.db");
                 transferForm.ShowDialog();
+                downloaded = transferForm.p_result;
                 transferForm.ClearFiles();
             }
             catch (Exception ex)
@@ -342,7 +354,7 @@ namespace MiveDor
             }
             finally
             {
-                if (File.Exists(dest_path))
+                if (downloaded == false && File.Exists(dest_path))
                 {
                     File.Delete(dest_path);
                 }

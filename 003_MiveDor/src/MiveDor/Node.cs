@@ -99,8 +99,6 @@ namespace MiveDor
 
                         node_selected = null;
 
-                        this.m_id = -1;
-
                      }
 
 
@@ -108,6 +106,10 @@ namespace MiveDor
                     {
                         this.m_parentId = node_selected.m_id;
                         this.m_level = node_selected.m_level + 1;
+                    }
+                    else
+                    {
+                        this.m_id = -1;
                     }
 
                 }

@@ -36,7 +36,7 @@ namespace MiveDor
                 if (node.m_id == -1)
                 {
 
-                    if (i > 0) i -= 1;
+                    i -= 1;
 
                 }
 
