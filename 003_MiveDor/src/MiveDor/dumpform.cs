@@ -470,6 +470,7 @@ namespace MiveDor
             {
                 transferForm.AddDownloadScpFile(Path.Combine(BLShared.DataDumpFolder, "device.xml"), "/var/lock/garralia270appInfo.xml");
                 transferForm.ShowDialog();
+                transferForm.Dispose();
 
                 if (transferForm.p_result == false)
                 {
@@ -560,6 +561,7 @@ namespace MiveDor
             transferForm.Text = hcMessages.GetString("String9", BLShared.CurrentUICulture).Replace("\\n", "\n");
             transferForm.AddSystemCommandScp("rm -rf /home/*.wav", false);
             transferForm.ShowDialog();
+            transferForm.Dispose();
             transferForm.ClearFiles();
             if (transferForm.p_result == false)
             {
@@ -607,6 +609,7 @@ namespace MiveDor
             {
                 // Restart the app on device
                 transferForm.StartGARRALIA270app();
+                transferForm.Dispose();
             }
 
             Log.Instance.LogMsg(String.Format("End Upload Database"), Log.Level.Verbose);
@@ -1066,24 +1069,25 @@ namespace MiveDor
                             waveFileTimestamp = waveFileTimestamp.Replace("T", "_");
                             string waveFilename = Path.Combine(folderName, "Recording - " + waveFileTimestamp + ".wav");
 
-                            TransferForm transferForm = new TransferForm(IPAddress, false, null, null, null);
-
-                            if (transferForm.FileExistsOnLinux(wf.p_waveName) == true)
+                            using (TransferForm transferForm = new TransferForm(IPAddress, false, null, null, null))
                             {
-                                transferForm.AddDownloadScpFile(waveFilename, wf.p_waveName);
-                                transferForm.ShowDialog();
-                                transferForm.ClearFiles();
-
-                                if (transferForm.p_result == false)
+                                if (transferForm.FileExistsOnLinux(wf.p_waveName) == true)
                                 {
-                                    throw new Exception(hcMessages.GetString("String7", BLShared.CurrentUICulture).Replace("\\n", "\n"));
-                                }
+                                    transferForm.AddDownloadScpFile(waveFilename, wf.p_waveName);
+                                    transferForm.ShowDialog();
+                                    transferForm.ClearFiles();
 
-                                Log.Instance.LogMsg("Wave file downloaded sucessfully from GARRALIA270. Info - " + wf.ToString(), Log.Level.Verbose);
-                            }
-                            else
-                            {
-                                Log.Instance.LogMsg("Wave file not downloaded from GARRALIA270 because it does not exist. Info - " + wf.ToString(), Log.Level.Verbose);
+                                    if (transferForm.p_result == false)
+                                    {
+                                        throw new Exception(hcMessages.GetString("String7", BLShared.CurrentUICulture).Replace("\\n", "\n"));
+                                    }
+
+                                    Log.Instance.LogMsg("Wave file downloaded sucessfully from GARRALIA270. Info - " + wf.ToString(), Log.Level.Verbose);
+                                }
+                                else
+                                {
+                                    Log.Instance.LogMsg("Wave file not downloaded from GARRALIA270 because it does not exist. Info - " + wf.ToString(), Log.Level.Verbose);
+                                }
                             }
                         }
                     }
@@ -1168,6 +1172,10 @@ namespace MiveDor
                 {
                     outStream.Close();
                     outStream = null;
+                }
+                if (reportStream != null)
+                {
+                    reportStream.Close();
                 }
             }
         }
