@@ -138,6 +138,13 @@ namespace GARRALIA.Tests
         }
 
         [Fact]
+        public void DeviceDatabaseOfANewerVersionIsRefused()
+        {
+            MakeDeviceDb(Layer.SQLite, 10, "0x0901", Temperature());
+            Assert.Equal("Incompatible database.", Assert.Throws<NotSupportedException>(() => Import()).Message);
+        }
+
+        [Fact]
         public void DatabaseWithoutMeasurementsContainsNone()
         {
             MakeDeviceDb(Layer.SQLite, 9);
@@ -269,6 +276,31 @@ namespace GARRALIA.Tests
             Assert.Equal(new object[] { 2, 1, 0.95f, 1, 2, 10, 1000 },
                 new object[] { detail.p_interval, detail.p_intervalType, detail.p_emissivity, detail.p_filter, detail.p_mixer, detail.p_recordtime, detail.p_samplerate });
             facade.CloseDatabase();
+        }
+
+        [Fact]
+        public void ExcelMultiTabReportTakesRoutesOfTheSameOrAnyName()
+        {
+            MakeDeviceDb(Layer.SQLite, 9, "0x0901", Temperature());
+            XmlDocument doc = Import();
+            XmlNode route = doc.SelectSingleNode("XmlDump/TreeNode[name='Route 1']");
+            string[] names = { "ROUTE 1", "Hall [A/B]: pumps? * \\ north, and the rest of a long name" };
+            foreach (string name in names)
+            {
+                XmlNode copy = route.CloneNode(true);
+                copy.SelectSingleNode("name").InnerText = name;
+                route.ParentNode.AppendChild(copy);
+            }
+            string multi = Path.Combine(Path.GetTempPath(), "routes.xlsx");
+
+            Excel.MultiTab(multi, doc);
+
+            using (ExcelPackage package = new ExcelPackage(new FileInfo(multi)))
+            {
+                Assert.Equal(3, package.Workbook.Worksheets.Count);
+                Assert.All(package.Workbook.Worksheets, sheet => Assert.Contains("|21.5|", Cells(sheet)));
+                Assert.Contains("|" + names[1] + "|", Cells(package.Workbook.Worksheets[3]));
+            }
         }
 
         private static string Cells(ExcelWorksheet sheet)
