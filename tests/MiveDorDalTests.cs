@@ -200,6 +200,61 @@ namespace GARRALIA.Tests
             return text;
         }
 
+        [Fact]
+        public void SavedRowsKeepTheirFieldsAndAreFoundBySoftId()
+        {
+            MakeDeviceDb(Layer.SQLite, 9,
+                "0x0901", new TemperatureMeas { p_softId = "0x0901", p_emissivity = 0.5f, p_rms = 21.5f, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 },
+                "0x0201", new USBasicMeas { p_softId = "0x0201", p_realpeak = 45f, p_recordtime = 10, p_samplerate = 64000, p_rms = 30f, p_peak = 40f, p_sensitivity = 2, p_filter = 1, p_resonant = 1, p_mixer = 1, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 });
+            PersistenceFacade facade = PersistenceFacade.GetInstance;
+            facade.LazynessLevel = 0;
+            facade.Set(new DeviceInformation { p_FirmwareVersion = 1100, p_FpgaVersion = 1, p_KernelVersion = 1000, p_EquipmentSerial = 22, p_PcbSerial = 33, p_PcbId = 1 });
+
+            TemperatureMeas temperature = (TemperatureMeas)Assert.Single(facade.Get(new TemperatureMeas { p_softId = "0x0901" }, TemperatureMeas.className));
+            USBasicMeas usBasic = (USBasicMeas)Assert.Single(facade.Get(new USBasicMeas { p_softId = "0x0201" }, USBasicMeas.className));
+            DeviceInformation device = (DeviceInformation)Assert.Single(facade.Get(DeviceInformation.className));
+            facade.CloseDatabase();
+
+            Assert.Equal(0.5f, temperature.p_emissivity);
+            Assert.Equal(new object[] { 45f, 10, 64000 }, new object[] { usBasic.p_realpeak, usBasic.p_recordtime, usBasic.p_samplerate });
+            Assert.Equal(new int?[] { 1100, 1000, 22, 33 }, new[] { device.p_FirmwareVersion, device.p_KernelVersion, device.p_EquipmentSerial, device.p_PcbSerial });
+        }
+
+        [Fact]
+        public void SavedVersion6RowsKeepTheirSoftIdAndInterval()
+        {
+            USBasicMeas usBasic = UsBasic();
+            usBasic.p_softId = "0x0201";
+            MakeDeviceDb(Layer.SQLiteVersion6, 6, "0x0201", usBasic,
+                "0x0301", new USExtendedMeas { p_softId = "0x0301", p_rms = 31f, p_peak = 41f, p_sensitivity = 2, p_filter = 1, p_resonant = 1, p_mixer = 1, p_avgrpm = 1500, p_timestamp = m_time, p_sensorSerial = 11, p_instrumentSerial = 22 });
+            PersistenceFacade facade = PersistenceFacade.GetInstance;
+            facade.LazynessLevel = 0;
+            facade.Set(new CategoryDetail { p_nodeId = 9, p_softId = "0x0901", p_interval = 5, p_intervalType = 2 });
+
+            Assert.Single(facade.Get(new USBasicMeas { p_softId = "0x0201" }, USBasicMeas.className));
+            Assert.Single(facade.Get(new USExtendedMeas { p_softId = "0x0301" }, USExtendedMeas.className));
+            Assert.Equal(9, ((CategoryDetail)Assert.Single(facade.Get(new CategoryDetail { p_interval = 5, p_intervalType = 2 }, CategoryDetail.className))).p_nodeId);
+            facade.CloseDatabase();
+        }
+
+        [Fact]
+        public void NodesAreReadWithTheirMeasurementsByEveryGet()
+        {
+            MakeDeviceDb(Layer.SQLite, 9, "0x0901", Temperature());
+            new RawDAL(m_db).ExecuteNonQueryQueue("insert into tbl_mast_nodes (node_name, node_parentid, node_key, node_order) values ('No detail', 1, 2, 9);");
+            PersistenceFacade facade = PersistenceFacade.GetInstance;
+            facade.LazynessLevel = 2;
+
+            System.Collections.Generic.List<object> measNodes = facade.Get(SQLiteMeasNode.className);
+            SQLiteTreeNode route = (SQLiteTreeNode)Assert.Single(facade.Get(new SQLiteTreeNode { p_parentId = 0 }, SQLiteTreeNode.className));
+            facade.LazynessLevel = 0;
+            facade.CloseDatabase();
+
+            Assert.Equal(2, measNodes.Count);
+            Assert.Equal(21.5f, Assert.Single(((SQLiteMeasNode)measNodes[0]).p_TempList).p_rms);
+            Assert.Equal(2, route.p_measNodes.Count);
+        }
+
         [Theory]
         [InlineData(900, 1100, 6)]
         [InlineData(1000, 900, 7)]

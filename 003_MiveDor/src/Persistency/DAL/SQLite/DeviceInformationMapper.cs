@@ -298,27 +298,30 @@ namespace MiveDor.DAL.SQLite
         }
 
         /// <summary>
-        /// Writes a PcInformation record into the device information table. 
+        /// Writes a DeviceInformation record into the device information table. 
         /// </summary>
-        /// <param name="obj">Instance of PcInformation; other objects are ignored</param> 
+        /// <param name="obj">Instance of DeviceInformation; other objects are ignored</param> 
         public override void Set(object obj)
         {
             // define statement
             string statement = null;
 
-            if (obj is PcInformation)
+            if (obj is DeviceInformation)
             {
                 try
                 {
                     // build statement
-                    statement = String.Format("INSERT INTO {0} (pc_software_major,pc_software_minor,pc_sqlite_version,spare,serial_number,dev_date) " +
-                                     "values({1},{2},{3},{4},{5},'{6}');", this.m_tableName, 
-                                                                           ((PcInformation)obj).MajorVersion,
-                                                                           ((PcInformation)obj).MinorVersion,
-                                                                           ((PcInformation)obj).SQLiteVersion, 
-                                                                           ((PcInformation)obj).Spare, 
-                                                                           ((PcInformation)obj).SerialNumber, 
-                                                                           ((PcInformation)obj).UploadDate.ToString("yyyy-MM-dd HH:mm:ss"));
+                    statement = String.Format("INSERT INTO {0} (dev_firmware,dev_fpga,dev_kernel,dev_eqNr,dev_pcbNr,pcbId,dev_calibDate,dev_calibTillDate,dev_creationDate) " +
+                                     "values('{1}','{2}','{3}','{4}','{5}','{6}','{7}','{8}','{9}');", this.m_tableName, 
+                                                                           ((DeviceInformation)obj).p_FirmwareVersion,
+                                                                           ((DeviceInformation)obj).p_FpgaVersion,
+                                                                           ((DeviceInformation)obj).p_KernelVersion, 
+                                                                           ((DeviceInformation)obj).p_EquipmentSerial, 
+                                                                           ((DeviceInformation)obj).p_PcbSerial, 
+                                                                           ((DeviceInformation)obj).p_PcbId, 
+                                                                           ((DeviceInformation)obj).p_CalibDate.ToString("yyyy-MM-dd HH:mm:ss"), 
+                                                                           ((DeviceInformation)obj).p_CalibTillDate.ToString("yyyy-MM-dd HH:mm:ss"), 
+                                                                           ((DeviceInformation)obj).p_CreationDate.ToString("yyyy-MM-dd HH:mm:ss"));
                     m_sqliteDAL.ExecuteNonQuery(statement, true);
                 }
                 catch (Exception ex)

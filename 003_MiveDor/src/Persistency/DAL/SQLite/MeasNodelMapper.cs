@@ -87,7 +87,7 @@ namespace MiveDor.DAL.SQLite
                     {
                         // Get details of the category
                         List<object> detailList = PersistenceFacade.GetInstance.Get(new CategoryDetail { p_nodeId = measNode.p_id }, CategoryDetail.className);
-                        CategoryDetail categoryDetail = (CategoryDetail)detailList[0];
+                        CategoryDetail categoryDetail = detailList.Count() > 0 ? (CategoryDetail)detailList[0] : new CategoryDetail();
                         measNode.p_softId = categoryDetail.p_softId;
 
                         // Get relevant measurement data, depending on node type
@@ -111,7 +111,7 @@ namespace MiveDor.DAL.SQLite
                             case "0x0210": // THK
                             case "0x0211": // THK
                                 USBasicMeas usBasic = new USBasicMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(usBasic, USBasicMeas.className);			
+                                measNode.p_usBasicList.AddRange(PersistenceFacade.GetInstance.Get(usBasic, USBasicMeas.className).OfType<USBasicMeas>());
                                 break;
 
                             // A US Config measurement
@@ -145,14 +145,14 @@ namespace MiveDor.DAL.SQLite
                             case "0x0311": // TOFD
                             case "0x0411": // TOFD
                                 USExtendedMeas usExtended = new USExtendedMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(usExtended, USExtendedMeas.className);			
+                                measNode.p_usExtendedList.AddRange(PersistenceFacade.GetInstance.Get(usExtended, USExtendedMeas.className).OfType<USExtendedMeas>());
                                 break;
 
                             // A RPM measurement
                             case "0x0801":
                             case "0x0802":
                                 RpmMeas rpmMeas= new RpmMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(rpmMeas, RpmMeas.className);			
+                                measNode.p_RpmList.AddRange(PersistenceFacade.GetInstance.Get(rpmMeas, RpmMeas.className).OfType<RpmMeas>());
                                 break;
 
                             // A Temperature measurement
@@ -160,7 +160,7 @@ namespace MiveDor.DAL.SQLite
                             case "0x0902":
                             case "0x0903":
                                 TemperatureMeas temperatureMeas = new TemperatureMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(temperatureMeas, TemperatureMeas.className);
+                                measNode.p_TempList.AddRange(PersistenceFacade.GetInstance.Get(temperatureMeas, TemperatureMeas.className).OfType<TemperatureMeas>());
                                 break;
 
                             // A MFL measurement
@@ -170,27 +170,27 @@ namespace MiveDor.DAL.SQLite
                             case "0x0A04":
                             case "0x0A05":
                                 MFLMeas mflMeas = new MFLMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(mflMeas, MFLMeas.className);
+                                measNode.p_MFLList.AddRange(PersistenceFacade.GetInstance.Get(mflMeas, MFLMeas.className).OfType<MFLMeas>());
                                 break;
 
                             // A humidity measurement
                             case "0x0B01":
                                 HumidityMeas humidityMeas = new HumidityMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(humidityMeas, HumidityMeas.className);
+                                measNode.p_HumidityList.AddRange(PersistenceFacade.GetInstance.Get(humidityMeas, HumidityMeas.className).OfType<HumidityMeas>());
                                 break;
 
                             // A Accelerometer basic measurement
                             case "0x0C01":
                             case "0x0C02":
                                 AcceleroBasicMeas accelBasicMeas = new AcceleroBasicMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(accelBasicMeas, AcceleroBasicMeas.className);
+                                measNode.p_AccBasicList.AddRange(PersistenceFacade.GetInstance.Get(accelBasicMeas, AcceleroBasicMeas.className).OfType<AcceleroBasicMeas>());
                                 break;
 
                             // A Accelerometer extended measurement
                             case "0x0E01": // Triaxial
                             case "0x0E02":
                                 AcceleroExtendedMeas accelXMeas = new AcceleroExtendedMeas { p_nodeId = measNode.p_id };
-                                PersistenceFacade.GetInstance.Get(accelXMeas, AcceleroExtendedMeas.className);
+                                measNode.p_AccExtendedList.AddRange(PersistenceFacade.GetInstance.Get(accelXMeas, AcceleroExtendedMeas.className).OfType<AcceleroExtendedMeas>());
                                 break;
                                 
                             default:

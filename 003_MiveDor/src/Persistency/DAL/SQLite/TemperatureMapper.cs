@@ -236,9 +236,11 @@ namespace MiveDor.DAL.SQLite
             try
             {
                 query = string.Format("insert into {0} ", m_tableName);
-                query += "(node_id, mes_flag, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}',{4},{5},'{6}','{7}');";
+                query += "(node_id, mes_flag, mes_softid, mes_emissivity, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}','{4}','{5}',{6},{7},'{8}','{9}');";
                 query = string.Format(query, temperatureMeas.p_nodeId,
                     temperatureMeas.p_isManual,
+                    temperatureMeas.p_softId == null ? null : temperatureMeas.p_softId.Replace("'", "''"),
+                    temperatureMeas.p_emissivity ?? 1, // unset: the column's default
                     temperatureMeas.p_rms,
                     temperatureMeas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"),
                     temperatureMeas.p_sensorSerial,

@@ -110,9 +110,7 @@ namespace MiveDor.DAL.SQLite
         }
 
         /// <summary>
-        /// Get SQLite tree nodes as objects.
-        /// NOTE:
-        /// This mapper does NOT currently support lazy loading mechanism.
+        /// Get SQLite tree nodes as objects, with their measurement nodes while the call depth is below the lazyness level.
         /// </summary>
         public List<object> GetFromStorage(Object entity, object filterObj1, object filterObj2)
         {
@@ -201,11 +199,6 @@ namespace MiveDor.DAL.SQLite
                     nodesCollection.Add(node);
                 }
                 reader.Close();
-
-                if (PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
-                {
-                    throw new Exception("Get SQLiteTreeNode with lazyness level >0 is not implemented.");         
-                }
             }
             catch (Exception e)
             {

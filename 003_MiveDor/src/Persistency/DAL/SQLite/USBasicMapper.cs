@@ -358,8 +358,9 @@ namespace MiveDor.DAL.SQLite
             {
                 //Query data
                 statement = string.Format("insert into {0} ", m_tableName);
-                statement += "(node_id, mes_flag, mes_rms, mes_peak, mes_sensivity, mes_filter, mes_resonant, mes_mixer, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}',{4},{5},{6},{7},'{8}',{9},{10},'{11}','{12}');";
-                statement = string.Format(statement, meas.p_nodeId, meas.p_isManual, meas.p_rms, meas.p_peak, meas.p_sensitivity, meas.p_filter, meas.p_resonant, meas.p_mixer, meas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_sensorSerial, meas.p_instrumentSerial, meas.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"));
+                statement += "(node_id, mes_flag, mes_rms, mes_peak, mes_sensivity, mes_filter, mes_resonant, mes_mixer, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate, mes_softid, mes_realpeak, mes_recordtime, mes_samplerate) values ({0},'{1}','{2}','{3}',{4},{5},{6},{7},'{8}',{9},{10},'{11}','{12}','{13}','{14}','{15}',{16});";
+                statement = string.Format(statement, meas.p_nodeId, meas.p_isManual, meas.p_rms, meas.p_peak, meas.p_sensitivity, meas.p_filter, meas.p_resonant, meas.p_mixer, meas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_sensorSerial, meas.p_instrumentSerial, meas.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"),
+                    meas.p_softId == null ? null : meas.p_softId.Replace("'", "''"), meas.p_realpeak, meas.p_recordtime, meas.p_samplerate ?? 128000); // unset sample rate: the column's default
 
                 //Execute query.
                 m_sqliteDAL.ExecuteNonQuery(statement, true);

@@ -226,7 +226,7 @@ namespace MiveDor.DAL.SQLite.Version6
             try
             {
                 sqlQuery = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id) VALUES ", this.m_tableName);
-                sqlQuery += string.Format("( {0}, {1}, {2}, '{3}');", catDetailEntity.p_nodeId, 0, 0, catDetailEntity.p_softId == null ? null : catDetailEntity.p_softId.Replace("'", "''"));
+                sqlQuery += string.Format("( {0}, {1}, {2}, '{3}');", catDetailEntity.p_nodeId, catDetailEntity.p_interval ?? 0, catDetailEntity.p_intervalType ?? 0, catDetailEntity.p_softId == null ? null : catDetailEntity.p_softId.Replace("'", "''"));
 
                 this.m_sqliteDAL.ExecuteNonQuery(sqlQuery, true);
                 SingletonLogger.Logger.Log.Instance.LogMsg("SQLiteCategoryDetailMapper - catDetail inserted to DB " + catDetailEntity.ToString(), SingletonLogger.Logger.Log.Level.Verbose);

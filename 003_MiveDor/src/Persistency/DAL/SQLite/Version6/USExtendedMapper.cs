@@ -390,10 +390,11 @@ namespace MiveDor.DAL.SQLite.Version6
             {
                 // build up query
                 insertQuery = string.Format("insert into {0} ", m_tableName);
-                insertQuery += "(node_id, mes_flag, mes_rms, mes_peak, mes_sensivity, mes_filter, mes_resonant, mes_mixer, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate, mes_avgrpm) values ({0},'{1}','{2}','{3}',{4},{5},{6},{7},'{8}',{9},{10},'{11}','{12}', {13});";
+                insertQuery += "(node_id, mes_flag, mes_rms, mes_peak, mes_sensivity, mes_filter, mes_resonant, mes_mixer, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate, mes_avgrpm, mes_softid) values ({0},'{1}','{2}','{3}',{4},{5},{6},{7},'{8}',{9},{10},'{11}','{12}', {13},'{14}');";
                 insertQuery = string.Format(insertQuery, meas.p_nodeId, meas.p_isManual, meas.p_rms, meas.p_peak, meas.p_sensitivity, meas.p_filter, meas.p_resonant, meas.p_mixer, 
                     meas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_sensorSerial, meas.p_instrumentSerial, 
-                    meas.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_avgrpm);
+                    meas.p_sensorCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_instrumentCalibTimestamp.ToString("yyyy-MM-dd HH:mm:ss"), meas.p_avgrpm,
+                    meas.p_softId == null ? null : meas.p_softId.Replace("'", "''"));
 
                 // insert data
                 m_sqliteDAL.ExecuteNonQuery(insertQuery, true);
