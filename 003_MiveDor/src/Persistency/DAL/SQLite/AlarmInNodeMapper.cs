@@ -14,7 +14,7 @@ namespace Persistency.DAL.SQLite
 
         // This is used to discriminate between classes while 
         // triggered from the persistence layer
-        private static string m_className = "AlarmHeader";
+        private static string m_className = "AlarmInNode";
 
         private SQLiteDAL m_sqliteDAL;
 

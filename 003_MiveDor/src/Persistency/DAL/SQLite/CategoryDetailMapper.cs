@@ -316,8 +316,9 @@ namespace Persistency.DAL.SQLite
 
             try
             {
-                strSql = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id) VALUES ", m_tableName);
-                strSql += string.Format("( {0}, {1}, {2}, '{3}');", _obj.p_nodeId, 0, 0, EscapeSql(_obj.p_softId));
+                strSql = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id, emissivity, filter, mixer, recordtime, samplerate) VALUES ", m_tableName);
+                strSql += string.Format("( {0}, {1}, {2}, '{3}', '{4}', '{5}', '{6}', '{7}', '{8}');", _obj.p_nodeId, _obj.p_interval ?? 0, _obj.p_intervalType ?? 0, EscapeSql(_obj.p_softId),
+                    _obj.p_emissivity, _obj.p_filter, _obj.p_mixer, _obj.p_recordtime, _obj.p_samplerate);
 
                 m_sqliteDAL.ExecuteNonQuery(strSql, true);
 

@@ -238,9 +238,10 @@ namespace Persistency.DAL.SQLite
             try
             {
                 query = string.Format("insert into {0} ", m_tableName);
-                query += "(node_id, mes_flag, mes_dry, mes_relativehumidity, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}','{4}',{5},'{6}','{7}','{8}');";
+                query += "(node_id, mes_flag, mes_softid, mes_dry, mes_relativehumidity, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}','{4}','{5}',{6},'{7}','{8}','{9}');";
                 query = string.Format(query, humidityMeas.p_nodeId,
                     humidityMeas.p_isManual,
+                    humidityMeas.p_softId == null ? null : humidityMeas.p_softId.Replace("'", "''"),
                     humidityMeas.p_dry,
                     humidityMeas.p_relativehumidity,
                     humidityMeas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"),

@@ -234,6 +234,22 @@ namespace Persistency.DAL.SQLite
                 filterSet = true;
             }
 
+            if (filterObj1 is DateTime)
+            {
+                if (filterSet == false) { query += string.Format("where "); }
+                else { query += string.Format("and "); }
+                query += string.Format("mes_datetime<='{0}' ", ((DateTime)filterObj1).ToString("yyyy-MM-dd HH:mm:ss"));
+                filterSet = true;
+            }
+
+            if (filterObj2 is DateTime)
+            {
+                if (filterSet == false) { query += string.Format("where "); }
+                else { query += string.Format("and "); }
+                query += string.Format("mes_datetime>='{0}' ", ((DateTime)filterObj2).ToString("yyyy-MM-dd HH:mm:ss"));
+                filterSet = true;
+            }
+
             filterSet = true;
 
 
@@ -316,10 +332,11 @@ namespace Persistency.DAL.SQLite
             try
             {
                 query = string.Format("insert into {0} ", this.m_tableName);
-                query += "(node_id, mes_flag, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}',{4},{5},'{6}','{7}');";
+                query += "(node_id, mes_flag, mes_softid, mes_rms, mes_datetime, mes_senserial, mes_instserial, mes_senlcdate, mes_inslcdate) values ({0},'{1}','{2}','{3}','{4}',{5},{6},'{7}','{8}');";
                 query = string.Format(query,
                     rpmMeas.p_nodeId,
                     rpmMeas.p_isManual,
+                    rpmMeas.p_softId == null ? null : rpmMeas.p_softId.Replace("'", "''"),
                     rpmMeas.p_rms,
                     rpmMeas.p_timestamp.ToString("yyyy-MM-dd HH:mm:ss"),
                     rpmMeas.p_sensorSerial,
