@@ -131,13 +131,13 @@ namespace Persistency.DAL.SQLite
             IDataReader dataReader = null;
             bool bFirstCondition = false;
 
-            PersistenceFacade.GetInstance.CallDepth++;
-
             AcceleroExtendedMeas accEntity = entity as AcceleroExtendedMeas;
             if (accEntity == null)
             {
                 throw new Exception("Passed entity object is not of AcceleroExtendedMeas type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string sqlQuery = string.Format("select * from {0} ", m_tableName);
             if (accEntity.p_id != null)

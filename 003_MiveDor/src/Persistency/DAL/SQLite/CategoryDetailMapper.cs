@@ -151,11 +151,11 @@ namespace Persistency.DAL.SQLite
 
             bool where = false;
 
-            PersistenceFacade.GetInstance.CallDepth++;
-
             Persistency.Model.CategoryDetail categoryDetail = entity as Persistency.Model.CategoryDetail;
             if (categoryDetail == null)
                 throw new Exception("Passed entity object is not of CategoryDetail type");
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string strSql = string.Format("select * from {0} ", m_tableName);
 

@@ -192,13 +192,13 @@ namespace MiveDor.DAL.SQLite
             IDataReader reader = null;
             bool filterExists = false;
 
-            PersistenceFacade.GetInstance.CallDepth = PersistenceFacade.GetInstance.CallDepth + 1;
-
             DeviceInformation deviceInfo = entity as DeviceInformation;
             if (deviceInfo == null)
             {
                 throw new Exception("Passed entity object is not of DeviceInformation type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth = PersistenceFacade.GetInstance.CallDepth + 1;
 
             #region Query creation
 

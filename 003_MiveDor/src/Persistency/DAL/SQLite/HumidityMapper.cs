@@ -113,10 +113,11 @@ namespace Persistency.DAL.SQLite
             List<object> records = new List<object>();
             IDataReader dataReader = null;
             bool hasWhere = false;
-            PersistenceFacade.GetInstance.CallDepth++;
             HumidityMeas opms = entity as HumidityMeas;
             if (opms == null)
                 throw new Exception("Passed entity object is not of HumidityMeas type");
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string query = string.Format("select * from {0} ", m_tableName);
 

@@ -280,13 +280,13 @@ namespace MiveDor.DAL.SQLite
             IDataReader reader = null;
             bool bFirstFilter = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             SQLiteMeasNode node = entity as SQLiteMeasNode;
             if (node == null)
             {
                 throw new Exception("Passed entity object is not of SQLiteMeasNode type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
 
             // Select all
             string query = string.Format("select * from {0} ", m_tableName);

@@ -185,12 +185,12 @@ namespace Persistency.DAL.SQLite
 
             bool filterSet = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             RpmMeas rpmMeas = entity as RpmMeas;
 
             if (rpmMeas == null)
             { throw new Exception("Passed entity object is not of RpmMeas type"); }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
 
             string query = string.Format("select * from {0} ", this.m_tableName);
 

@@ -123,12 +123,12 @@ namespace Persistency.DAL.SQLite
 
             bool filterSet = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             SensorGroup focusedData = entity as SensorGroup;
 
             if (focusedData == null)
             { throw new Exception("Passed entity object is not of SensorGroup type"); }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
 
             string query = string.Format("select * from {0} ", this.m_tableName);
 

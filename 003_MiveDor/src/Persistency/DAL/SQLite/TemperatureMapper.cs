@@ -118,10 +118,11 @@ namespace MiveDor.DAL.SQLite
             List<object> records = new List<object>();
             IDataReader dataReader = null;
             bool hasWhere = false;
-            PersistenceFacade.GetInstance.CallDepth++;
             TemperatureMeas opms = entity as TemperatureMeas;
             if (opms == null)
                 throw new Exception("Passed entity object is not of TemperatureMeas type");
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string query = string.Format("select * from {0} ", m_tableName);
 

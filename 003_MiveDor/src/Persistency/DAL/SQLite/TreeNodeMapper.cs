@@ -118,13 +118,13 @@ namespace MiveDor.DAL.SQLite
             IDataReader reader = null;
             bool isWhereConditionApplied = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             SQLiteTreeNode node = entity as SQLiteTreeNode;
             if (node == null)
             {
                 throw new Exception("Passed entity object is not of SQLiteTreeNode type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
             string query = string.Format("select * from {0} ", m_tableName);
 
             if (node.p_id != null)

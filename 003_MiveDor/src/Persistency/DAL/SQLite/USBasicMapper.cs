@@ -172,13 +172,13 @@ namespace MiveDor.DAL.SQLite
 
             bool first = false;
 
-            PersistenceFacade.GetInstance.CallDepth++;
-
             USBasicMeas obj = entity as USBasicMeas;
             if (obj == null)
             {
                 throw new Exception("Passed entity object is not of " + m_className + " type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string statement = string.Format("select * from {0} ", m_tableName);
 

@@ -103,13 +103,13 @@ namespace MiveDor.DAL.SQLite.Version6
             IDataReader dataReader = null;
             bool bFirstCondition = false;
 
-            PersistenceFacade.GetInstance.CallDepth++;
-
             CategoryDetail CatEntity = entity as CategoryDetail;
             if (CatEntity == null)
             {
                 throw new Exception("Passed entity object is not of CategoryDetail type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string sqlQuery = string.Format("select * from {0} ", m_tableName);
             if (CatEntity.p_nodeId != null)

@@ -138,7 +138,6 @@ namespace MiveDor.DAL.SQLite.Version6
             List<object> l_lanrirenSingles = new List<object>();
             IDataReader l_rs = null;
             bool isFirst = false;
-            PersistenceFacade.GetInstance.CallDepth += 1;
 
 
             TemperatureMeas l_lanrirenSingle = entity as TemperatureMeas;
@@ -146,6 +145,8 @@ namespace MiveDor.DAL.SQLite.Version6
             {
                 throw new Exception("Passed entity object is not of TemperatureMeas type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
 
             string strSQLQuery = string.Format("select * from {0} ", m_tableName);
             // Set the where clause

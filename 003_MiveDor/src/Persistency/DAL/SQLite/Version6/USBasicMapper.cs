@@ -117,10 +117,10 @@ namespace MiveDor.DAL.SQLite.Version6
 
             bool isClosed = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             USBasicMeas measurements = entity as USBasicMeas;
             if (measurements == null) throw new Exception("Passed entity object is not of USBasicMeas type");
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
 
             //First part of the query string
             string sql = string.Format("select * from {0} ", m_tableName);

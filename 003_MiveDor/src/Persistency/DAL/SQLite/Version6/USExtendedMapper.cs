@@ -179,14 +179,14 @@ namespace MiveDor.DAL.SQLite.Version6
             IDataReader reader = null;
             bool isWhereUsed = false;
 
-            // check some lazyness stuff
-            PersistenceFacade.GetInstance.CallDepth++;
-
             USExtendedMeas meas = entity as USExtendedMeas;
             if (meas == null)
             {
                 throw new Exception("Passed entity object is not of USExtendedMeas type");
             }
+
+            // check some lazyness stuff
+            PersistenceFacade.GetInstance.CallDepth++;
 
             // build up query
             string query = string.Format("select * from {0} ", m_tableName);

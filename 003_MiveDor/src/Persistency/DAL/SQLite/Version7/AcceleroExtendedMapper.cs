@@ -205,13 +205,13 @@ namespace MiveDor.DAL.SQLite.Version7
             IDataReader reader = null;
             bool filterExists = false;
 
-            PersistenceFacade.GetInstance.CallDepth = PersistenceFacade.GetInstance.CallDepth + 1;
-
             AcceleroExtendedMeas accelerometer = entity as AcceleroExtendedMeas;
             if (accelerometer == null)
             {
                 throw new Exception("Passed entity object is not of AcceleroExtendedMeas type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth = PersistenceFacade.GetInstance.CallDepth + 1;
 
             #region Query creation
 
