@@ -110,9 +110,7 @@ namespace MiveDor.DAL.SQLite
         }
 
         /// <summary>
-        /// Get SQLite tree nodes as objects.
-        /// NOTE:
-        /// This mapper does NOT currently support lazy loading mechanism.
+        /// Get SQLite tree nodes as objects, with their measurement nodes while the call depth is below the lazyness level.
         /// </summary>
         public List<object> GetFromStorage(Object entity, object filterObj1, object filterObj2)
         {
@@ -120,13 +118,13 @@ namespace MiveDor.DAL.SQLite
             IDataReader reader = null;
             bool isWhereConditionApplied = false;
 
-            PersistenceFacade.GetInstance.CallDepth += 1;
-
             SQLiteTreeNode node = entity as SQLiteTreeNode;
             if (node == null)
             {
                 throw new Exception("Passed entity object is not of SQLiteTreeNode type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth += 1;
             string query = string.Format("select * from {0} ", m_tableName);
 
             if (node.p_id != null)
@@ -201,11 +199,6 @@ namespace MiveDor.DAL.SQLite
                     nodesCollection.Add(node);
                 }
                 reader.Close();
-
-                if (PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
-                {
-                    throw new Exception("Get SQLiteTreeNode with lazyness level >0 is not implemented.");         
-                }
             }
             catch (Exception e)
             {

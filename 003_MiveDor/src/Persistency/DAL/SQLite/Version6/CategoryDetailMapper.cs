@@ -103,13 +103,13 @@ namespace MiveDor.DAL.SQLite.Version6
             IDataReader dataReader = null;
             bool bFirstCondition = false;
 
-            PersistenceFacade.GetInstance.CallDepth++;
-
             CategoryDetail CatEntity = entity as CategoryDetail;
             if (CatEntity == null)
             {
                 throw new Exception("Passed entity object is not of CategoryDetail type");
             }
+
+            PersistenceFacade.GetInstance.CallDepth++;
 
             string sqlQuery = string.Format("select * from {0} ", m_tableName);
             if (CatEntity.p_nodeId != null)
@@ -226,7 +226,7 @@ namespace MiveDor.DAL.SQLite.Version6
             try
             {
                 sqlQuery = string.Format("INSERT INTO {0} (node_id, cat_intervel, intervel_type, soft_id) VALUES ", this.m_tableName);
-                sqlQuery += string.Format("( {0}, {1}, {2}, '{3}');", catDetailEntity.p_nodeId, 0, 0, catDetailEntity.p_softId == null ? null : catDetailEntity.p_softId.Replace("'", "''"));
+                sqlQuery += string.Format("( {0}, {1}, {2}, '{3}');", catDetailEntity.p_nodeId, catDetailEntity.p_interval ?? 0, catDetailEntity.p_intervalType ?? 0, catDetailEntity.p_softId == null ? null : catDetailEntity.p_softId.Replace("'", "''"));
 
                 this.m_sqliteDAL.ExecuteNonQuery(sqlQuery, true);
                 SingletonLogger.Logger.Log.Instance.LogMsg("SQLiteCategoryDetailMapper - catDetail inserted to DB " + catDetailEntity.ToString(), SingletonLogger.Logger.Log.Level.Verbose);
