@@ -402,6 +402,12 @@ namespace GARRALIA.Tests
             Assert.Equal(9, Database.CurrentDbVersion);
             Assert.True(File.Exists(m_cleanDb));
 
+            // the next device database is read anew
+            MakeDeviceDb(Layer.SQLite, 9);
+            new RawDAL(m_db).ExecuteNonQueryQueue("insert into tbl_device_information (dev_firmware, dev_fpga, dev_kernel, dev_eqNr, dev_pcbNr, pcbId) values (1, 1, 900, 22, 33, 1);");
+            Database.CreateCleanDatabase(false);
+            Assert.Equal(6, Database.CurrentDbVersion);
+
             File.Delete(m_db);
             Database.CreateCleanDatabase(true);
             Assert.Equal(Layer.SQLite, PersistenceFacade.GetInstance.Type);

@@ -270,6 +270,7 @@ namespace MiveDor.Business
                 }
                 catch (Exception)
                 {
+                    PersistenceFacade.GetInstance.CloseDatabase();
                     Log.Instance.LogMsg(string.Format("Current DB version could not be read (potentially corrupted). Uploading last available version.", new object[0]), Log.Level.Verbose);
                     information.SQLiteVersion = 9;
                     nullable = 9;
