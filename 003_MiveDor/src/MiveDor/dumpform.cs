@@ -561,8 +561,8 @@ namespace MiveDor
             transferForm.Text = hcMessages.GetString("String9", BLShared.CurrentUICulture).Replace("\\n", "\n");
             transferForm.AddSystemCommandScp("rm -rf /home/*.wav", false);
             transferForm.ShowDialog();
-            transferForm.Dispose();
             transferForm.ClearFiles();
+            transferForm.Dispose();
             if (transferForm.p_result == false)
             {
                 throw new Exception(hcMessages.GetString("String10", BLShared.CurrentUICulture).Replace("\\n", "\n"));
