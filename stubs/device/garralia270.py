@@ -38,7 +38,7 @@ def schema():
     layer = open(os.path.join(SRC, 'MiveDor', 'DAL', 'SQLitePersistenceLayer.cs')).read()
     statements = {}
     for name in re.findall(r'new (\w+Mapper)\(\)', layer):
-        for folder in ('MiveDor/DAL/SQLite', 'Persistency/DAL/SQLite'):
+        for folder in ('MiveDor/DAL/SQLite',):
             path = os.path.join(SRC, folder, name + '.cs')
             if os.path.exists(path):
                 text = open(path).read()
