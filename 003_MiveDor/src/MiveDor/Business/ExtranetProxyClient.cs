@@ -23,13 +23,13 @@ namespace MiveDor.Business
 
         public UpdateRequestResponse CreateDeviceUpdateRequest(GARRALIADeviceInfo _deviceInfo)
         {
-            int num = General.GetAppVersion();
-            Log.Instance.LogMsg("Current software version: " + num, Log.Level.Verbose);
+            int appVersion = General.GetAppVersion();
+            Log.Instance.LogMsg("Current software version: " + appVersion, Log.Level.Verbose);
             LicenseLogic logic = new LicenseLogic();
             HardwareUpdateRequest request = new HardwareUpdateRequest();
             request.environment = Settings.Default.App_Environment;
             request.requestingSoftwareInfo.softwareCode = Settings.Default.App_SoftwareCode;
-            request.requestingSoftwareInfo.versionNo = num;
+            request.requestingSoftwareInfo.versionNo = appVersion;
             request.requestingSoftwareInfo.serialNo = LicenseLogic.p_Serial;
             request.requestingSoftwareInfo.licenseNo = Convert.ToInt64(LicenseLogic.p_UpdateLicenceNumber);
             request.updatingSoftwareInfo.softwareCode = Settings.Default.App_SoftwareCode;
@@ -40,17 +40,17 @@ namespace MiveDor.Business
             {
                 throw new Exception(response.message);
             }
-            return (UpdateRequestResponse) ((System.Collections.Generic.List<object>) response.objects)[0];
+            return (UpdateRequestResponse) response.objects[0];
         }
 
         public UpdateRequestResponse CreateSoftwareUpdateRequest()
         {
-            int num = General.GetAppVersion();
-            Log.Instance.LogMsg("Current software version: " + num, Log.Level.Verbose);
+            int appVersion = General.GetAppVersion();
+            Log.Instance.LogMsg("Current software version: " + appVersion, Log.Level.Verbose);
             SoftwareUpdateRequest request = new SoftwareUpdateRequest();
             request.environment = Settings.Default.App_Environment;
             request.requestingSoftwareInfo.softwareCode = Settings.Default.App_SoftwareCode;
-            request.requestingSoftwareInfo.versionNo = num;
+            request.requestingSoftwareInfo.versionNo = appVersion;
             request.requestingSoftwareInfo.serialNo = LicenseLogic.p_Serial;
             request.requestingSoftwareInfo.licenseNo = Convert.ToInt64(LicenseLogic.p_UpdateLicenceNumber);
             ExtranetResponse response = this.Extranet.CreateUpdateRequest(request);
@@ -58,7 +58,7 @@ namespace MiveDor.Business
             {
                 throw new Exception(response.message);
             }
-            return (UpdateRequestResponse) ((System.Collections.Generic.List<object>) response.objects)[0];
+            return (UpdateRequestResponse) response.objects[0];
         }
 
         private ExtranetProxy Extranet
