@@ -64,9 +64,9 @@ namespace MiveDor.Device.Update
                 {
                     this.m_filesize = this.ftp.GetFileSize(this.m_remoteFile);
                 }
-                catch (Exception exception2)
+                catch (Exception exception)
                 {
-                    throw new Exception("Error Initializing Transfer: An error has occured: " + exception2.Message);
+                    throw new Exception("Error Initializing Transfer: An error has occured: " + exception.Message);
                 }
                 Log.Instance.LogMsg("Got remote filesize.", Log.Level.Verbose);
                 if (this.chkRestart)
@@ -104,10 +104,10 @@ namespace MiveDor.Device.Update
                     this.m_Success = true;
                 }
             }
-            catch (Exception exception3)
+            catch (Exception exception)
             {
-                Log.Instance.LogMsg("ERROR:" + exception3.Message, Log.Level.Error);
-                throw new Exception("ERROR:" + exception3.Message);
+                Log.Instance.LogMsg("ERROR:" + exception.Message, Log.Level.Error);
+                throw new Exception("ERROR:" + exception.Message);
             }
             finally
             {
@@ -122,9 +122,9 @@ namespace MiveDor.Device.Update
                         this.ftp.Close();
                     }
                 }
-                catch (Exception exception4)
+                catch (Exception exception)
                 {
-                    Log.Instance.LogMsg("Could not succesfully close the FTP connection: " + exception4.Message, Log.Level.Error);
+                    Log.Instance.LogMsg("Could not succesfully close the FTP connection: " + exception.Message, Log.Level.Error);
                 }
             }
         }
@@ -137,18 +137,18 @@ namespace MiveDor.Device.Update
         private void ftp_TransferProgress(object sender, TransferProgressEventArgs e)
         {
             this.m_BytesTransferred += e.BytesTransferred;
-            int num = (int) ((((double) this.m_BytesTransferred) / this.m_filesize) * 100.0);
-            if (num > 100)
+            int percent = (int) ((((double) this.m_BytesTransferred) / this.m_filesize) * 100.0);
+            if (percent > 100)
             {
-                num = 100;
+                percent = 100;
             }
-            Log.Instance.LogMsg(num.ToString() + "% of " + this.m_remoteFile + " downloaded.", Log.Level.Verbose);
-            this.m_DelegateUpdateProgressBar(num);
+            Log.Instance.LogMsg(percent.ToString() + "% of " + this.m_remoteFile + " downloaded.", Log.Level.Verbose);
+            this.m_DelegateUpdateProgressBar(percent);
         }
 
         private void setProperties()
         {
-            this.ftp.Port = Convert.ToInt32("21");
+            this.ftp.Port = 21;
             this.ftp.Host = this.m_server;
             this.ftp.FileTransferType = TransferType.Binary;
             this.ftp.DataTransferMode = TransferMode.Passive;
