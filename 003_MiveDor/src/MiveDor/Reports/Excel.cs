@@ -162,13 +162,13 @@ namespace MiveDor.Reports
                                 {
                                     System.Type type = assembly.GetType(mapping.Object);
                                     MethodInfo myMethod = type.GetMethod("LoadXML");
-                                    object c = Activator.CreateInstance(type);
+                                    object measurement = Activator.CreateInstance(type);
                                     object[] parameters = new object[] { childEle.OuterXml };
-                                    myMethod.Invoke(c, parameters);
+                                    myMethod.Invoke(measurement, parameters);
                                     
                                     System.Type excelType = assembly.GetType(mapping.ExcelObject);
 
-                                    object excelMeasSens = Activator.CreateInstance(excelType, new object[] { c });
+                                    object excelMeasSens = Activator.CreateInstance(excelType, new object[] { measurement });
 
                                     //Set the current column...
                                     if (!sensorTitleSet)
@@ -333,13 +333,13 @@ namespace MiveDor.Reports
                                     System.Type type = assembly.GetType(mapping.Object);
                                     MethodInfo myMethod = type.GetMethod("LoadXML");
 
-                                    object c = Activator.CreateInstance(type);
+                                    object measurement = Activator.CreateInstance(type);
                                     object[] parameters = new object[] { childEle.OuterXml };
-                                    myMethod.Invoke(c, parameters);
+                                    myMethod.Invoke(measurement, parameters);
                                     
                                     System.Type excelType2 = assembly.GetType(mapping.ExcelObject);
 
-                                    object excelMeasSens2 = Activator.CreateInstance(excelType2, new object[] { c });
+                                    object excelMeasSens2 = Activator.CreateInstance(excelType2, new object[] { measurement });
 
                                     row = row + 1;
                                     i = i + 1;

@@ -46,7 +46,7 @@ namespace MiveDor.Reports
             _formatArray = new string[_titleArray.Length];
 
             _valueArray[0] = measurement.p_timestamp.ToString(string.Format("{0} {1}", HumidityMeas.p_xmlCulture.DateTimeFormat.ShortDatePattern,
-                TemperatureMeas.p_xmlCulture.DateTimeFormat.ShortTimePattern)); ;
+                TemperatureMeas.p_xmlCulture.DateTimeFormat.ShortTimePattern));
             _formatArray[0] = "";
 
             _valueArray[1] = measurement.p_sensorSerial;     // Sensor S/N

@@ -366,7 +366,7 @@ namespace MiveDor.Reports
 
 		public override string Unit
 		{
-			set  { _unit = value; _titleArray[2] = string.Format(_titleArray[2],_unit); ; }
+			set  { _unit = value; _titleArray[2] = string.Format(_titleArray[2],_unit); }
 			get { return _unit; }
 		}
 		#endregion
@@ -566,7 +566,7 @@ namespace MiveDor.Reports
 
         public string SpeedUnit
         {
-			set { _speedUnit = value; _titleArray[5] = string.Format(_titleArray[5],_speedUnit); ; }
+			set { _speedUnit = value; _titleArray[5] = string.Format(_titleArray[5],_speedUnit); }
 			get { return _speedUnit; }
 		}
 		#endregion
@@ -665,7 +665,7 @@ namespace MiveDor.Reports
 
 		public string SpeedUnit
 		{
-			set { _speedUnit = value; _titleArray[5] = string.Format(_titleArray[5],_speedUnit); ; }
+			set { _speedUnit = value; _titleArray[5] = string.Format(_titleArray[5],_speedUnit); }
 			get { return _speedUnit; }
 		}
 		#endregion
