@@ -369,7 +369,6 @@ namespace MiveDor.Synchronisation.Base
         }
         public int CreateDownloadFileSizeRequestMessage(ref byte[] message, out int length)
         {
-            int flag = 0;
             length = 6;
             message[0] = DLE;
             message[1] = (byte)(length >> 8 & 0xff);
@@ -378,7 +377,7 @@ namespace MiveDor.Synchronisation.Base
             message[4] = 0;
             message[5] = EXT;
 
-            return flag;
+            return 0;
         }
 
         public int HandleDownloadFileSizeReplyMessage(byte[] data,int size, out int filelength)
