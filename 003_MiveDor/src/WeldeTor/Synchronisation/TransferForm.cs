@@ -309,9 +309,6 @@ namespace WeldeTor.Synchronisation
         #endregion
 
         /// <summary>
-        /// Runs one command on the device and returns its exit status
-        /// </summary>
-        /// <summary>
         /// The device command line of a program, detached from the session when it runs in the background
         /// </summary>
         private static string DeviceCommand(string command, bool background)
@@ -327,6 +324,9 @@ namespace WeldeTor.Synchronisation
             return "! pidof " + processName + " > /dev/null || kill $(pidof " + processName + ")";
         }
 
+        /// <summary>
+        /// Runs one command on the device and returns its exit status
+        /// </summary>
         private int RunCommand(string command)
         {
             using (SshClient ssh = new SshClient(GetConnectionInfo()))
