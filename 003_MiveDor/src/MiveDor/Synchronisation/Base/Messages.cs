@@ -589,7 +589,7 @@ namespace MiveDor.Synchronisation.Base
         }
         public int HandleKeyReplyMessage(ref string reply, ref int replyCode, byte[] data, int size)
         {
-            byte[] tempArray;
+            byte[] replyBytes;
             int t;
 
             if (size < 6)
@@ -600,14 +600,14 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[size - 1] != EXT)
                 return -7;
-            replyCode = (int)data[4];
-            tempArray = new byte[size - 6];
+            replyCode = data[4];
+            replyBytes = new byte[size - 6];
             for (t = 0; t < (size-6); t++)
             {
-                tempArray[t] = data[5 + t];
-                reply = (string)reply + data[5 + t].ToString();
+                replyBytes[t] = data[5 + t];
+                reply = reply + data[5 + t].ToString();
             }
-            reply = Encoding.ASCII.GetString(tempArray);
+            reply = Encoding.ASCII.GetString(replyBytes);
             return 0;
         }
     }
