@@ -369,7 +369,6 @@ namespace MiveDor.Synchronisation.Base
         }
         public int CreateDownloadFileSizeRequestMessage(ref byte[] message, out int length)
         {
-            int flag = 0;
             length = 6;
             message[0] = DLE;
             message[1] = (byte)(length >> 8 & 0xff);
@@ -378,7 +377,7 @@ namespace MiveDor.Synchronisation.Base
             message[4] = 0;
             message[5] = EXT;
 
-            return flag;
+            return 0;
         }
 
         public int HandleDownloadFileSizeReplyMessage(byte[] data,int size, out int filelength)
@@ -590,7 +589,7 @@ namespace MiveDor.Synchronisation.Base
         }
         public int HandleKeyReplyMessage(ref string reply, ref int replyCode, byte[] data, int size)
         {
-            byte[] tempArray;
+            byte[] replyBytes;
             int t;
 
             if (size < 6)
@@ -601,14 +600,14 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[size - 1] != EXT)
                 return -7;
-            replyCode = (int)data[4];
-            tempArray = new byte[size - 6];
+            replyCode = data[4];
+            replyBytes = new byte[size - 6];
             for (t = 0; t < (size-6); t++)
             {
-                tempArray[t] = data[5 + t];
-                reply = (string)reply + data[5 + t].ToString();
+                replyBytes[t] = data[5 + t];
+                reply = reply + data[5 + t].ToString();
             }
-            reply = Encoding.ASCII.GetString(tempArray);
+            reply = Encoding.ASCII.GetString(replyBytes);
             return 0;
         }
     }
