@@ -220,143 +220,143 @@ namespace GARRALIA.SharedClasses.Enums
         /// <returns> The Device Type Name. </returns>
         public static String GetDeviceTypeName(DeviceType deviceType)
         {
-            String boarScopeName;
+            String deviceTypeName;
 
             switch (deviceType)
             {
                 case DeviceType.GARRALIA270:
                     {
-                        boarScopeName = "GARRALIA270";
+                        deviceTypeName = "GARRALIA270";
                         break;
                     }
                 case DeviceType.BLOK:
                     {
-                        boarScopeName = "BLOK";
+                        deviceTypeName = "BLOK";
                         break;
                     }
                 case DeviceType.GARRALIA200:
                     {
-                        boarScopeName = "GARRALIA200";
+                        deviceTypeName = "GARRALIA200";
                         break;
                     }
                 case DeviceType.KMUS:
                     {
-                        boarScopeName = "KMUS";
+                        deviceTypeName = "KMUS";
                         break;
                     }
                 case DeviceType.GARRALIA270MK2:
                     {
-                        boarScopeName = "GARRALIA270";
+                        deviceTypeName = "GARRALIA270";
                         break;
                     }
                 case DeviceType.KMUSMK2:
                     {
-                        boarScopeName = "KMUS";
+                        deviceTypeName = "KMUS";
                         break;
                     }
                 case DeviceType.BLOKMK2:
                     {
-                        boarScopeName = "BLOK";
+                        deviceTypeName = "BLOK";
                         break;
                     }
                 case DeviceType.GARRALIA200MK2:
                     {
-                        boarScopeName = "GARRALIA200";
+                        deviceTypeName = "GARRALIA200";
                         break;
                     }
                 case DeviceType.GARRALIA340:
                     {
-                        boarScopeName = "GARRALIA340";
+                        deviceTypeName = "GARRALIA340";
                         break;
                     }
                 case DeviceType.SDTLUBExpert:
                     {
-                        boarScopeName = "GARRALIA LUBExpert";
+                        deviceTypeName = "GARRALIA LUBExpert";
                         break;
                     }
                 case DeviceType.LUBEChecker:
                     {
-                        boarScopeName = "GARRALIA LUBEChecker";
+                        deviceTypeName = "GARRALIA LUBEChecker";
                         break;
                     }
                 case DeviceType.LEAKChecker:
                     {
-                        boarScopeName = "GARRALIA LEAKChecker";
+                        deviceTypeName = "GARRALIA LEAKChecker";
                         break;
                     }
                 case DeviceType.TIGHTChecker:
                     {
-                        boarScopeName = "GARRALIA TIGHTChecker";
+                        deviceTypeName = "GARRALIA TIGHTChecker";
                         break;
                     }
                 case DeviceType.TRAPChecker:
                     {
-                        boarScopeName = "GARRALIA TRAPChecker";
+                        deviceTypeName = "GARRALIA TRAPChecker";
                         break;
                     }
                 case DeviceType.TKSU10:
                     {
-                        boarScopeName = "TKSU10";
+                        deviceTypeName = "TKSU10";
                         break;
                     }
                 case DeviceType.TSONIC1:
                     {
-                        boarScopeName = "T-Sonic1";
+                        deviceTypeName = "T-Sonic1";
                         break;
                     }
                 case DeviceType.TSONIC9:
                     {
-                        boarScopeName = "T-Sonic9";
+                        deviceTypeName = "T-Sonic9";
                         break;
                     }
                 case DeviceType.HATCHecker:
                     {
-                        boarScopeName = "GARRALIA HATCHecker";
+                        deviceTypeName = "GARRALIA HATCHecker";
                         break;
                     }
                 case DeviceType.ULTRAChecker:
                     {
-                        boarScopeName = "GARRALIA ULTRAChecker";
+                        deviceTypeName = "GARRALIA ULTRAChecker";
                         break;
                     }
                 case DeviceType.RAPsodyBox:
                     {
-                        boarScopeName = "RAPsodyBox";
+                        deviceTypeName = "RAPsodyBox";
                         break;
                     }
                 case DeviceType.LEAKCheckerDORDANOR:
                     {
-                        boarScopeName = "GARRALIA LEAKChecker DORDANOR";
+                        deviceTypeName = "GARRALIA LEAKChecker DORDANOR";
                         break;
                     }
                 case DeviceType.TSONIC1DORDANOR:
                     {
-                        boarScopeName = "T-Sonic1 DORDANOR";
+                        deviceTypeName = "T-Sonic1 DORDANOR";
                         break;
                     }
                 case DeviceType.TLGU10:
                     {
-                        boarScopeName = "TLGU10";
+                        deviceTypeName = "TLGU10";
                         break;
                     }
                 case DeviceType.SONAVU:
                     {
-                        boarScopeName = "SonaVu";
+                        deviceTypeName = "SonaVu";
                         break;
                     }
                 case DeviceType.VIGILANT:
                     {
-                        boarScopeName = "Vigilant";
+                        deviceTypeName = "Vigilant";
                         break;
                     }
                 default:
                     {
-                        boarScopeName = String.Empty;
+                        deviceTypeName = String.Empty;
                         break;
                     }
             }
 
-            return boarScopeName;
+            return deviceTypeName;
         }
 
         /// <summary> Initializes the device type information. </summary>
