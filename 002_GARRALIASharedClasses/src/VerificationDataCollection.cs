@@ -47,10 +47,10 @@ namespace GARRALIA.SharedClasses
                     }
             }
             // check if Vgnd is in the right range
-            if (_VGND_0db != -1 && (_VGND_0db < 30 || _VGND_0db > 55))
+            if (_VGND_0db != -1 && (_VGND_0db < CalibrationTresholds.VGND_MIN || _VGND_0db > CalibrationTresholds.VGND_MAX))
             {
                 isConform = false;
-                ConformValidationError += String.Format("VGND_0db of {0} is outside the accepted range ({1}-{2}).", _VGND_0db, 30, 55);
+                ConformValidationError += String.Format("VGND_0db of {0} is outside the accepted range ({1}-{2}).", _VGND_0db, CalibrationTresholds.VGND_MIN, CalibrationTresholds.VGND_MAX);
             }
             return isConform;
         }

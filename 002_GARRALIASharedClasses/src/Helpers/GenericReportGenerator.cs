@@ -67,7 +67,7 @@ namespace GARRALIA.SharedClasses.Helpers
 
         }
 
-        private float m_Tolerance = 0.5F;
+        private float m_Tolerance = CalibrationTresholds.TOLERANCE;
 
         /// <summary>
         /// Application file storage
