@@ -158,11 +158,11 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             try
             {
-                string sAppStorageFolder_ = GetSaveStorageFolder() + @"Log";
+                string logFolder = GetSaveStorageFolder() + @"Log";
 
-                if (!Directory.Exists(sAppStorageFolder_))
+                if (!Directory.Exists(logFolder))
                 {
-                    Directory.CreateDirectory(sAppStorageFolder_);
+                    Directory.CreateDirectory(logFolder);
                 }
             }
             catch (Exception ex)
@@ -348,11 +348,11 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             try
             {
-                string sAppStorageFolder_ = GetCheckerUpdateFolder();
+                string checkerUpdateFolder = GetCheckerUpdateFolder();
 
-                if (!Directory.Exists(sAppStorageFolder_))
+                if (!Directory.Exists(checkerUpdateFolder))
                 {
-                    Directory.CreateDirectory(sAppStorageFolder_);
+                    Directory.CreateDirectory(checkerUpdateFolder);
                 }
             }
             catch (Exception ex)
@@ -368,11 +368,11 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             try
             {
-                string sAppStorageFolder_ = ((appName != null) ? GetSaveStorageFolder(appName) : GetSaveStorageFolder()) + @"Update";
+                string updateFolder = ((appName != null) ? GetSaveStorageFolder(appName) : GetSaveStorageFolder()) + @"Update";
 
-                if (!Directory.Exists(sAppStorageFolder_))
+                if (!Directory.Exists(updateFolder))
                 {
-                    Directory.CreateDirectory(sAppStorageFolder_);
+                    Directory.CreateDirectory(updateFolder);
                 }
             }
             catch (Exception ex)
@@ -388,11 +388,11 @@ namespace GARRALIA.SharedClasses.Helpers
         {
             try
             {
-                string sAppStorageFolder_ = ((appName != null) ? GetSaveStorageFolder(appName) : GetSaveStorageFolder()) + @"Resources";
+                string resourcesFolder = ((appName != null) ? GetSaveStorageFolder(appName) : GetSaveStorageFolder()) + @"Resources";
 
-                if (!Directory.Exists(sAppStorageFolder_))
+                if (!Directory.Exists(resourcesFolder))
                 {
-                    Directory.CreateDirectory(sAppStorageFolder_);
+                    Directory.CreateDirectory(resourcesFolder);
                 }
             }
             catch (Exception ex)
