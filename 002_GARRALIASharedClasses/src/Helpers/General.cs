@@ -656,7 +656,7 @@ namespace GARRALIA.SharedClasses.Helpers
             string SUBSTRING_SEARCH = @"RapsodyBox";
             if (currentDomain.Contains(SUBSTRING_SEARCH))
             {
-                int index = currentDomain.LastIndexOf("RapsodyBox");
+                int index = currentDomain.LastIndexOf(SUBSTRING_SEARCH);
                 if (index != -1)
                 {
                     currentDomain = currentDomain.Substring(0, index + SUBSTRING_SEARCH.Length) + "\\" + pathFolder;
