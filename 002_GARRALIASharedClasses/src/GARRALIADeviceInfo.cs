@@ -58,7 +58,7 @@ namespace GARRALIA.SharedClasses
             p_PcbId = Convert.ToInt32(data.Attributes.GetNamedItem("pcb_id").Value);
             p_PcbSerialId = pcbNode.Attributes.GetNamedItem("pcb_serial_id").Value;
             p_PcbNr = Convert.ToInt32(pcbNode.Attributes.GetNamedItem("pcb_no").Value);
-            p_DeviceType = (GARRALIA.SharedClasses.Enums.DeviceType)Enum.Parse(typeof(GARRALIA.SharedClasses.Enums.DeviceType), typeNode.Attributes.GetNamedItem("code").Value.ToString());
+            p_DeviceType = (GARRALIA.SharedClasses.Enums.DeviceType)Enum.Parse(typeof(GARRALIA.SharedClasses.Enums.DeviceType), typeNode.Attributes.GetNamedItem("code").Value);
             p_EquipmentComment = data.Attributes.GetNamedItem("comment").Value;
             p_PoNo = data.Attributes.GetNamedItem("po_no").Value;
             XmlNode lifetimeNode = data.Attributes.GetNamedItem("lifetime_warranty_status");

@@ -47,7 +47,7 @@ namespace GARRALIA.SharedClasses
             p_PcbNr = Convert.ToInt32(pcbNode.Attributes.GetNamedItem("pcb_no").Value);
 
             //sensor
-            p_SensorType = (SensorType)Enum.Parse(typeof(SensorType), sensorTypeNode.Attributes.GetNamedItem("code").Value.ToString());
+            p_SensorType = (SensorType)Enum.Parse(typeof(SensorType), sensorTypeNode.Attributes.GetNamedItem("code").Value);
             p_EquipmentComment = sensorNode.Attributes.GetNamedItem("comment").Value;
             p_PoNo = sensorNode.Attributes.GetNamedItem("po_no").Value;
 
@@ -67,7 +67,7 @@ namespace GARRALIA.SharedClasses
                 p_Demo = false;
             }
 
-            p_LifeTimeWarrantyStatus = (LifetimeWarrantyStatus)Enum.Parse(typeof(LifetimeWarrantyStatus), equipmentLifeTimeNode.Attributes.GetNamedItem("id").Value.ToString());
+            p_LifeTimeWarrantyStatus = (LifetimeWarrantyStatus)Enum.Parse(typeof(LifetimeWarrantyStatus), equipmentLifeTimeNode.Attributes.GetNamedItem("id").Value);
 
              return true;
         }
