@@ -32,7 +32,7 @@ namespace GARRALIA.SharedClasses
         private int m_batchYear;
         private int m_uptime;
         private float m_temperature;
-        private int m_nrNeasurements;
+        private int m_nrMeasurements;
         private int m_bootup;
 
         public int p_id
@@ -103,10 +103,10 @@ namespace GARRALIA.SharedClasses
             set { m_uptime = value; }
         }
 
-        public int p_nrNeasurements
+        public int p_nrMeasurements
         {
-            get { return m_nrNeasurements; }
-            set { m_nrNeasurements = value; }
+            get { return m_nrMeasurements; }
+            set { m_nrMeasurements = value; }
         }
 
         public int p_bootup

@@ -41,7 +41,7 @@ namespace GARRALIA.SharedClasses
             set { m_inputSignal = value; }
         }
 
-        public float Amplifcation
+        public float Amplification
         {
             get { return m_amplification; }
             set { m_amplification = value; }
