@@ -809,7 +809,7 @@ namespace MiveDor
                         Settings.Default.Reload();
 
                         //create directory to store wave files
-                        string m_WaveFileFolderName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + " files");
+                        string waveFileFolderName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + " files");
 
                         progressBar1.Value = 60;
                         progressBar1.Update();
@@ -819,7 +819,7 @@ namespace MiveDor
                             status.Text = hcMessages.GetString("String17", BLShared.CurrentUICulture).Replace("\\n", "\n");
                             status.Invalidate();
 
-                            Import(rt, fileName, m_WaveFileFolderName);
+                            Import(rt, fileName, waveFileFolderName);
 
                         }
                         catch (Exception ex)
