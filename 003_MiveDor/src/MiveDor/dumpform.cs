@@ -264,10 +264,10 @@ namespace MiveDor
                 BLShared.CreateDataDumpFolder();
                 BLShared.CreateReportFolder();
                 BLShared.CreateLayoutFolder();
-                BLShared.CreateLayoutLanguageFolder("nl"); ;
-                BLShared.CreateLayoutLanguageFolder("fr"); ;
-                BLShared.CreateLayoutLanguageFolder("en"); ;
-                BLShared.CreateLayoutLanguageFolder("de"); ;
+                BLShared.CreateLayoutLanguageFolder("nl");
+                BLShared.CreateLayoutLanguageFolder("fr");
+                BLShared.CreateLayoutLanguageFolder("en");
+                BLShared.CreateLayoutLanguageFolder("de");
                 BLShared.CreateUpdateFolder();
 
                 //copies the resource files to disk
@@ -1046,7 +1046,7 @@ namespace MiveDor
                             wf.p_waveId = Convert.ToInt32(dr["wave_id"].ToString());
                             wf.p_mesId = Convert.ToInt32(dr["mes_id"].ToString());
                             wf.p_nodeId = Convert.ToInt32(dr["node_id"].ToString());
-                            wf.p_waveName = Convert.ToString(dr["wave_name"].ToString());
+                            wf.p_waveName = dr["wave_name"].ToString();
                             wf.p_sampleRate = Convert.ToInt32(dr["sample_rate"].ToString());
                             wf.p_nbSamples = Convert.ToInt32(dr["noof_samples"].ToString());
                             wf.p_bitsPerSample = Convert.ToInt32(dr["bits_persample"].ToString());
