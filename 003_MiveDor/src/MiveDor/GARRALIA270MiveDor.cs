@@ -104,9 +104,9 @@ namespace MiveDor
             ArrayList myTreeNodes = new ArrayList();
             TreeNode[] localnodes;
 
-            TreeNodeCollection aa = this.treeView.Nodes;
+            TreeNodeCollection rootNodes = this.treeView.Nodes;
 
-            foreach (TreeNode n in aa)
+            foreach (TreeNode n in rootNodes)
             {
                 myTreeNodes.Add(n);
 
@@ -305,12 +305,12 @@ namespace MiveDor
                 var tn_list = PersistenceFacade.GetInstance.Get(Persistency.Model.SQLiteTreeNode.className);
                 foreach (var item in tn_list)
                 {
-                    Persistency.Model.SQLiteTreeNode c_item2 = item as Persistency.Model.SQLiteTreeNode;
-                    if (c_item2 != null)
+                    Persistency.Model.SQLiteTreeNode sqliteTreeNode = item as Persistency.Model.SQLiteTreeNode;
+                    if (sqliteTreeNode != null)
                     {
-                        XML += c_item2.ToXML();
+                        XML += sqliteTreeNode.ToXML();
                         SingletonLogger.Logger.Log.Instance.LogMsg(
-                                    c_item2.ToXML(),
+                                    sqliteTreeNode.ToXML(),
                                     SingletonLogger.Logger.Log.Level.Verbose);
                         PersistenceFacade.GetInstance.LazynessLevel = 0; //Write nested element only for fields.
                     }

@@ -21,9 +21,9 @@ namespace MiveDor
         {
 
             int rootId = 1;
-            Node node1 = new Node(rootId, "root", 0, 0);
+            Node root = new Node(rootId, "root", 0, 0);
 
-            m_list.Add(node1);
+            m_list.Add(root);
 
 
 
