@@ -514,14 +514,14 @@ namespace MiveDor.Device.Update
                 ipaddress = "192.168.200.1";
             }
             
-            using (TransferForm _ts1 = new TransferForm(ipaddress, true, null, null, null))
+            using (TransferForm transferForm = new TransferForm(ipaddress, true, null, null, null))
             {
                 try
                 {
-                    _ts1.AddProcessScp("garralia270app");
-                    _ts1.ShowDialog();
-                    _ts1.ClearFiles();
-                    if (_ts1.p_result == false)
+                    transferForm.AddProcessScp("garralia270app");
+                    transferForm.ShowDialog();
+                    transferForm.ClearFiles();
+                    if (transferForm.p_result == false)
                     {
                         result = false;
                         MessageBox.Show(hcMessages.GetString("String26", BLShared.CurrentUICulture).Replace("\\n", "\n"));
@@ -535,10 +535,10 @@ namespace MiveDor.Device.Update
                 }
                 try
                 {
-                    _ts1.AddCommandScp("garralia270app", true, true); //true is for reboot.
-                    _ts1.ShowDialog();
-                    _ts1.ClearFiles();
-                    if (_ts1.p_result == false)
+                    transferForm.AddCommandScp("garralia270app", true, true); //true is for reboot.
+                    transferForm.ShowDialog();
+                    transferForm.ClearFiles();
+                    if (transferForm.p_result == false)
                     {
                         result = false;
                         MessageBox.Show(hcMessages.GetString("String44", BLShared.CurrentUICulture).Replace("\\n", "\n"));
@@ -562,17 +562,17 @@ namespace MiveDor.Device.Update
         /// <returns>Returns true if operation is success.</returns>
         private bool RestartDevice(string ipAddress)
         {
-            using (TransferForm _ts = new TransferForm(ipAddress, true, null, null, null))
+            using (TransferForm transferForm = new TransferForm(ipAddress, true, null, null, null))
             {
-                _ts.AddSystemCommandScp("reboot", false);
-                _ts.ShowDialog();
-                if (_ts.p_result == false)
+                transferForm.AddSystemCommandScp("reboot", false);
+                transferForm.ShowDialog();
+                if (transferForm.p_result == false)
                 {
-                    _ts.ClearFiles();
+                    transferForm.ClearFiles();
                     return false; //to indicate that we could not transfer scp.
                 }
                 
-                _ts.ClearFiles();
+                transferForm.ClearFiles();
                 return true;
             }
         }
@@ -584,23 +584,23 @@ namespace MiveDor.Device.Update
         /// <param name="ipAddress">Address of the device.</param>
         private bool StopProcess(string processName, string ipAddress)
         {
-            using (TransferForm _ts = new TransferForm(ipAddress, true, null, null, null))
+            using (TransferForm transferForm = new TransferForm(ipAddress, true, null, null, null))
             {
-                _ts.AddProcessScp(processName);
-                _ts.ShowDialog();
-                if (_ts.p_result == false)
+                transferForm.AddProcessScp(processName);
+                transferForm.ShowDialog();
+                if (transferForm.p_result == false)
                 {
-                    _ts.ClearFiles();
+                    transferForm.ClearFiles();
                     return false; //to indicate that we could not transfer scp.
                 }
                 
                 Log.Instance.LogMsg("Stopped process.", Log.Level.Verbose);
-                _ts.ClearFiles();
+                transferForm.ClearFiles();
                 return true;
             }
         }
 
-        private void ToggleUSB(bool _enable)
+        private void ToggleUSB(bool enable)
         {
             Process proc = new Process();
             String deviceID = "Vid_0525";
@@ -610,7 +610,7 @@ namespace MiveDor.Device.Update
             proc.StartInfo.FileName = "devcon.exe";
 
             //enable the USB device(dc)or paired controller driver
-            if (_enable) proc.StartInfo.Arguments = "enable @USB\\" + deviceID + "*";
+            if (enable) proc.StartInfo.Arguments = "enable @USB\\" + deviceID + "*";
             else proc.StartInfo.Arguments = "disable @USB\\" + deviceID + "*";
             proc.Start();
             proc.StandardOutput.ReadToEnd();
