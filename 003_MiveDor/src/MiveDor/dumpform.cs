@@ -1026,9 +1026,9 @@ namespace MiveDor
             System.Collections.Generic.List<object> measurements = usExtendedMeasurements.Concat(acceleroExtendedMeasurements).ToList();
 
             int nrOfWaveFilesTransfered = 0;
-            foreach (object tn in measurements)
+            foreach (object measurement in measurements)
             {
-                MeasurementBase m = tn as MeasurementBase;
+                MeasurementBase m = measurement as MeasurementBase;
                 if (m != null)
                 {
                     SQLiteDataReader dr = null;
@@ -1142,7 +1142,6 @@ namespace MiveDor
         private void CopyResourceToDisk(string resourceName, string fileName)
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-            String[] ms = this.GetType().Assembly.GetManifestResourceNames();
             System.IO.Stream reportStream = assembly.GetManifestResourceStream(resourceName);
             System.IO.FileStream outStream = null;
 
