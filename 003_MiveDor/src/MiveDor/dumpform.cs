@@ -1422,11 +1422,11 @@ namespace MiveDor
             }
         }
 
-        private bool IsValidIP(string IPAddress)
+        private bool IsValidIP(string ipAddress)
         {
             try
             {
-                BLShared.isValidIP(IPAddress);
+                BLShared.isValidIP(ipAddress);
             }
             catch (BLShared.InvalidIPValueException ex)
             {
