@@ -212,7 +212,6 @@ namespace MiveDor
                             n.p_key = x.m_nodeKey;
                             n.p_order = x.m_order;
                             n.p_parentId = x.m_parentId;
-                            n.p_name = x.m_name;
                             PersistenceFacade.GetInstance.Set(n);
 
                         }
