@@ -264,10 +264,10 @@ namespace MiveDor
                 BLShared.CreateDataDumpFolder();
                 BLShared.CreateReportFolder();
                 BLShared.CreateLayoutFolder();
-                BLShared.CreateLayoutLanguageFolder("nl"); ;
-                BLShared.CreateLayoutLanguageFolder("fr"); ;
-                BLShared.CreateLayoutLanguageFolder("en"); ;
-                BLShared.CreateLayoutLanguageFolder("de"); ;
+                BLShared.CreateLayoutLanguageFolder("nl");
+                BLShared.CreateLayoutLanguageFolder("fr");
+                BLShared.CreateLayoutLanguageFolder("en");
+                BLShared.CreateLayoutLanguageFolder("de");
                 BLShared.CreateUpdateFolder();
 
                 //copies the resource files to disk
@@ -809,7 +809,7 @@ namespace MiveDor
                         Settings.Default.Reload();
 
                         //create directory to store wave files
-                        string m_WaveFileFolderName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + " files");
+                        string waveFileFolderName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName) + " files");
 
                         progressBar1.Value = 60;
                         progressBar1.Update();
@@ -819,7 +819,7 @@ namespace MiveDor
                             status.Text = hcMessages.GetString("String17", BLShared.CurrentUICulture).Replace("\\n", "\n");
                             status.Invalidate();
 
-                            Import(rt, fileName, m_WaveFileFolderName);
+                            Import(rt, fileName, waveFileFolderName);
 
                         }
                         catch (Exception ex)
@@ -1026,9 +1026,9 @@ namespace MiveDor
             System.Collections.Generic.List<object> measurements = usExtendedMeasurements.Concat(acceleroExtendedMeasurements).ToList();
 
             int nrOfWaveFilesTransfered = 0;
-            foreach (object tn in measurements)
+            foreach (object measurement in measurements)
             {
-                MeasurementBase m = tn as MeasurementBase;
+                MeasurementBase m = measurement as MeasurementBase;
                 if (m != null)
                 {
                     SQLiteDataReader dr = null;
@@ -1046,7 +1046,7 @@ namespace MiveDor
                             wf.p_waveId = Convert.ToInt32(dr["wave_id"].ToString());
                             wf.p_mesId = Convert.ToInt32(dr["mes_id"].ToString());
                             wf.p_nodeId = Convert.ToInt32(dr["node_id"].ToString());
-                            wf.p_waveName = Convert.ToString(dr["wave_name"].ToString());
+                            wf.p_waveName = dr["wave_name"].ToString();
                             wf.p_sampleRate = Convert.ToInt32(dr["sample_rate"].ToString());
                             wf.p_nbSamples = Convert.ToInt32(dr["noof_samples"].ToString());
                             wf.p_bitsPerSample = Convert.ToInt32(dr["bits_persample"].ToString());
@@ -1142,7 +1142,6 @@ namespace MiveDor
         private void CopyResourceToDisk(string resourceName, string fileName)
         {
             System.Reflection.Assembly assembly = System.Reflection.Assembly.GetExecutingAssembly();
-            String[] ms = this.GetType().Assembly.GetManifestResourceNames();
             System.IO.Stream reportStream = assembly.GetManifestResourceStream(resourceName);
             System.IO.FileStream outStream = null;
 
@@ -1423,11 +1422,11 @@ namespace MiveDor
             }
         }
 
-        private bool IsValidIP(string IPAddress)
+        private bool IsValidIP(string ipAddress)
         {
             try
             {
-                BLShared.isValidIP(IPAddress);
+                BLShared.isValidIP(ipAddress);
             }
             catch (BLShared.InvalidIPValueException ex)
             {
