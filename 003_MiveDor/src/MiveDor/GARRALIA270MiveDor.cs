@@ -235,7 +235,7 @@ namespace MiveDor
                             n.p_filter = x.filter;
                             n.p_instrumentCalibTimestamp = DateTime.Now;
                             n.p_instrumentSerial = x.equipmentSerial;
-                            n.p_isManual = x.flag;
+                            n.p_isManual = x.isManual;
                             n.p_mixer = x.mixer;
                             n.p_nodeId = x.nodeId;
                             n.p_peak = x.peak;

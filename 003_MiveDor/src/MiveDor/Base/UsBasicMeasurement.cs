@@ -6,7 +6,7 @@ namespace MiveDor.Base
     class USBasicMeasurement
     {
         public int nodeId;
-        public bool flag;
+        public bool isManual;
         public float rms;
         public float peak;
 
@@ -26,7 +26,7 @@ namespace MiveDor.Base
         public void Generate(Node node)
         {
             bool generate = true;
-            flag = false;
+            isManual = false;
             
             while (generate)
             {
