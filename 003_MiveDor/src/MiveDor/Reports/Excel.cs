@@ -337,14 +337,12 @@ namespace MiveDor.Reports
                                     object[] parameters = new object[] { childEle.OuterXml };
                                     myMethod.Invoke(measurement, parameters);
                                     
-                                    System.Type excelType2 = assembly.GetType(mapping.ExcelObject);
-
-                                    object excelMeasSens2 = Activator.CreateInstance(excelType2, new object[] { measurement });
+                                    object excelMeasValues = Activator.CreateInstance(excelType, new object[] { measurement });
 
                                     row = row + 1;
                                     i = i + 1;
 
-                                    ((ExcelMeasurement)excelMeasSens2).TableValuesRow(ref workSheet, workSheet.Cells[row, column].Start);                                    
+                                    ((ExcelMeasurement)excelMeasValues).TableValuesRow(ref workSheet, workSheet.Cells[row, column].Start);                                    
                                 }
                             }
                         }
