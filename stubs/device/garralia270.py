@@ -129,7 +129,7 @@ def install(dev):
 
 
 def read_message(conn):
-    """Reads one DLE-framed message (DLE, length high, length low, type, ..., EXT)."""
+    """Reads one STX-framed message (STX, length high, length low, type, ..., ETX)."""
     data = conn.recv(3)
     while len(data) >= 3 and len(data) < struct.unpack('>H', data[1:3])[0]:
         more = conn.recv(struct.unpack('>H', data[1:3])[0] - len(data))

@@ -6,8 +6,8 @@ namespace MiveDor.Synchronisation.Base
 {
     class Messages
     {
-        private const byte DLE = 0x02;
-        private const byte EXT = 0x03;
+        private const byte STX = 0x02;
+        private const byte ETX = 0x03;
         private const byte TYPE_KEYSIZEUPLOADREQUEST = 0x76;
         private const byte TYPE_KEYSIZEUPLOADREPLY = 0x77;
         private const byte TYPE_KEYUPLOADREQUEST = 0x78;
@@ -16,18 +16,18 @@ namespace MiveDor.Synchronisation.Base
         public void CreateCopyCmdMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x20;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int HandleCopyCmdAckMessage(byte[] data, int size)
         {
             if( size != 6 )
                 return -1;
-            if( data[0] != DLE )
+            if( data[0] != STX )
                 return -2;
             if( data[1] != 0 )
                 return -3;
@@ -37,7 +37,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return data[4];
-            if( data[5] != EXT )
+            if( data[5] != ETX )
                 return -7;
             return 0;
         }
@@ -45,18 +45,18 @@ namespace MiveDor.Synchronisation.Base
         public void CreateProcessRequestMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x30;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int HandleProcessRequestAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -66,7 +66,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return data[4];
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -75,7 +75,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[filename.Length];
             length = filename.Length + 5;
             chararray = filename.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x10;
@@ -84,13 +84,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)chararray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleFileNameAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -100,7 +100,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -109,7 +109,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[filename.Length];
             length = filename.Length + 5;
             chararray = filename.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x18;
@@ -118,13 +118,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)chararray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleSourceFileAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -134,7 +134,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -144,7 +144,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[filename.Length];
             length = filename.Length + 5;
             chararray = filename.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x32;
@@ -153,13 +153,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)chararray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleProcessStopAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -169,7 +169,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -178,7 +178,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[filename.Length];
             length = filename.Length + 5;
             chararray = filename.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x16;
@@ -187,13 +187,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)chararray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleTargetFileAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)   
+            if (data[0] != STX)   
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -203,7 +203,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -212,7 +212,7 @@ namespace MiveDor.Synchronisation.Base
             FileInfo fi = new FileInfo(filename);
 
             length = 13;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x12;
@@ -224,24 +224,24 @@ namespace MiveDor.Synchronisation.Base
                 filesize = filesize / 256;
             }
             filesize = fi.Length;
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
 
         }
         public void CreateFileUploadMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x08;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int HandleFileUploadAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -251,7 +251,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -259,18 +259,18 @@ namespace MiveDor.Synchronisation.Base
         public void CreateFileCopyMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x06;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int HandleFileCopyAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -280,7 +280,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -289,7 +289,7 @@ namespace MiveDor.Synchronisation.Base
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -299,7 +299,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -307,18 +307,18 @@ namespace MiveDor.Synchronisation.Base
         public void CreateDownloadFileMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x40;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int  HandleDownloadFileAckMessage(byte[] data,int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -328,7 +328,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -338,7 +338,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[filename.Length];
             length = filename.Length + 5;
             chararray = filename.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x42;
@@ -347,13 +347,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)chararray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleDownloadFileNameReplyMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -363,19 +363,19 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 1)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
         public int CreateDownloadFileSizeRequestMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x44;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
 
             return 0;
         }
@@ -385,7 +385,7 @@ namespace MiveDor.Synchronisation.Base
             filelength = 0;
             if (size != 10)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -405,7 +405,7 @@ namespace MiveDor.Synchronisation.Base
 
             if (data[8] != 0)
                 return -6;
-            if (data[9] != EXT)
+            if (data[9] != ETX)
                 return -7;
             return 0;
         }
@@ -413,30 +413,30 @@ namespace MiveDor.Synchronisation.Base
         public void CreateDownloadStartTransferMessage(ref byte[] message, out int length)
         {
             length = 6;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x46;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         
         public void CreateRunCmdRequestMessage(ref byte[] message, out int length)
         {
             length = 6;
 
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x50;
             message[4] = 0;
-            message[5] = EXT;
+            message[5] = ETX;
         }
         public int HandleRunCmdRequestAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -446,7 +446,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return data[4];
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -455,7 +455,7 @@ namespace MiveDor.Synchronisation.Base
             char[] chararray = new char[procesname.Length];
             length = procesname.Length + 5;
             chararray = procesname.ToCharArray();
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x52;
@@ -464,13 +464,13 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = (byte)procesname[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleRunCmdAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -480,7 +480,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return data[4];
         }
@@ -501,7 +501,7 @@ namespace MiveDor.Synchronisation.Base
             dayvalue = dayvalue + datetime.Year - 2000;
 
             length = 13;
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = 0x7A;
@@ -515,13 +515,13 @@ namespace MiveDor.Synchronisation.Base
             message[10] = (byte)(dayvalue >> 8 & 0xff);
             message[11] = (byte)(dayvalue & 0xff);
 
-            message[12] = EXT;
+            message[12] = ETX;
         }
         public int HandleTimeAckMessage(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -531,7 +531,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return data[4];
         }
@@ -546,19 +546,19 @@ namespace MiveDor.Synchronisation.Base
         {
             length = 7;
             message = new byte[7];
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = TYPE_KEYSIZEUPLOADREQUEST;
             message[4] = (byte)((keysize+5) >> 8 & 0xff);
             message[5] = (byte)((keysize+5) & 0xff);
-            message[6] = EXT;
+            message[6] = ETX;
         }
         public int HandleKeySizeUploadReply(byte[] data, int size)
         {
             if (size != 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[1] != 0)
                 return -3;
@@ -568,7 +568,7 @@ namespace MiveDor.Synchronisation.Base
                 return -5;
             if (data[4] != 0)
                 return -6;
-            if (data[5] != EXT)
+            if (data[5] != ETX)
                 return -7;
             return 0;
         }
@@ -576,7 +576,7 @@ namespace MiveDor.Synchronisation.Base
         {
             length = keyArray.Length + 5;
             message = new byte[length];
-            message[0] = DLE;
+            message[0] = STX;
             message[1] = (byte)(length >> 8 & 0xff);
             message[2] = (byte)(length & 0xff);
             message[3] = TYPE_KEYUPLOADREQUEST;
@@ -585,7 +585,7 @@ namespace MiveDor.Synchronisation.Base
             {
                 message[4 + t] = keyArray[t];
             }
-            message[4 + t] = EXT;
+            message[4 + t] = ETX;
         }
         public int HandleKeyReplyMessage(ref string reply, ref int replyCode, byte[] data, int size)
         {
@@ -594,11 +594,11 @@ namespace MiveDor.Synchronisation.Base
 
             if (size < 6)
                 return -1;
-            if (data[0] != DLE)
+            if (data[0] != STX)
                 return -2;
             if (data[3] != TYPE_KEYUPLOADREPLY)
                 return -5;
-            if (data[size - 1] != EXT)
+            if (data[size - 1] != ETX)
                 return -7;
             replyCode = data[4];
             replyBytes = new byte[size - 6];
