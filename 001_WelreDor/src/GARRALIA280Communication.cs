@@ -1591,21 +1591,21 @@ namespace WelreDor
 
         public string GetGARRALIA340AppsInfoToJSONString(GARRALIA340DeviceInfo deviceToUpdate)
         {
-            string doubleOrStringDequote = "0";
+            string unknownVersion = "0";
 
-            string arg = string.Format("{{\"{0}\":\"{1}\",\"{2}\":\"{3}\",\"{4}\":\"{5}\",\"{6}\":\"{7}\",\"{8}\":\"{9}\",\"{10}\":\"{11}\",\"{12}\":\"{13}\",\"{14}\":\"{15}\",\"{16}\":\"{17}\"}}",
+            string json = string.Format("{{\"{0}\":\"{1}\",\"{2}\":\"{3}\",\"{4}\":\"{5}\",\"{6}\":\"{7}\",\"{8}\":\"{9}\",\"{10}\":\"{11}\",\"{12}\":\"{13}\",\"{14}\":\"{15}\",\"{16}\":\"{17}\"}}",
 
-            GARRALIA340LibTag, deviceToUpdate.p_Libstd_version == null ? doubleOrStringDequote : deviceToUpdate.p_Libstd_version,
-            GARRALIA340ServerTag, deviceToUpdate.p_Welredor_version == null ? doubleOrStringDequote : deviceToUpdate.p_Welredor_version,
-            GARRALIA340BatteryMonitorTag, deviceToUpdate.p_Garralia280BatteryMonitor_version == null ? doubleOrStringDequote : deviceToUpdate.p_Garralia280BatteryMonitor_version,
-            GARRALIA340ScreenRemoteAppTag, deviceToUpdate.p_Screenreamoteapp_version == null ? doubleOrStringDequote : deviceToUpdate.p_Screenreamoteapp_version,
-            GARRALIA340DBTag, deviceToUpdate.p_Garralia280_db_version == null ? doubleOrStringDequote : deviceToUpdate.p_Garralia280_db_version,
-            GARRALIA340DBSensorTag, deviceToUpdate.p_Garralia280sensor_db_version == null ? doubleOrStringDequote : deviceToUpdate.p_Garralia280sensor_db_version,
-            GARRALIA340DBConfigTag, deviceToUpdate.p_Garralia280config_db_version == null ? doubleOrStringDequote : deviceToUpdate.p_Garralia280config_db_version,
-            BluetoothAudioTag, deviceToUpdate.p_BluetoothVersion == null ? doubleOrStringDequote : deviceToUpdate.p_BluetoothVersion,
+            GARRALIA340LibTag, deviceToUpdate.p_Libstd_version == null ? unknownVersion : deviceToUpdate.p_Libstd_version,
+            GARRALIA340ServerTag, deviceToUpdate.p_Welredor_version == null ? unknownVersion : deviceToUpdate.p_Welredor_version,
+            GARRALIA340BatteryMonitorTag, deviceToUpdate.p_Garralia280BatteryMonitor_version == null ? unknownVersion : deviceToUpdate.p_Garralia280BatteryMonitor_version,
+            GARRALIA340ScreenRemoteAppTag, deviceToUpdate.p_Screenreamoteapp_version == null ? unknownVersion : deviceToUpdate.p_Screenreamoteapp_version,
+            GARRALIA340DBTag, deviceToUpdate.p_Garralia280_db_version == null ? unknownVersion : deviceToUpdate.p_Garralia280_db_version,
+            GARRALIA340DBSensorTag, deviceToUpdate.p_Garralia280sensor_db_version == null ? unknownVersion : deviceToUpdate.p_Garralia280sensor_db_version,
+            GARRALIA340DBConfigTag, deviceToUpdate.p_Garralia280config_db_version == null ? unknownVersion : deviceToUpdate.p_Garralia280config_db_version,
+            BluetoothAudioTag, deviceToUpdate.p_BluetoothVersion == null ? unknownVersion : deviceToUpdate.p_BluetoothVersion,
             FRAMTag, deviceToUpdate.p_FramVersion);
 
-            return arg;
+            return json;
         }
 
         public static bool[] ConvertGARRALIA340ModeToArray(string garralia340Mode_json)
