@@ -2011,21 +2011,21 @@ namespace WelreDor
 
         private bool WaitCommand(ChannelExec jexec)
         {
-            Stream i = jexec.getInputStream();
-            byte[] tmp = new byte[1024];
-            int result = 0;
+            Stream input = jexec.getInputStream();
+            byte[] buffer = new byte[1024];
+            int bytesRead = 0;
 
             while (true)
             {
-                result = i.Read(tmp, 0, tmp.Length);
+                bytesRead = input.Read(buffer, 0, buffer.Length);
 
-                if (result == -1)
+                if (bytesRead == -1)
                     break;
 
-                string test = Encoding.ASCII.GetString(tmp, 0, result);
+                string output = Encoding.ASCII.GetString(buffer, 0, bytesRead);
 
-                if(!test.Contains("process"))
-                    OnServerMessage?.Invoke(test, LogLevel.Info);
+                if(!output.Contains("process"))
+                    OnServerMessage?.Invoke(output, LogLevel.Info);
             }
 
             return true;
