@@ -1553,10 +1553,10 @@ namespace WelreDor
 
             // Création des threads
             Thread tTo = new Thread(new ThreadStart(() => WaitTimeout(timeout, tscConnected, tscTo)));
-            Thread tFlash = new Thread(new ThreadStart(() => _waitForDevice(tscConnected, tscTo)));
+            Thread tConnected = new Thread(new ThreadStart(() => _waitForDevice(tscConnected, tscTo)));
 
             // Démarrage des threads
-            tFlash.Start();
+            tConnected.Start();
             tTo.Start();
            
             while (!tscConnected.Task.IsCompleted && !tscTo.Task.IsCompleted)
