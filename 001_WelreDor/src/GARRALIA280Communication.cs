@@ -1422,7 +1422,7 @@ namespace WelreDor
                     {
                         string stdOut = string.Empty, errOut = string.Empty;
 
-                        int ret = connexionSsh.RunCommand("chmod 777 /home/updatePackage.self", ref stdOut, ref errOut);
+                        int ret = connexionSsh.RunCommand(COMMAND_CHMOD + " " + PATH_UPDATE_PACKAGE, ref stdOut, ref errOut);
                         if (ret == 0)
                             result = true;
                         else
@@ -1433,7 +1433,7 @@ namespace WelreDor
                         OnServerMessage?.Invoke("Run update package !", LogLevel.Info);
 
                         if (force_update)
-                            ret = connexionSsh.RunCommand("/home/updatePackage.self 1", ref stdOut, ref errOut);
+                            ret = connexionSsh.RunCommand(PATH_UPDATE_PACKAGE + " 1", ref stdOut, ref errOut);
                         else
                             ret = connexionSsh.RunCommand(PATH_UPDATE_PACKAGE, ref stdOut, ref errOut);
 
