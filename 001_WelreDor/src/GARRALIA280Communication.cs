@@ -748,10 +748,8 @@ namespace WelreDor
 
         public bool GetDeviceInfo(ref GARRALIA340DeviceInfo device)
         {
-            string arg = string.Empty;
-
             JObject cmd = new JObject();
-            cmd["getdeviceinfo"] = arg;
+            cmd["getdeviceinfo"] = string.Empty;
 
             string json = RunCommand(cmd.ToString());
 
@@ -2140,7 +2138,6 @@ namespace WelreDor
             {
                 if (OpenClient())
                 {
-                    string arg = string.Empty;
                     byte[] send = Encoding.ASCII.GetBytes(cmd);
 
                     Send(send);
@@ -2149,13 +2146,10 @@ namespace WelreDor
                     {
                         byte[] data = Receive();
 
-                        arg = System.Text.Encoding.Default.GetString(data);
+                        result = System.Text.Encoding.Default.GetString(data);
                     }
                     else
                         OnServerMessage?.Invoke("No Response during " + FServerResponseTimeout + " millisec", LogLevel.Warning);
-
-
-                    result = arg;
 
                     CloseClient();
                 }
