@@ -192,8 +192,8 @@ namespace WelreDor
             try
             {
                 JToken jtoken;
-                JObject obj = JObject.Parse(json);
-                if (obj.TryGetValue("hello", out jtoken))
+                JObject response = JObject.Parse(json);
+                if (response.TryGetValue("hello", out jtoken))
                     return true;
             }
             catch (Exception e)
@@ -227,9 +227,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["setdate"]) == 1 && Convert.ToByte(arg0["settime"]) == 1)
+                if (Convert.ToByte(response["setdate"]) == 1 && Convert.ToByte(response["settime"]) == 1)
                     return true;
             }
             catch (JsonReaderException)
@@ -252,9 +252,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["settimezone"]) == 1)
+                if (Convert.ToByte(response["settimezone"]) == 1)
                     return true;
             }
             catch (JsonReaderException)
@@ -280,11 +280,11 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if ((Convert.ToByte(arg0["channel"]) == channel) &&
-                    (Convert.ToInt16(arg0["filter"]) == filter) &&
-                    (Convert.ToUInt32(arg0["samplerate"]) == samplerate))
+                if ((Convert.ToByte(response["channel"]) == channel) &&
+                    (Convert.ToInt16(response["filter"]) == filter) &&
+                    (Convert.ToUInt32(response["samplerate"]) == samplerate))
                     return true;
             }
             catch (Exception e)
@@ -304,9 +304,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if ((Convert.ToByte(arg0["channel"]) == channel))
+                if ((Convert.ToByte(response["channel"]) == channel))
                     return true;
             }
             catch (Exception e)
@@ -326,9 +326,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if ((Convert.ToByte(arg0["filter"]) == filter))
+                if ((Convert.ToByte(response["filter"]) == filter))
                     return true;
             }
             catch (Exception e)
@@ -348,9 +348,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if ((Convert.ToInt32(arg0["mixer"]) == frequency))
+                if ((Convert.ToInt32(response["mixer"]) == frequency))
                     return true;
             }
             catch (Exception e)
@@ -371,9 +371,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["amplification"]) == (amp - pre_amp))
+                if (Convert.ToByte(response["amplification"]) == (amp - pre_amp))
                     return true;
             }
             catch (Exception e)
@@ -399,9 +399,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["amplification"]) == (amp - pre_amp))
+                if (Convert.ToByte(response["amplification"]) == (amp - pre_amp))
                     return true;
             }
             catch (Exception e)
@@ -422,9 +422,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if ((Convert.ToUInt32(arg0["samplerate"]) == samplerate))
+                if ((Convert.ToUInt32(response["samplerate"]) == samplerate))
                     return true;
             }
             catch (Exception e)
@@ -444,9 +444,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                return Convert.ToBoolean(arg0["status"]);
+                return Convert.ToBoolean(response["status"]);
             }
             catch (Exception e)
             {
@@ -465,9 +465,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                return Convert.ToBoolean(arg0["status"]);
+                return Convert.ToBoolean(response["status"]);
             }
             catch (Exception e)
             {
@@ -486,9 +486,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                return Convert.ToBoolean(arg0["status"]);
+                return Convert.ToBoolean(response["status"]);
             }
             catch (Exception e)
             {
@@ -525,9 +525,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["setdeviceinfo"]) == 1)
+                if (Convert.ToByte(response["setdeviceinfo"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -547,9 +547,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["enablebluetooth"]) == 1)
+                if (Convert.ToByte(response["enablebluetooth"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -582,9 +582,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["setdeviceinfo"]) == 1)
+                if (Convert.ToByte(response["setdeviceinfo"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -609,9 +609,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["setdeviceinfo"]) == 1)
+                if (Convert.ToByte(response["setdeviceinfo"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -637,9 +637,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                version = Convert.ToInt16(arg0["version"]); 
+                version = Convert.ToInt16(response["version"]); 
             }
             catch (Exception e)
             {
@@ -756,57 +756,57 @@ namespace WelreDor
             Thread.Sleep(500);
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                device.p_KernelVersionNo = Convert.ToInt32(arg0["kernel"]);
-                device.p_FpgaVersionNo = Convert.ToInt32(arg0["fpga"]);
-                device.p_UbootVersionNo = Convert.ToInt32(arg0["uboot"]);
-                device.p_PcbIssue = Convert.ToInt32(arg0["pcbissue"]);
-                device.p_PcbNr = Convert.ToInt32(arg0["pcbnr"]);
-                device.p_EquipmentNr = Convert.ToInt32(arg0["eqnr"]);
-                device.p_PcbSerialId = Convert.ToString(arg0["serialnr"]);
-                device.p_BatchNr = Convert.ToByte(arg0["batchnr"]);
-                device.p_BatchMonth = Convert.ToByte(arg0["batchmonth"]);
-                device.p_BatchYear = Convert.ToByte(arg0["batchyear"]);
-                device.p_Mac_address = Convert.ToString(arg0["mac"]);
-                device.p_Calibrated = Convert.ToBoolean(arg0["calibrated"]);
+                device.p_KernelVersionNo = Convert.ToInt32(response["kernel"]);
+                device.p_FpgaVersionNo = Convert.ToInt32(response["fpga"]);
+                device.p_UbootVersionNo = Convert.ToInt32(response["uboot"]);
+                device.p_PcbIssue = Convert.ToInt32(response["pcbissue"]);
+                device.p_PcbNr = Convert.ToInt32(response["pcbnr"]);
+                device.p_EquipmentNr = Convert.ToInt32(response["eqnr"]);
+                device.p_PcbSerialId = Convert.ToString(response["serialnr"]);
+                device.p_BatchNr = Convert.ToByte(response["batchnr"]);
+                device.p_BatchMonth = Convert.ToByte(response["batchmonth"]);
+                device.p_BatchYear = Convert.ToByte(response["batchyear"]);
+                device.p_Mac_address = Convert.ToString(response["mac"]);
+                device.p_Calibrated = Convert.ToBoolean(response["calibrated"]);
                 DateTime date;
-                if (!DateTime.TryParseExact(Convert.ToString(arg0["calibratedate"]), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                if (!DateTime.TryParseExact(Convert.ToString(response["calibratedate"]), "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
                     device.p_CalibratedOn = DateTime.MinValue;
                 else
                     device.p_CalibratedOn = date;
-                device.p_BluetoothVersion = Convert.ToString(arg0["bluetooth"]);
+                device.p_BluetoothVersion = Convert.ToString(response["bluetooth"]);
                 
-                device.p_Timezone =Convert.ToInt32(arg0["time_zone"]);
+                device.p_Timezone =Convert.ToInt32(response["time_zone"]);
                 device.p_GARRALIA340Mode = new bool[16];
-                int garralia340mode = Convert.ToInt32(arg0["option1"]);
+                int garralia340mode = Convert.ToInt32(response["option1"]);
                 device.p_GARRALIA340Mode[0] = (garralia340mode == 1);
 
                 JToken jstoken;
 
-                if (arg0.TryGetValue("framversion", out jstoken))
-                    device.p_FramVersion = Convert.ToInt32(arg0["framversion"]); 
+                if (response.TryGetValue("framversion", out jstoken))
+                    device.p_FramVersion = Convert.ToInt32(response["framversion"]); 
                 else 
                     device.p_FramVersion = 0;
 
                 if(device.p_FramVersion == 0)
                     device.p_Is_bluetooth_enabled = 1;
-                else if (arg0.TryGetValue("bluetoothenabled", out jstoken))
-                    device.p_Is_bluetooth_enabled = Convert.ToInt32(arg0["bluetoothenabled"]);
+                else if (response.TryGetValue("bluetoothenabled", out jstoken))
+                    device.p_Is_bluetooth_enabled = Convert.ToInt32(response["bluetoothenabled"]);
                 else
                     device.p_Is_bluetooth_enabled = 0;
 
-                if(arg0.TryGetValue("firmware", out jstoken))
+                if(response.TryGetValue("firmware", out jstoken))
                 {
-                    device.p_FirmwareVersionAsString = Convert.ToString(arg0["firmware"]);
-                    device.p_Libstd_version = Convert.ToString(arg0["libsdt"]);
-                    device.p_Welredor_version = Convert.ToString(arg0["welredor"]);
-                    device.p_Garralia280BatteryMonitor_version = Convert.ToString(arg0["garralia280BatteryMonitor"]);
-                    device.p_Screenreamoteapp_version = Convert.ToString(arg0["screenremoteapp"]);
-                    device.p_Garralia280_db_version = Convert.ToString(arg0["db_garralia280"]);
-                    device.p_Garralia280sensor_db_version = Convert.ToString(arg0["db_garralia280_sensor"]);
-                    device.p_Garralia280config_db_version = Convert.ToString(arg0["db_garralia280_config"]);
-                    device.p_UpdatePackageVersionAsString = Convert.ToString(arg0["updatepackage_version"]);
+                    device.p_FirmwareVersionAsString = Convert.ToString(response["firmware"]);
+                    device.p_Libstd_version = Convert.ToString(response["libsdt"]);
+                    device.p_Welredor_version = Convert.ToString(response["welredor"]);
+                    device.p_Garralia280BatteryMonitor_version = Convert.ToString(response["garralia280BatteryMonitor"]);
+                    device.p_Screenreamoteapp_version = Convert.ToString(response["screenremoteapp"]);
+                    device.p_Garralia280_db_version = Convert.ToString(response["db_garralia280"]);
+                    device.p_Garralia280sensor_db_version = Convert.ToString(response["db_garralia280_sensor"]);
+                    device.p_Garralia280config_db_version = Convert.ToString(response["db_garralia280_config"]);
+                    device.p_UpdatePackageVersionAsString = Convert.ToString(response["updatepackage_version"]);
                 }
                 else
                 {
@@ -870,9 +870,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["setcompensation"]) == 1)
+                if (Convert.ToByte(response["setcompensation"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -903,9 +903,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(sResponse);
+                JObject response = JObject.Parse(sResponse);
 
-                if (Convert.ToByte(arg0["setdeviceoptions"]) == 1)
+                if (Convert.ToByte(response["setdeviceoptions"]) == 1)
                     return true;
             }
             catch (Exception e)
@@ -929,12 +929,12 @@ namespace WelreDor
             {
                 System.Console.WriteLine("getcompensation response: " + json);
 
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToString(arg0["status"]).CompareTo("OK") == 0)
+                if (Convert.ToString(response["status"]).CompareTo("OK") == 0)
                 {
                     int i = 0;
-                    string[] black_arg = Convert.ToString(arg0["blackchannel"]).Split(',');
+                    string[] black_arg = Convert.ToString(response["blackchannel"]).Split(',');
 
                     foreach (string v in black_arg)
                     {
@@ -945,7 +945,7 @@ namespace WelreDor
                     System.Console.WriteLine();
 
                     i = 0;
-                    string[] red_arg = Convert.ToString(arg0["redchannel"]).Split(',');
+                    string[] red_arg = Convert.ToString(response["redchannel"]).Split(',');
 
                     foreach (string v in red_arg)
                     {
@@ -973,9 +973,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                return (Convert.ToByte(arg0["resetcompensation"]) == 1);
+                return (Convert.ToByte(response["resetcompensation"]) == 1);
             }
             catch (Exception e)
             {
@@ -994,9 +994,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                float value = Convert.ToSingle(arg0["setfpgacompensation"]);
+                float value = Convert.ToSingle(response["setfpgacompensation"]);
 
                 return true;
             }
@@ -1019,9 +1019,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                fpga_comp = Convert.ToSingle(arg0["getfpgacompensation"]);
+                fpga_comp = Convert.ToSingle(response["getfpgacompensation"]);
 
                 return (fpga_comp != -1.0f);
             }
@@ -1042,10 +1042,10 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                rms = Convert.ToSingle(arg0["rms"]);
-                indicator = (rmsIndicator)Convert.ToByte(arg0["status"]);
+                rms = Convert.ToSingle(response["rms"]);
+                indicator = (rmsIndicator)Convert.ToByte(response["status"]);
 
                 return true;
             }
@@ -1068,9 +1068,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                rpm = Convert.ToSingle(arg0["rpm"]);
+                rpm = Convert.ToSingle(response["rpm"]);
             }
             catch (Exception e)
             {
@@ -1091,9 +1091,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                temperature = Convert.ToSingle(arg0["temperature"]);
+                temperature = Convert.ToSingle(response["temperature"]);
             }
             catch (Exception e)
             {
@@ -1145,9 +1145,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                resistor = Convert.ToSingle(arg0["resistor"]);
+                resistor = Convert.ToSingle(response["resistor"]);
 
                 return true;
 
@@ -1170,9 +1170,9 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                id = Convert.ToInt16(arg0["id"]);
+                id = Convert.ToInt16(response["id"]);
 
                 return true;
             }
@@ -1193,15 +1193,15 @@ namespace WelreDor
 
             try
             {
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                battery_info.serial = Convert.ToInt32(arg0["serial"]);
-                battery_info.capacity = Convert.ToInt16(arg0["capacity"]);
-    	        battery_info.status = Convert.ToInt16(arg0["status"]);
-                battery_info.level = Convert.ToInt16(arg0["level"]);
-                battery_info.voltage = Convert.ToSingle(arg0["voltage"]);
-                battery_info.current = Convert.ToSingle(arg0["current"]);
-                battery_info.temperature = Convert.ToSingle(arg0["temperature"]);
+                battery_info.serial = Convert.ToInt32(response["serial"]);
+                battery_info.capacity = Convert.ToInt16(response["capacity"]);
+    	        battery_info.status = Convert.ToInt16(response["status"]);
+                battery_info.level = Convert.ToInt16(response["level"]);
+                battery_info.voltage = Convert.ToSingle(response["voltage"]);
+                battery_info.current = Convert.ToSingle(response["current"]);
+                battery_info.temperature = Convert.ToSingle(response["temperature"]);
 
                 return true;
             }
@@ -1612,9 +1612,9 @@ namespace WelreDor
 
             if (garralia340Mode_json != null && garralia340Mode_json != string.Empty)
             {
-                JObject arg0 = JObject.Parse(garralia340Mode_json);
+                JObject options = JObject.Parse(garralia340Mode_json);
 
-                garralia340Mode[0] = (arg0["option1"].ToString().Equals("1") ? true : false);
+                garralia340Mode[0] = (options["option1"].ToString().Equals("1") ? true : false);
             }
 
             return garralia340Mode;
@@ -2267,13 +2267,13 @@ namespace WelreDor
                     Thread.Sleep(500);
                     FSocketClient.Receive(rec_bytes, SocketFlags.None);
 
-                    JObject input0 = JObject.Parse(System.Text.Encoding.Default.GetString(rec_bytes).Replace("nan", "0").Replace("inf", "0"));
+                    JObject response = JObject.Parse(System.Text.Encoding.Default.GetString(rec_bytes).Replace("nan", "0").Replace("inf", "0"));
 
-                    rms = Convert.ToDouble(input0["rms"]);
-                    peak = Convert.ToDouble(input0["peak"]);
-                    maxrms = Convert.ToDouble(input0["maxrms"]);
-                    wave_size = Convert.ToUInt32(input0["wavesize"]);
-                    server_wave_path = input0["wavepath"].ToString();
+                    rms = Convert.ToDouble(response["rms"]);
+                    peak = Convert.ToDouble(response["peak"]);
+                    maxrms = Convert.ToDouble(response["maxrms"]);
+                    wave_size = Convert.ToUInt32(response["wavesize"]);
+                    server_wave_path = response["wavepath"].ToString();
 
                     return true;
                 }
@@ -2300,9 +2300,9 @@ namespace WelreDor
 
                 try
                 {
-                    JObject arg0 = JObject.Parse(json);
+                    JObject response = JObject.Parse(json);
 
-                    int percentage = Convert.ToByte(arg0["percent"]);
+                    int percentage = Convert.ToByte(response["percent"]);
                     
                     OnServerMeasurementProgress?.Invoke(percentage);
                     Console.WriteLine("getStatusMeasurement: " + percentage);
@@ -2342,9 +2342,9 @@ namespace WelreDor
                 
                 string json = RunCommand(cmd.ToString());
                 
-                JObject arg0 = JObject.Parse(json);
+                JObject response = JObject.Parse(json);
 
-                if (Convert.ToByte(arg0["start"]) == 1)
+                if (Convert.ToByte(response["start"]) == 1)
                 {
                     // Création des tâches
                     var tscMeas = new TaskCompletionSource<bool>();
