@@ -1614,7 +1614,7 @@ namespace WelreDor
             {
                 JObject options = JObject.Parse(garralia340Mode_json);
 
-                garralia340Mode[0] = (options["option1"].ToString().Equals("1") ? true : false);
+                garralia340Mode[0] = options["option1"].ToString().Equals("1");
             }
 
             return garralia340Mode;
