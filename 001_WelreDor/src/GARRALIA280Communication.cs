@@ -860,7 +860,7 @@ namespace WelreDor
             oCompensation["red_channel"] = red_comp;
 
             JObject cmd = new JObject();
-            cmd["setcompensation"] = JObject.FromObject(oCompensation);
+            cmd["setcompensation"] = oCompensation;
 
             System.Console.WriteLine("setCompensation cmd: " + cmd.ToString());
 
