@@ -2198,7 +2198,7 @@ namespace WelreDor
             {
                 try
                 {
-                    string arg = string.Empty;
+                    string response = string.Empty;
 
                     if (tscTimer.Task.IsCompleted)
                         break;
@@ -2211,9 +2211,9 @@ namespace WelreDor
 
                         FSocketClient.Receive(rec_bytes, SocketFlags.None);
 
-                        arg = System.Text.Encoding.Default.GetString(rec_bytes);
+                        response = System.Text.Encoding.Default.GetString(rec_bytes);
 
-                        if (String.Compare(arg, "ack", true) == 0)
+                        if (String.Compare(response, "ack", true) == 0)
                         {
                             tsc?.SetResult(true);
                             tscTimer.SetResult(false);
