@@ -702,7 +702,7 @@ namespace WelreDor
 
             node = myXml.SelectSingleNode("/Device/Apps/App[@name='libsdt']");
             if (node != null)
-                m_device340Info.p_Libstd_version = node.Attributes["version"].Value;
+                m_device340Info.p_Libsdt_version = node.Attributes["version"].Value;
 
             node = myXml.SelectSingleNode("/Device/Apps/App[@name='garralia280BatteryMonitor']");
             if (node != null)
@@ -799,7 +799,7 @@ namespace WelreDor
                 if(response.TryGetValue("firmware", out jstoken))
                 {
                     device.p_FirmwareVersionAsString = Convert.ToString(response["firmware"]);
-                    device.p_Libstd_version = Convert.ToString(response["libsdt"]);
+                    device.p_Libsdt_version = Convert.ToString(response["libsdt"]);
                     device.p_Welredor_version = Convert.ToString(response["welredor"]);
                     device.p_Garralia280BatteryMonitor_version = Convert.ToString(response["garralia280BatteryMonitor"]);
                     device.p_Screenreamoteapp_version = Convert.ToString(response["screenremoteapp"]);
@@ -1593,7 +1593,7 @@ namespace WelreDor
 
             string json = string.Format("{{\"{0}\":\"{1}\",\"{2}\":\"{3}\",\"{4}\":\"{5}\",\"{6}\":\"{7}\",\"{8}\":\"{9}\",\"{10}\":\"{11}\",\"{12}\":\"{13}\",\"{14}\":\"{15}\",\"{16}\":\"{17}\"}}",
 
-            GARRALIA340LibTag, deviceToUpdate.p_Libstd_version == null ? unknownVersion : deviceToUpdate.p_Libstd_version,
+            GARRALIA340LibTag, deviceToUpdate.p_Libsdt_version == null ? unknownVersion : deviceToUpdate.p_Libsdt_version,
             GARRALIA340ServerTag, deviceToUpdate.p_Welredor_version == null ? unknownVersion : deviceToUpdate.p_Welredor_version,
             GARRALIA340BatteryMonitorTag, deviceToUpdate.p_Garralia280BatteryMonitor_version == null ? unknownVersion : deviceToUpdate.p_Garralia280BatteryMonitor_version,
             GARRALIA340ScreenRemoteAppTag, deviceToUpdate.p_Screenreamoteapp_version == null ? unknownVersion : deviceToUpdate.p_Screenreamoteapp_version,
@@ -2528,7 +2528,7 @@ namespace WelreDor
                         m_device340Info.p_ServerIsRunning = true;
                         m_device340Info.p_DeviceAppsVersionNo = GetGARRALIA340AppsInfoToJSONString(m_device340Info);
                         
-                        setDateTime(m_device340Info.p_Libstd_version);
+                        setDateTime(m_device340Info.p_Libsdt_version);
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace WelreDor
 		    set { m_BluetoothVersion = value; }
 	    }
 
-	    public string p_Libstd_version
+	    public string p_Libsdt_version
 	    {
 		    get { return m_Libsdt_version; }
 		    set { m_Libsdt_version = value; }
