@@ -10,7 +10,7 @@ namespace Persistency.Model
     {
         #region Static
 
-        public new static string className
+        public static string className
         {
             get { return "AcceleroExtendedMeas"; }
         }

@@ -16,7 +16,7 @@ namespace Persistency.Model
         private int? m_order = null;
         private List<SQLiteMeasNode> m_measNodes = new List<SQLiteMeasNode>();
 
-        public static new string className
+        public static string className
         {
             get { return "SQLiteTreeNode"; }
         }

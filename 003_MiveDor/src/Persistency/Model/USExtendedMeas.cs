@@ -33,7 +33,7 @@ namespace Persistency.Model
         /// <summary>
         /// Class name
         /// </summary>
-        public static new string className
+        public static string className
         {
             get { return "USExtendedMeas"; }
         }

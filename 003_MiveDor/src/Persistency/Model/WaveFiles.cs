@@ -12,7 +12,7 @@ namespace Persistency.Model
         private int? m_nbSamples = null;
         private int? m_bitsPerSample = null;
 
-        public static new string className
+        public static string className
         {
             get { return "WaveFiles"; }
         }
