@@ -246,40 +246,40 @@ namespace Persistency.Model
         /// <returns>This instance</returns>
         public AcceleroExtendedMeas LoadXML(string xml)
         {
-            System.Xml.XmlDocument m_xml = new System.Xml.XmlDocument();
-            m_xml.LoadXml(xml);
+            System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+            doc.LoadXml(xml);
 
-            if (m_xml.DocumentElement.SelectSingleNode("sensorSerial").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText != String.Empty)
             {
-                m_sensorSerial = System.Convert.ToInt32(m_xml.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
+                m_sensorSerial = System.Convert.ToInt32(doc.DocumentElement.SelectSingleNode("sensorSerial").InnerText);
             }
-            if (m_xml.DocumentElement.SelectSingleNode("rms").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("rms").InnerText != String.Empty)
             {
-                m_rms = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
+                m_rms = (float)System.Convert.ToDouble(doc.DocumentElement.SelectSingleNode("rms").InnerText, m_xmlCulture);
             }
-            if (m_xml.DocumentElement.SelectSingleNode("realpeak").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("realpeak").InnerText != String.Empty)
             {
-                m_realpeak = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("realpeak").InnerText, m_xmlCulture);
+                m_realpeak = (float)System.Convert.ToDouble(doc.DocumentElement.SelectSingleNode("realpeak").InnerText, m_xmlCulture);
             }
-            if (m_xml.DocumentElement.SelectSingleNode("sensitivity").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("sensitivity").InnerText != String.Empty)
             {
-                m_sensitivity = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("sensitivity").InnerText, m_xmlCulture);
+                m_sensitivity = (float)System.Convert.ToDouble(doc.DocumentElement.SelectSingleNode("sensitivity").InnerText, m_xmlCulture);
             }
-            if (m_xml.DocumentElement.SelectSingleNode("crestfactor").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("crestfactor").InnerText != String.Empty)
             {
-                m_crestfactor = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("crestfactor").InnerText, m_xmlCulture);
-            }
-
-            if (m_xml.DocumentElement.SelectSingleNode("speed").InnerText != String.Empty)
-            {
-                m_speed = (float)System.Convert.ToDouble(m_xml.DocumentElement.SelectSingleNode("speed").InnerText, m_xmlCulture);
+                m_crestfactor = (float)System.Convert.ToDouble(doc.DocumentElement.SelectSingleNode("crestfactor").InnerText, m_xmlCulture);
             }
 
-            if (m_xml.DocumentElement.SelectSingleNode("avgrpm").InnerText != String.Empty)
+            if (doc.DocumentElement.SelectSingleNode("speed").InnerText != String.Empty)
             {
-                this.p_avgrpm = System.Convert.ToInt32(m_xml.DocumentElement.SelectSingleNode("avgrpm").InnerText);
+                m_speed = (float)System.Convert.ToDouble(doc.DocumentElement.SelectSingleNode("speed").InnerText, m_xmlCulture);
             }
-            m_timestamp = System.Convert.ToDateTime(m_xml.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
+
+            if (doc.DocumentElement.SelectSingleNode("avgrpm").InnerText != String.Empty)
+            {
+                this.p_avgrpm = System.Convert.ToInt32(doc.DocumentElement.SelectSingleNode("avgrpm").InnerText);
+            }
+            m_timestamp = System.Convert.ToDateTime(doc.DocumentElement.SelectSingleNode("timestamp").InnerText, m_xmlCulture.DateTimeFormat);
             return this;
         }
 
