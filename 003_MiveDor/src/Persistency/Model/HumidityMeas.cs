@@ -159,13 +159,13 @@ namespace Persistency.Model
                 dewpoint = dewpoint == null ? dewpoint : (float)new Temperature((decimal)dewpoint.Value).Fahrenheit;
                 unit = "F";
             }
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
+            string timestamp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             return string.Format("<HumidityMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
                 + string.Format(m_xmlCulture, "<dry unit=\"{0}\">{1}</dry>", unit, dry)
                 + string.Format(m_xmlCulture, "<relativehumidity unit=\"%\">{0}</relativehumidity>", m_relativehumidity)
                 + string.Format(m_xmlCulture, "<dewpoint unit=\"{0}\">{1}</dewpoint>", unit, dewpoint)
-                + string.Format("<timestamp>{0}</timestamp>", temp)
+                + string.Format("<timestamp>{0}</timestamp>", timestamp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
                 + string.Format("</HumidityMeasurement>\r\n");

@@ -109,13 +109,13 @@ namespace Persistency.Model
 
         public string ToXMLExtended()
         {
-            string temp = m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
+            string timestamp = m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
             return string.Format("<TemperatureMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
                 + string.Format("<nodeId>{0}</nodeId>", m_nodeId)
                 + string.Format(m_xmlCulture, "<rms>{0}</rms>", m_rms)
                 + string.Format(m_xmlCulture, "<emissivity>{0}</emissivity>", m_emissivity)
-                + string.Format("<timestamp>{0}</timestamp>", temp)
+                + string.Format("<timestamp>{0}</timestamp>", timestamp)
                 + string.Format("<isManual>{0}</isManual>", m_isManual)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
@@ -161,12 +161,12 @@ namespace Persistency.Model
                 rms = rms == null ? rms : (float)new Temperature((decimal)rms.Value).Fahrenheit;
                 unit = "F";
             }
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
+            string timestamp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             return string.Format("<TemperatureMeasurement>")
                 + string.Format("<id>{0}</id>", m_id)
                 + string.Format(m_xmlCulture, "<rms unit=\"{0}\">{1}</rms>", unit, rms)
                 + string.Format(m_xmlCulture, "<emissivity>{0}</emissivity>", m_emissivity)
-                + string.Format("<timestamp>{0}</timestamp>", temp)
+                + string.Format("<timestamp>{0}</timestamp>", timestamp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
                 + string.Format("</TemperatureMeasurement>\r\n");
@@ -373,7 +373,7 @@ namespace Persistency.Model
         #region XML
         public string ToXMLExtended()
         {
-            string temp = m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
+            string timestamp = m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
             #region version beta 1.12
             if (m_realpeak != null && m_rms != null)
                 this.m_crestfactor = (float)(Math.Pow(10, (double)m_realpeak / 20) / Math.Pow(10, (double)m_rms / 20));
@@ -391,7 +391,7 @@ namespace Persistency.Model
                 + string.Format("<recordtime>{0}</recordtime>", m_recordtime)
                 + string.Format("<samplerate>{0}</samplerate>", m_samplerate)
                 + string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", m_crestfactor)
-                + string.Format("<timestamp>{0}</timestamp>", temp)
+                + string.Format("<timestamp>{0}</timestamp>", timestamp)
                 + string.Format("<isManual>{0}</isManual>", m_isManual)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
@@ -402,7 +402,7 @@ namespace Persistency.Model
 
         public string ToXML()
         {
-            string temp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
+            string timestamp = m_timestamp.ToString(string.Format("{0} {1}", m_xmlCulture.DateTimeFormat.ShortDatePattern, m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
             #region version beta 1.12
             if (m_realpeak != null && m_rms != null)
                 this.m_crestfactor = (float)(Math.Pow(10, (double)m_realpeak / 20) / Math.Pow(10, (double)m_rms / 20));
@@ -416,7 +416,7 @@ namespace Persistency.Model
                 + string.Format("<recordtime unit=\"s\">{0}</recordtime>", m_recordtime)
                 + string.Format("<samplerate unit=\"Hz\">{0}</samplerate>", m_samplerate)
                 + string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", m_crestfactor)
-                + string.Format("<timestamp>{0}</timestamp>", temp)
+                + string.Format("<timestamp>{0}</timestamp>", timestamp)
                 + string.Format("<instrumentSerial>{0}</instrumentSerial>", m_instrumentSerial)
                 + string.Format("<sensorSerial>{0}</sensorSerial>", m_sensorSerial)
                 + string.Format("</USBasicMeasurement>\r\n");

@@ -146,7 +146,7 @@ namespace Persistency.Model
         /// <returns>Measurement as XML string</returns>
         public string ToXMLExtended()
         {
-            string str = this.m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
+            string timestamp = this.m_timestamp.ToString("yyyy-MM-dd HH:mm:ss");
 
             double? calculatedCrestFactor = null;
             if ((this.m_realpeak != null) && (this.m_rms != null))
@@ -167,7 +167,7 @@ namespace Persistency.Model
                    string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
                    string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
                    string.Format("<recordtime unit=\"s\">{0}</recordtime>", this.m_recordtime) +
-                   string.Format("<timestamp>{0}</timestamp>", str) +
+                   string.Format("<timestamp>{0}</timestamp>", timestamp) +
                    string.Format("<isManual>{0}</isManual>", this.m_isManual) +
                    string.Format("<instrumentSerial>{0}</instrumentSerial>", this.m_instrumentSerial) +
                    string.Format("<sensorSerial>{0}</sensorSerial>", this.m_sensorSerial) +
@@ -182,7 +182,7 @@ namespace Persistency.Model
         /// <returns>Measurement as XML string</returns>
         public string ToXML()
         {
-            string str = this.m_timestamp.ToString(string.Format("{0} {1}",
+            string timestamp = this.m_timestamp.ToString(string.Format("{0} {1}",
                                                                  m_xmlCulture.DateTimeFormat.ShortDatePattern,
                                                                  m_xmlCulture.DateTimeFormat.ShortTimePattern), m_xmlCulture);
 
@@ -204,7 +204,7 @@ namespace Persistency.Model
                 string.Format(m_xmlCulture, "<realpeak unit=\"dBµV\">{0}</realpeak>", this.m_realpeak) +
                 string.Format(m_xmlCulture, "<crestfactor>{0}</crestfactor>", calculatedCrestFactor) +
                 string.Format("<recordtime unit=\"s\">{0}</recordtime>", this.m_recordtime) +
-                string.Format("<timestamp>{0}</timestamp>", str) +
+                string.Format("<timestamp>{0}</timestamp>", timestamp) +
                 string.Format("<instrumentSerial>{0}</instrumentSerial>", this.m_instrumentSerial) +
                 string.Format("<sensorSerial>{0}</sensorSerial>", this.m_sensorSerial) +
                 string.Format("</USExtendedMeasurement>\r\n");
