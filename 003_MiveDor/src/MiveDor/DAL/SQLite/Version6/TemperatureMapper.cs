@@ -49,9 +49,9 @@ namespace MiveDor.DAL.SQLite.Version6
 
         public override List<object> Get()
         {
-            List<object> l_lanrirenSingles = new List<object>();
+            List<object> l_temperatures = new List<object>();
             SQLiteDataReader l_rs = null;
-            TemperatureMeas l_lanrirenSingle = null;
+            TemperatureMeas l_temperature = null;
             PersistenceFacade.GetInstance.CallDepth += 1;
 
             string strSQLQuery = string.Format("select * from {0};", m_tableName);
@@ -60,25 +60,25 @@ namespace MiveDor.DAL.SQLite.Version6
                 l_rs = m_sqliteDAL.ExecuteReader(strSQLQuery);
                 while (l_rs.Read())
                 {
-                    l_lanrirenSingle = new TemperatureMeas();
-                    l_lanrirenSingle.p_id = Convert.ToInt32(l_rs["mes_id"].ToString());
-                    l_lanrirenSingle.p_nodeId = Convert.ToInt32(l_rs["node_id"].ToString());
-                    l_lanrirenSingle.p_isManual = Convert.ToBoolean(l_rs["mes_flag"].ToString());
-                    l_lanrirenSingle.p_rms = (float)Convert.ToDouble(l_rs["mes_rms"].ToString());
-                    l_lanrirenSingle.p_timestamp = Convert.ToDateTime(l_rs["mes_datetime"].ToString());
-                    l_lanrirenSingle.p_sensorSerial = Convert.ToInt32(l_rs["mes_senserial"].ToString());
-                    l_lanrirenSingle.p_instrumentSerial = Convert.ToInt32(l_rs["mes_instserial"].ToString());
-                    l_lanrirenSingle.p_sensorCalibTimestamp = Convert.ToDateTime(l_rs["mes_senlcdate"].ToString());
-                    l_lanrirenSingle.p_instrumentCalibTimestamp = Convert.ToDateTime(l_rs["mes_inslcdate"].ToString());
-                    l_lanrirenSingle.p_softId = Convert.ToString(l_rs["mes_softid"].ToString());
+                    l_temperature = new TemperatureMeas();
+                    l_temperature.p_id = Convert.ToInt32(l_rs["mes_id"].ToString());
+                    l_temperature.p_nodeId = Convert.ToInt32(l_rs["node_id"].ToString());
+                    l_temperature.p_isManual = Convert.ToBoolean(l_rs["mes_flag"].ToString());
+                    l_temperature.p_rms = (float)Convert.ToDouble(l_rs["mes_rms"].ToString());
+                    l_temperature.p_timestamp = Convert.ToDateTime(l_rs["mes_datetime"].ToString());
+                    l_temperature.p_sensorSerial = Convert.ToInt32(l_rs["mes_senserial"].ToString());
+                    l_temperature.p_instrumentSerial = Convert.ToInt32(l_rs["mes_instserial"].ToString());
+                    l_temperature.p_sensorCalibTimestamp = Convert.ToDateTime(l_rs["mes_senlcdate"].ToString());
+                    l_temperature.p_instrumentCalibTimestamp = Convert.ToDateTime(l_rs["mes_inslcdate"].ToString());
+                    l_temperature.p_softId = Convert.ToString(l_rs["mes_softid"].ToString());
                     
-                    l_lanrirenSingles.Add(l_lanrirenSingle);
+                    l_temperatures.Add(l_temperature);
                 }
 
 
                 l_rs.Close();
 
-                if ((int)PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
+                if (PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
                 {
                     throw new Exception("Get CategoryDetail with lazyness level >0 is not implemented.");
                 }
@@ -96,7 +96,7 @@ namespace MiveDor.DAL.SQLite.Version6
                 PersistenceFacade.GetInstance.CallDepth -= 1;
             }
 
-            return l_lanrirenSingles;
+            return l_temperatures;
         }
 
         public override List<object> Get(object entity)
@@ -124,8 +124,8 @@ namespace MiveDor.DAL.SQLite.Version6
         /// <returns></returns>
         public override List<object> Get(object entity, object filterObj1, object filterObj2)
         {
-            TemperatureMeas l_lanrirenSingles = entity as TemperatureMeas;
-            if (l_lanrirenSingles == null)
+            TemperatureMeas l_temperature = entity as TemperatureMeas;
+            if (l_temperature == null)
             {
                 throw new Exception("Passed entity object is not of TemperatureMeas type");
             }
@@ -135,13 +135,13 @@ namespace MiveDor.DAL.SQLite.Version6
 
         public List<object> GetFromStorage(object entity, object filterObj1, object filterObj2)
         {
-            List<object> l_lanrirenSingles = new List<object>();
+            List<object> l_temperatures = new List<object>();
             IDataReader l_rs = null;
             bool isFirst = false;
 
 
-            TemperatureMeas l_lanrirenSingle = entity as TemperatureMeas;
-            if (l_lanrirenSingle == null)
+            TemperatureMeas l_temperature = entity as TemperatureMeas;
+            if (l_temperature == null)
             {
                 throw new Exception("Passed entity object is not of TemperatureMeas type");
             }
@@ -150,49 +150,49 @@ namespace MiveDor.DAL.SQLite.Version6
 
             string strSQLQuery = string.Format("select * from {0} ", m_tableName);
             // Set the where clause
-            if (l_lanrirenSingle.p_id != null)
+            if (l_temperature.p_id != null)
             {
                 if (!isFirst)
                     strSQLQuery += string.Format("where ");
                 else
                     strSQLQuery += string.Format("and ");
-                strSQLQuery += string.Format("mes_id='{0}' ", l_lanrirenSingle.p_id);
+                strSQLQuery += string.Format("mes_id='{0}' ", l_temperature.p_id);
                 isFirst = true;
             }
-            if (l_lanrirenSingle.p_nodeId != null)
+            if (l_temperature.p_nodeId != null)
             {
                 if (!isFirst)
                     strSQLQuery += string.Format("where ");
                 else
                     strSQLQuery += string.Format("and ");
-                strSQLQuery += string.Format("node_id='{0}' ", l_lanrirenSingle.p_nodeId);
+                strSQLQuery += string.Format("node_id='{0}' ", l_temperature.p_nodeId);
                 isFirst = true;
             }
-            if (l_lanrirenSingle.p_softId != null && l_lanrirenSingle.p_softId!=string.Empty)
+            if (l_temperature.p_softId != null && l_temperature.p_softId!=string.Empty)
             {
                 if (!isFirst)
                     strSQLQuery += string.Format("where ");
                 else
                     strSQLQuery += string.Format("and ");
-                strSQLQuery += string.Format("mes_softid='{0}' ", l_lanrirenSingle.p_softId.Replace("'", "''"));
+                strSQLQuery += string.Format("mes_softid='{0}' ", l_temperature.p_softId.Replace("'", "''"));
                 isFirst = true;
             }
-            if (l_lanrirenSingle.p_instrumentSerial != null)
+            if (l_temperature.p_instrumentSerial != null)
             {
                 if (!isFirst)
                     strSQLQuery += string.Format("where ");
                 else
                     strSQLQuery += string.Format("and ");
-                strSQLQuery += string.Format("mes_instserial='{0}' ", l_lanrirenSingle.p_instrumentSerial);
+                strSQLQuery += string.Format("mes_instserial='{0}' ", l_temperature.p_instrumentSerial);
                 isFirst = true;
             }
-            if (l_lanrirenSingle.p_sensorSerial != null)
+            if (l_temperature.p_sensorSerial != null)
             {
                 if (!isFirst)
                     strSQLQuery += string.Format("where ");
                 else
                     strSQLQuery += string.Format("and ");
-                strSQLQuery += string.Format("mes_senserial='{0}' ", l_lanrirenSingle.p_sensorSerial);
+                strSQLQuery += string.Format("mes_senserial='{0}' ", l_temperature.p_sensorSerial);
                 isFirst = true;
             }
 
@@ -202,25 +202,25 @@ namespace MiveDor.DAL.SQLite.Version6
                 l_rs = m_sqliteDAL.ExecuteReader(strSQLQuery);
                 while (l_rs.Read())
                 {
-                    l_lanrirenSingle = new TemperatureMeas();
-                    l_lanrirenSingle.p_id = Convert.ToInt32(l_rs["mes_id"].ToString());
-                    l_lanrirenSingle.p_nodeId = Convert.ToInt32(l_rs["node_id"].ToString());
-                    l_lanrirenSingle.p_isManual = Convert.ToBoolean(l_rs["mes_flag"].ToString());
-                    l_lanrirenSingle.p_rms = (float)Convert.ToDouble(l_rs["mes_rms"].ToString());
-                    l_lanrirenSingle.p_timestamp = Convert.ToDateTime(l_rs["mes_datetime"].ToString());
-                    l_lanrirenSingle.p_sensorSerial = Convert.ToInt32(l_rs["mes_senserial"].ToString());
-                    l_lanrirenSingle.p_instrumentSerial = Convert.ToInt32(l_rs["mes_instserial"].ToString());
-                    l_lanrirenSingle.p_sensorCalibTimestamp = Convert.ToDateTime(l_rs["mes_senlcdate"].ToString());
-                    l_lanrirenSingle.p_instrumentCalibTimestamp = Convert.ToDateTime(l_rs["mes_inslcdate"].ToString());
-                    l_lanrirenSingle.p_softId = Convert.ToString(l_rs["mes_softid"].ToString());
+                    l_temperature = new TemperatureMeas();
+                    l_temperature.p_id = Convert.ToInt32(l_rs["mes_id"].ToString());
+                    l_temperature.p_nodeId = Convert.ToInt32(l_rs["node_id"].ToString());
+                    l_temperature.p_isManual = Convert.ToBoolean(l_rs["mes_flag"].ToString());
+                    l_temperature.p_rms = (float)Convert.ToDouble(l_rs["mes_rms"].ToString());
+                    l_temperature.p_timestamp = Convert.ToDateTime(l_rs["mes_datetime"].ToString());
+                    l_temperature.p_sensorSerial = Convert.ToInt32(l_rs["mes_senserial"].ToString());
+                    l_temperature.p_instrumentSerial = Convert.ToInt32(l_rs["mes_instserial"].ToString());
+                    l_temperature.p_sensorCalibTimestamp = Convert.ToDateTime(l_rs["mes_senlcdate"].ToString());
+                    l_temperature.p_instrumentCalibTimestamp = Convert.ToDateTime(l_rs["mes_inslcdate"].ToString());
+                    l_temperature.p_softId = Convert.ToString(l_rs["mes_softid"].ToString());
 
-                    l_lanrirenSingles.Add(l_lanrirenSingle);
+                    l_temperatures.Add(l_temperature);
                 }
 
 
                 l_rs.Close();
 
-                if ((int)PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
+                if (PersistenceFacade.GetInstance.CallDepth < PersistenceFacade.GetInstance.LazynessLevel)
                 {
                     throw new Exception("Get CategoryDetail with lazyness level >0 is not implemented.");
                 }
@@ -238,7 +238,7 @@ namespace MiveDor.DAL.SQLite.Version6
                 PersistenceFacade.GetInstance.CallDepth -= 1;
             }
 
-            return l_lanrirenSingles;
+            return l_temperatures;
         }
 
         /// <summary>
