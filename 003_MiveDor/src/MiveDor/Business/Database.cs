@@ -92,12 +92,12 @@ namespace MiveDor.Business
         public static void AddPCInformation()
         {
             Persistency.Model.PcInformation information = new Persistency.Model.PcInformation();
-            information.MajorVersion = new int?(Assembly.GetExecutingAssembly().GetName().Version.Major);
-            information.MinorVersion = new int?(Assembly.GetExecutingAssembly().GetName().Version.Minor);
+            information.MajorVersion = Assembly.GetExecutingAssembly().GetName().Version.Major;
+            information.MinorVersion = Assembly.GetExecutingAssembly().GetName().Version.Minor;
             information.Spare = 0;
             information.UploadDate = DateTime.Now;
-            information.SQLiteVersion = new int?(_CurrentDbVersion);
-            information.SerialNumber = new int?(LicenseLogic.p_Serial);
+            information.SQLiteVersion = _CurrentDbVersion;
+            information.SerialNumber = LicenseLogic.p_Serial;
             PersistenceFacade.GetInstance.Set(new Persistency.Model.PcInformation{
                 MajorVersion = information.MajorVersion,
                 MinorVersion = information.MinorVersion,
@@ -125,14 +125,12 @@ namespace MiveDor.Business
             StreamReader reader = new StreamReader(input);
             document.LoadXml(reader.ReadToEnd());
             reader.Close();
-            int num = 0;
             foreach (XmlNode node in document.SelectNodes("//Sensor"))
             {
                 Persistency.Model.SensorGroup sensorGroup = new Persistency.Model.SensorGroup {
-                    p_key = new int?(int.Parse(node.SelectSingleNode("SensorGroupID").InnerText))
+                    p_key = int.Parse(node.SelectSingleNode("SensorGroupID").InnerText)
                 };
                 sensorGroup = (Persistency.Model.SensorGroup) PersistenceFacade.GetInstance.Get(sensorGroup, Persistency.Model.SensorGroup.className)[0];
-                num++;
                 PersistenceFacade.GetInstance.Set(new Persistency.Model.Sensor { 
                     m_typeid = sensorGroup.p_id.Value,
                     m_name = node.SelectSingleNode("SensorName").InnerText,
@@ -159,14 +157,12 @@ namespace MiveDor.Business
             StreamReader reader = new StreamReader(input);
             document.LoadXml(reader.ReadToEnd());
             reader.Close();
-            int num = 0;
             foreach (XmlNode node in document.SelectNodes("//SensorGroup"))
             {
-                num++;
                 PersistenceFacade.GetInstance.Set(new Persistency.Model.SensorGroup { 
                     p_name = node.SelectSingleNode("SensorGroupName").InnerText,
                     p_unit = node.SelectSingleNode("SensorGroupUnit").InnerText,
-                    p_key = new int?(int.Parse(node.SelectSingleNode("SensorGroupID").InnerText))
+                    p_key = int.Parse(node.SelectSingleNode("SensorGroupID").InnerText)
                 });
             }
         }
@@ -187,7 +183,7 @@ namespace MiveDor.Business
 
         public static void CreateCleanDatabase(bool _forceLastVersion)
         {
-            Log.Instance.LogMsg(string.Format("Start CreateCleanDatabase", new object[0]), Log.Level.Verbose);
+            Log.Instance.LogMsg("Start CreateCleanDatabase", Log.Level.Verbose);
             GetCleanDatabaseLayer(_forceLastVersion);
             PersistenceFacade.GetInstance.RecreateDatabase();
             AddOperator();
@@ -197,12 +193,12 @@ namespace MiveDor.Business
             AddSensors();
             AddPCInformation();
             PersistenceFacade.GetInstance.CloseDatabase();
-            Log.Instance.LogMsg(string.Format("End CreateCleanDatabase", new object[0]), Log.Level.Verbose);
+            Log.Instance.LogMsg("End CreateCleanDatabase", Log.Level.Verbose);
         }
 
         public static void CreateCleanOldDatabase()
         {
-            Log.Instance.LogMsg(string.Format("Start CreateCleanDatabase", new object[0]), Log.Level.Verbose);
+            Log.Instance.LogMsg("Start CreateCleanDatabase", Log.Level.Verbose);
         }
 
         public static void GetCleanDatabaseLayer(bool _forceLastVersion)
@@ -222,46 +218,46 @@ namespace MiveDor.Business
 
         private static void GetPersistenceLayer(bool CleanDatabase, bool _forceLastVersion)
         {
-            int? nullable = 9;
-            Persistency.Model.PcInformation information;
+            int? dbVersion = LAST_DB_VERSION;
+            Persistency.Model.PcInformation pcInformation;
             PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteBase;
             if (_forceLastVersion)
             {
                 PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLite;
-                _CurrentDbVersion = 9;
+                _CurrentDbVersion = LAST_DB_VERSION;
             }
             else
             {
-                Persistency.Model.DeviceInformation information2 = new Persistency.Model.DeviceInformation();
-                information = new Persistency.Model.PcInformation();
+                Persistency.Model.DeviceInformation deviceInformation = new Persistency.Model.DeviceInformation();
+                pcInformation = new Persistency.Model.PcInformation();
                 try
                 {
-                    System.Collections.Generic.List<object> list = PersistenceFacade.GetInstance.Get(Persistency.Model.DeviceInformation.className);
-                    System.Collections.Generic.List<object> list2 = PersistenceFacade.GetInstance.Get(Persistency.Model.PcInformation.className);
-                    if (list.Count > 0)
+                    System.Collections.Generic.List<object> deviceInformations = PersistenceFacade.GetInstance.Get(Persistency.Model.DeviceInformation.className);
+                    System.Collections.Generic.List<object> pcInformations = PersistenceFacade.GetInstance.Get(Persistency.Model.PcInformation.className);
+                    if (deviceInformations.Count > 0)
                     {
-                        information2 = (Persistency.Model.DeviceInformation) list[0];
+                        deviceInformation = (Persistency.Model.DeviceInformation) deviceInformations[0];
                     }
-                    if (list2.Count > 0)
+                    if (pcInformations.Count > 0)
                     {
-                        information = (Persistency.Model.PcInformation) list2[0];
+                        pcInformation = (Persistency.Model.PcInformation) pcInformations[0];
                     }
                     PersistenceFacade.GetInstance.CloseDatabase();
-                    if (information2.p_KernelVersion <= 955)
+                    if (deviceInformation.p_KernelVersion <= 955)
                     {
-                        nullable = 6;
+                        dbVersion = 6;
                     }
-                    else if (!(information2.p_FirmwareVersion >= 1000) && (information2.p_FirmwareVersion != null))
+                    else if (!(deviceInformation.p_FirmwareVersion >= 1000) && (deviceInformation.p_FirmwareVersion != null))
                     {
-                        nullable = 7;
+                        dbVersion = 7;
                     }
                     else
                     {
-                        if (information.SQLiteVersion > 9)
+                        if (pcInformation.SQLiteVersion > LAST_DB_VERSION)
                         {
                             throw new NotSupportedException("Incompatible database.");
                         }
-                        nullable = 9;
+                        dbVersion = LAST_DB_VERSION;
                     }
                 }
                 catch (NotSupportedException)
@@ -271,41 +267,41 @@ namespace MiveDor.Business
                 catch (Exception)
                 {
                     PersistenceFacade.GetInstance.CloseDatabase();
-                    Log.Instance.LogMsg(string.Format("Current DB version could not be read (potentially corrupted). Uploading last available version.", new object[0]), Log.Level.Verbose);
-                    information.SQLiteVersion = 9;
-                    nullable = 9;
+                    Log.Instance.LogMsg("Current DB version could not be read (potentially corrupted). Uploading last available version.", Log.Level.Verbose);
+                    pcInformation.SQLiteVersion = LAST_DB_VERSION;
+                    dbVersion = LAST_DB_VERSION;
                 }
-                if ((CleanDatabase && (nullable == 9)) && nullable.HasValue)
+                if (CleanDatabase && (dbVersion == LAST_DB_VERSION))
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteEmpty;
-                    _CurrentDbVersion = 9;
+                    _CurrentDbVersion = LAST_DB_VERSION;
                 }
-                else if (CleanDatabase && (nullable == 8))
+                else if (CleanDatabase && (dbVersion == 8))
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteEmptyVersion8;
                     _CurrentDbVersion = 8;
                 }
-                else if (CleanDatabase && (nullable == 7))
+                else if (CleanDatabase && (dbVersion == 7))
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteEmptyVersion7;
                     _CurrentDbVersion = 7;
                 }
-                else if (CleanDatabase && (nullable != 7))
+                else if (CleanDatabase && (dbVersion != 7))
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteEmptyVersion6;
                     _CurrentDbVersion = 6;
                 }
-                else if (information.SQLiteVersion < 7)
+                else if (pcInformation.SQLiteVersion < 7)
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteVersion6;
                     _CurrentDbVersion = 6;
                 }
-                else if (information.SQLiteVersion == 7)
+                else if (pcInformation.SQLiteVersion == 7)
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteVersion7;
                     _CurrentDbVersion = 7;
                 }
-                else if (information.SQLiteVersion == 8)
+                else if (pcInformation.SQLiteVersion == 8)
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLiteVersion8;
                     _CurrentDbVersion = 8;
@@ -313,7 +309,7 @@ namespace MiveDor.Business
                 else
                 {
                     PersistenceFacade.GetInstance.Type = PersistenceLayerFactory.PersistenceLayerType.SQLite;
-                    _CurrentDbVersion = 9;
+                    _CurrentDbVersion = LAST_DB_VERSION;
                 }
             }
         }
