@@ -67,7 +67,7 @@ namespace MiveDor.Business
             {
                 p_name = "NodeTree",
                 p_parentId = 931926,
-                p_key = 0,
+                p_key = (int)Persistency.Model.SQLiteTreeNode.TreeNodeTypes.Database,
                 p_order = 0
             });
             for (int i = 0; i < MAX_NODES; i++)
@@ -76,7 +76,7 @@ namespace MiveDor.Business
                 {
                     p_name = string.Format("Node{0}", i + 1),
                     p_parentId = 1,
-                    p_key = 1,
+                    p_key = (int)Persistency.Model.SQLiteTreeNode.TreeNodeTypes.TreeNode,
                     p_order = i
                 });
             }
