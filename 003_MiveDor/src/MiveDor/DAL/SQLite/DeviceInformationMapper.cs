@@ -55,7 +55,7 @@ namespace MiveDor.DAL.SQLite
         /// <returns>A list of DeviceInformation objects</returns> 
         public override List<object> Get()
         {
-            List<object> alarmList = new List<object>();
+            List<object> deviceInformationList = new List<object>();
             IDataReader reader = null;
 
             DeviceInformation deviceinfo = null;
@@ -99,7 +99,7 @@ namespace MiveDor.DAL.SQLite
                     }
 
                     // Add device information to list
-                    alarmList.Add(deviceinfo);
+                    deviceInformationList.Add(deviceinfo);
                 }
 
                 // Close reader
@@ -125,7 +125,7 @@ namespace MiveDor.DAL.SQLite
                 PersistenceFacade.GetInstance.CallDepth = PersistenceFacade.GetInstance.CallDepth - 1;
             }
 
-            return alarmList;
+            return deviceInformationList;
         }
 
         /// <summary>
