@@ -388,19 +388,19 @@ namespace MiveDor.DAL.SQLite
             {
                 DropTable();
             }
-            catch (Exception exc1)
+            catch (Exception exc)
             {
-                Log.Instance.LogMsg(exc1.Message, Log.Level.Warning);
+                Log.Instance.LogMsg(exc.Message, Log.Level.Warning);
             }
 
             try
             {
                 CreateTable();
             }
-            catch (Exception exc2)
+            catch (Exception exc)
             {
-                Log.Instance.LogMsg(exc2.Message, Log.Level.Error);
-                throw exc2;
+                Log.Instance.LogMsg(exc.Message, Log.Level.Error);
+                throw exc;
             }
         }
 
